@@ -1,0 +1,12 @@
+namespace PRIDALIN.ArenaStars
+{
+    //================================================================//
+    public enum eUnitFacingDirection
+    {
+        /// <summary>
+        /// Right is the default value of this enum, since it is member zero.
+        /// </summary>
+        Right,
+        Left,
+    }
+}
