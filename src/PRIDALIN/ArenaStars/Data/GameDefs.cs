@@ -123,12 +123,13 @@ namespace PRIDALIN.ArenaStars
 
     /// <summary>
     /// A status effect a unit can carry: the tint it flashes and the spine effects (each a JSON
-    /// SpineEffectControlDef) run when it ends.
+    /// SpineEffectControlDef) run when it starts and when it ends.
     /// </summary>
     [Serializable]
     public class StatusEffectDef : TinyDefinition
     {
         public NamedColor effectColor;
+        public string[] createEffectJSON = new string[0];
         public string[] destroyEffectJSON = new string[0];
     }
 

@@ -154,6 +154,16 @@ namespace PRIDALIN.ArenaStars
         public float shadowZOffset;
         public eSpineBoneName tracerBone;
         public Vector3 tracerOffset;
+        /// <summary>
+        /// Where this unit's hits land on a target, from the target's position; left is for a
+        /// target facing left.
+        /// </summary>
+        public Vector3 projectilePersueOffset;
+        public Vector3 leftProjectilePersueOffset;
+        public eGenEffectType ourHitSparkEffect;
+        public eGenEffectType theirHitSparkEffect;
+        public ePrefabEffectType PrefabHitSparkEffect;
+        public eSoundFXType hitSparkSound;
 
         public virtual UnitType UnitType
         {
