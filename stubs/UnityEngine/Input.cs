@@ -1,0 +1,82 @@
+// Part of the stand-in for Unity's engine: Input, fed by the stand-in device (Device) between frames.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+		Mouse0 = 323, Mouse1, Mouse2,
+	}
+
+	public static class Input
+	{
+		static Vector3 pointer;
+		static bool held, down, up, releaseNext;
+		static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+
+		public static Vector3 mousePosition => pointer;
+		public static bool GetMouseButton(int button) => button == 0 && held;
+		public static bool GetMouseButtonDown(int button) => button == 0 && down;
+		public static bool GetMouseButtonUp(int button) => button == 0 && up;
+		public static bool GetKey(KeyCode key) => keysHeld.Contains(key) || keysDown.Contains(key);
+		public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
+		public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
+		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
+		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
+		public static bool anyKeyDown => down || keysDown.Count > 0;
+		public static bool anyKey => held || keysHeld.Count > 0;
+		public static bool multiTouchEnabled { get; set; }
+
+		static readonly Queue<Vector2> touches = new Queue<Vector2>();
+		static readonly Queue<KeyCode> presses = new Queue<KeyCode>();
+		internal static void QueueTouch(Vector2 p) => touches.Enqueue(p);
+		internal static void QueueKey(KeyCode k) => presses.Enqueue(k);
+		internal static void SetAxis(string name, float v) => axes[name] = v;
+
+		internal static void BeginFrame()
+		{
+			down = up = false;
+			if (releaseNext) { held = false; up = true; releaseNext = false; }
+			else if (touches.Count > 0)
+			{
+				var p = touches.Dequeue();
+				pointer = new Vector3(p.x, p.y, 0f);
+				held = down = true;
+				releaseNext = true;
+			}
+			keysUp.Clear();
+			foreach (var k in keysHeld) keysUp.Add(k);
+			keysHeld.Clear();
+			keysDown.Clear();
+			while (presses.Count > 0) keysDown.Add(presses.Dequeue());
+		}
+
+		internal static void EndFrame()
+		{
+			foreach (var k in keysDown) keysHeld.Add(k);
+		}
+
+		internal static void ResetAll()
+		{
+			held = down = up = releaseNext = false;
+			pointer = Vector3.zero;
+			keysHeld.Clear(); keysDown.Clear(); keysUp.Clear(); axes.Clear(); touches.Clear(); presses.Clear();
+		}
+	}
+
+	// Stand-in only: the phone's touch panel and keys, driven by the start program and tests.
+	public static class Device
+	{
+		// The pointer goes down at this screen point on the next frame and comes up the frame after.
+		public static void Touch(Vector2 screenPos) => Input.QueueTouch(screenPos);
+		// The key goes down on the next frame and up the frame after.
+		public static void PressKey(KeyCode key) => Input.QueueKey(key);
+		// Holds an axis ("Horizontal", "Vertical") at a value until set again.
+		public static void SetAxis(string axisName, float value) => Input.SetAxis(axisName, value);
+	}
+}

@@ -1,2 +1,0 @@
-// Placeholder until the engine stand-in lands.
-namespace UnityEngine { internal static class Placeholder { } }
