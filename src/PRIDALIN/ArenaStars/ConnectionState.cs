@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using FlatBuffers;
+using Google.FlatBuffers;
 using PRIDALIN.ArenaStars.fb;
 
 namespace PRIDALIN.ArenaStars

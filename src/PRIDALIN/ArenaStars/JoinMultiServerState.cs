@@ -1,7 +1,7 @@
 using System;
 
 using fb = PRIDALIN.ArenaStars.fb;
-using FlatBuffers;
+using Google.FlatBuffers;
 
 
 namespace PRIDALIN.ArenaStars

@@ -2,7 +2,7 @@ using TinyJSON;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using FlatBuffers;
+using Google.FlatBuffers;
 using PRIDALIN.ArenaStars.fb;
 
 namespace PRIDALIN.ArenaStars
