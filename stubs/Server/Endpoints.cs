@@ -1,0 +1,648 @@
+// Part of the stand-in game server: the web API endpoints the game sends, each answer computed from the request and the player's state.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace StandInServer
+{
+	public class WebApi
+	{
+		public const string SERVER_VERSION = "0.10.3";
+
+		/// <summary>
+		/// Real-money purchases (android/verifyPurchase) are refused unless this says the payment
+		/// went through. Nothing reachable from the game sets it; only a test's own code in-process.
+		/// </summary>
+		public static Func<string, string, bool> billingApproves = (json, signature) => false;
+
+		static readonly JsonSerializerOptions Json = new JsonSerializerOptions { IncludeFields = true };
+
+		readonly Players _players;
+		readonly int _matchPort;
+		readonly string _staticUrl;
+		readonly Dictionary<string, Func<JsonObject, Player, JsonObject>> _routes;
+
+		public WebApi(Players players, int webPort, int matchPort)
+		{
+			_players = players;
+			_matchPort = matchPort;
+			_staticUrl = "http://127.0.0.1:" + webPort + "/static";
+			_routes = new Dictionary<string, Func<JsonObject, Player, JsonObject>>
+			{
+				["player/setCurrentTeam"] = SetCurrentTeam,
+				["player/saveTeam"] = SaveTeam,
+				["player/upgradeCard"] = UpgradeCard,
+				["player/checkMatchResults"] = CheckMatchResults,
+				["player/abandonChest"] = AbandonChest,
+				["player/openChest"] = (req, p) => OpenChest(p, req["chestId"]?.GetValue<long>() ?? -1, Flag(req, "purchasedOpen"), false),
+				["player/rushChest"] = (req, p) => OpenChest(p, req["chestId"]?.GetValue<long>() ?? -1, true, true),
+				["player/unlockChest"] = UnlockChest,
+				["player/openAllChests"] = OpenAllChests,
+				["player/collectDailyCrownsReward"] = CollectDailyCrownsReward,
+				["player/collectQuestReward"] = CollectQuestReward,
+				["player/equipSkin"] = EquipSkin,
+				["player/setSettingValue"] = SetSettingValue,
+				["player/saveSettings"] = SaveSettings,
+				["player/trackTabClick"] = (req, p) => Ok(null),
+				["game/timeSync"] = (req, p) => Ok(null),
+				["store/purchaseGoldItem"] = PurchaseGoldItem,
+				["store/purchaseIapChest"] = PurchaseIapChest,
+				["store/purchaseDailyItem"] = PurchaseDailyItem,
+				["store/purchaseDailySkin"] = PurchaseDailySkin,
+				["rewardedAds/getRewardedAdData"] = (req, p) => Ok(new { ourEntry = p.data.currentAdData }),
+				["rewardedAds/watchedAd"] = WatchedAd,
+				["rewardedAds/collectChest"] = CollectAdChest,
+				["android/linkAccount"] = LinkAccount,
+				["android/unlinkAccount"] = UnlinkAccount,
+			};
+		}
+
+		#region wire
+		/// <summary>
+		/// One HTTP request: the version check at the root, the API under /v{version}/, and the
+		/// static data under /static/v{version}/data.tar.gz. Answers (status, content type, body).
+		/// </summary>
+		public (int, string, byte[]) Handle(string path, string body)
+		{
+			if (path.EndsWith("/data.tar.gz") && path.StartsWith("/static/v"))
+				return (200, "application/gzip", _players.defs.dataTarGz);
+
+			JsonObject req = null;
+			try { req = string.IsNullOrWhiteSpace(body) ? new JsonObject() : JsonNode.Parse(body) as JsonObject; } catch (JsonException) { }
+			if (req == null)
+				return Text(400, Error("bad request body"));
+
+			JsonObject res;
+			lock (_players.sync)
+			{
+				if (path == "/version.php")
+				{
+					res = VersionMismatch(Str(req, "version")) ?? Ok(new { currentServerVersion = SERVER_VERSION });
+				}
+				else if (path.StartsWith("/v") && path.IndexOf('/', 1) > 0)
+				{
+					int slash = path.IndexOf('/', 1);
+					string endpoint = path.Substring(slash + 1).TrimEnd('/');
+					res = VersionMismatch(path.Substring(2, slash - 2)) ?? Dispatch(endpoint, req);
+					if (res == null)
+						return Text(404, Error("unknown endpoint " + endpoint));
+				}
+				else
+				{
+					return Text(404, Error("not found"));
+				}
+			}
+			return Text(200, res);
+		}
+
+		static (int, string, byte[]) Text(int status, JsonObject obj)
+		{
+			return (status, "application/json", Encoding.UTF8.GetBytes(obj.ToJsonString()));
+		}
+
+		JsonObject VersionMismatch(string version)
+		{
+			return version == SERVER_VERSION ? null : Base(new JsonObject { ["versionMismatch"] = true, ["currentServerVersion"] = SERVER_VERSION }, false);
+		}
+
+		JsonObject Dispatch(string endpoint, JsonObject req)
+		{
+			switch (endpoint)
+			{
+				case "game/getServers": return GetServers();
+				case "game/startTutorial": return Ok(new { tutorialId = _players.NewTutorialId() });
+				case "android/checkForAccount": return CheckForAccount(req);
+				case "android/createPlayer": return CreatePlayer(req);
+				case "android/login": return Login(req);
+				case "android/verifyPurchase": return VerifyPurchase(req);
+			}
+			Func<JsonObject, Player, JsonObject> handler;
+			if (!_routes.TryGetValue(endpoint, out handler))
+				return null;
+			Player p = _players.ById((uint)(req["playerId"]?.GetValue<long>() ?? 0));
+			if (p == null || p.data.authToken != Str(req, "authToken"))
+				return Base(new JsonObject { ["invalidSession"] = true }, false);
+			_players.RefreshTimers(p);
+			return handler(req, p);
+		}
+
+		/// <summary>The fields every answer holds (BaseServerResponse); -1 means nothing is scheduled.</summary>
+		JsonObject Base(JsonObject obj, bool success)
+		{
+			obj["success"] = success;
+			obj["serverTime"] = _players.Now;
+			obj["newAuthToken"] = string.Empty;
+			obj["maintenanceStartUnixTime"] = -1;
+			obj["newVersionStartUnixTime"] = -1;
+			return obj;
+		}
+
+		JsonObject Ok(object payload)
+		{
+			JsonObject obj = payload == null ? new JsonObject() : JsonSerializer.SerializeToNode(payload, Json).AsObject();
+			return Base(obj, true);
+		}
+
+		/// <summary>A request the rules refuse (not enough gems, no such chest…): success false.</summary>
+		JsonObject Fail(string message)
+		{
+			return Base(new JsonObject { ["message"] = message }, false);
+		}
+
+		JsonObject Error(string message)
+		{
+			return Base(new JsonObject { ["error"] = true, ["message"] = message, ["localizedMessage"] = string.Empty }, false);
+		}
+
+		static string Str(JsonObject req, string key)
+		{
+			return req[key] is JsonValue v && v.TryGetValue(out string s) ? s : null;
+		}
+
+		static int Int(JsonObject req, string key, int def = -1)
+		{
+			return req[key] is JsonValue v && v.TryGetValue(out long l) ? (int)l : def;
+		}
+
+		static bool Flag(JsonObject req, string key)
+		{
+			return req[key] is JsonValue v && v.TryGetValue(out bool b) && b;
+		}
+		#endregion
+
+		#region game and accounts
+		JsonObject GetServers()
+		{
+			return Ok(new
+			{
+				serverData = new
+				{
+					matchMakingServers = new[] { new { serverAddress = "127.0.0.1", serverPort = _matchPort } },
+					staticUrls = new[] { _staticUrl }
+				}
+			});
+		}
+
+		JsonObject CheckForAccount(JsonObject req)
+		{
+			// Google Play ids are taken as sent; the stand-in never verifies them.
+			Player p = _players.ByGooglePlayId(Str(req, "googlePlayId"));
+			if (p != null) _players.RefreshTimers(p);
+			return Ok(new { foundAccount = p != null, guid = p?.guid ?? string.Empty, playerData = p?.data });
+		}
+
+		JsonObject CreatePlayer(JsonObject req)
+		{
+			string guid = Str(req, "guid");
+			if (string.IsNullOrEmpty(guid))
+				return Fail("no guid");
+			Player existing = _players.ByGuid(guid) ?? _players.ByGooglePlayId(Str(req, "googlePlayId"));
+			if (existing != null)
+				return Ok(new { alreadyExists = true, guid = existing.guid, nameErrorToken = string.Empty });
+			JsonObject settings = req["settings"] as JsonObject;
+			Player p = _players.Create(guid, Str(req, "googlePlayId"), Str(req, "name"), settings?.DeepClone().AsObject());
+			return Ok(new { alreadyExists = false, guid = p.guid, playerData = p.data, nameErrorToken = string.Empty });
+		}
+
+		JsonObject Login(JsonObject req)
+		{
+			Player p = _players.ByGuid(Str(req, "guid"));
+			if (p == null)
+				return Ok(new { notFound = true });
+			_players.RefreshTimers(p);
+			return Ok(new { notFound = false, playerData = p.data });
+		}
+
+		JsonObject LinkAccount(JsonObject req, Player p)
+		{
+			string gid = Str(req, "googlePlayId");
+			Player other = _players.ByGooglePlayId(gid);
+			if (string.IsNullOrEmpty(gid) || (other != null && other != p))
+				return Base(new JsonObject { ["platformIdInUse"] = other != null }, false);
+			p.googlePlayId = gid;
+			p.data.connectedWithPlatform = true;
+			return Ok(new { platformIdInUse = false });
+		}
+
+		JsonObject UnlinkAccount(JsonObject req, Player p)
+		{
+			p.googlePlayId = null;
+			p.data.connectedWithPlatform = false;
+			return Ok(null);
+		}
+
+		/// <summary>
+		/// Real-money purchases: refused unless billingApproves says paid; then the star-shard item
+		/// whose identifier the receipt names is credited.
+		/// </summary>
+		JsonObject VerifyPurchase(JsonObject req)
+		{
+			Player p = _players.ById((uint)Int(req, "pId", 0));
+			string json = Str(req, "json") ?? string.Empty;
+			if (p == null || !billingApproves(json, Str(req, "signature")))
+				return Fail("purchase not verified");
+			string productId = null;
+			try { productId = Str(JsonNode.Parse(json) as JsonObject ?? new JsonObject(), "productId"); } catch (JsonException) { }
+			JsonObject item = _players.defs.All("shop").FirstOrDefault(d => d["identifier"] is JsonValue v && v.TryGetValue(out string s) && s == productId);
+			if (item == null)
+				return Fail("unknown product");
+			var r = new RewardData();
+			_players.Grant(p.data, new RewardInst { rewardType = E.RewardHard, amount = (int)Defs.Int(item, "amount", 0) }, r);
+			p.data.purchases.Add(new PlayerPurchaseData { identifier = productId });
+			return Ok(new { purchaseResult = new { identifier = productId, rewardData = r } });
+		}
+		#endregion
+
+		#region team, cards, settings, skins
+		JsonObject SetCurrentTeam(JsonObject req, Player p)
+		{
+			int index = Int(req, "teamIndex");
+			if (!p.data.teams.Any(t => t.teamIndex == index))
+				return Fail("no such team");
+			p.data.teamId = index;
+			return Ok(null);
+		}
+
+		JsonObject SaveTeam(JsonObject req, Player p)
+		{
+			int index = Int(req, "teamIndex");
+			int[] equipped = (req["equippedCardsDefIds"] as JsonArray)?.Select(n => (int)n.GetValue<long>()).ToArray() ?? new int[0];
+			var team = new TeamInst { teamIndex = index, princessCardDefId = Int(req, "princessCardDefId"), engineCardDefId = Int(req, "engineCardDefId"), equippedCardsDefIds = equipped };
+			Func<int, bool> owns = id => p.data.cards.Any(c => c.cardDefId == id);
+			if (index < 0 || index >= Players.TEAM_COUNT || !owns(team.princessCardDefId) || (team.engineCardDefId != -1 && !owns(team.engineCardDefId))
+				|| !equipped.All(owns) || equipped.Distinct().Count() != equipped.Length)
+				return Fail("invalid team");
+			p.data.teams.RemoveAll(t => t.teamIndex == index);
+			p.data.teams.Add(team);
+			p.data.teams.Sort((a, b) => a.teamIndex.CompareTo(b.teamIndex));
+			return Ok(new { team });
+		}
+
+		/// <summary>
+		/// The card's level-and-rarity row of the unit progressions: spare copies needed (amount),
+		/// gold (cost) and player xp gained. Null at max level or when the defs have no such row.
+		/// </summary>
+		JsonObject ProgressionRow(int level, int rarity)
+		{
+			foreach (JsonObject entry in _players.defs.All("progression").Concat(FindRarityRows()))
+			{
+				if (Defs.Int(entry, "rarity", -100) != rarity) continue;
+				if (Defs.Int(entry, "level", -100) == level) return entry;
+				if (Defs.Get(entry, "levels|progressions|rows") is JsonArray rows && level - 1 >= 0 && level - 1 < rows.Count)
+					return rows[level - 1] as JsonObject;
+			}
+			return null;
+		}
+
+		IEnumerable<JsonObject> FindRarityRows()
+		{
+			var list = new List<JsonObject>();
+			void Walk(JsonNode n)
+			{
+				if (n is JsonObject o) { if (o.ContainsKey("rarity") && !o.ContainsKey("id")) list.Add(o); foreach (var c in o) Walk(c.Value); }
+				else if (n is JsonArray a) foreach (var c in a) Walk(c);
+			}
+			Walk(_players.defs.Value("progression", "progressions") ?? _players.defs.Value("progression", "levels"));
+			return list;
+		}
+
+		JsonObject UpgradeCard(JsonObject req, Player p)
+		{
+			CardInst card = p.data.cards.FirstOrDefault(c => c.cardDefId == Int(req, "cardDefId"));
+			JsonObject def = card != null ? _players.CardDef(card.cardDefId) : null;
+			JsonObject row = def != null ? ProgressionRow(card.level, (int)Defs.Int(def, "rarity", 0)) : null;
+			if (row == null)
+				return Fail("card cannot be upgraded");
+			int amount = (int)Defs.Int(row, "amount", 0), cost = (int)Defs.Int(row, "cost", 0), xp = (int)Defs.Int(row, "xp", 0);
+			if (card.progress < amount || p.data.softCurrency < cost)
+				return Fail("not enough cards or gold");
+			card.progress -= amount;
+			card.level++;
+			p.data.softCurrency -= cost;
+			p.data.xp += (ulong)xp;
+			JsonArray levels = _players.defs.Value("global", "playerLevelXp") as JsonArray;
+			while (levels != null && p.data.level < levels.Count && p.data.xp >= (ulong)levels[(int)p.data.level].GetValue<long>())
+				p.data.level++;
+			return Ok(new { card, newSoftCurrencyBalance = p.data.softCurrency, newLevel = p.data.level, newXp = p.data.xp, stats = p.data.stats });
+		}
+
+		JsonObject SetSettingValue(JsonObject req, Player p)
+		{
+			var changed = new List<SettingsInst>();
+			foreach (JsonObject s in (req["settings"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+			{
+				var inst = new SettingsInst { settingId = Int(s, "settingId"), selectedIndex = Int(s, "selectedIndex", 0) };
+				p.data.settingInsts.RemoveAll(x => x.settingId == inst.settingId);
+				p.data.settingInsts.Add(inst);
+				changed.Add(inst);
+			}
+			return Ok(new { settings = changed });
+		}
+
+		JsonObject SaveSettings(JsonObject req, Player p)
+		{
+			foreach (string key in new[] { "musicEnabled", "soundEnabled", "enableTapFx", "notificationsDisabled", "initialLanguageSelected", "language", "preferLeftSide" })
+			{
+				if (req[key] != null)
+					p.data.settings[key] = req[key].DeepClone();
+			}
+			return Ok(null);
+		}
+
+		JsonObject EquipSkin(JsonObject req, Player p)
+		{
+			int cardDefId = Int(req, "cardDefId"), skinDefId = Int(req, "skinDefId");
+			JsonObject skin = skinDefId == -1 ? null : _players.SkinDef(skinDefId);
+			if (!p.data.cards.Any(c => c.cardDefId == cardDefId)
+				|| (skinDefId != -1 && (!p.data.skins.Any(s => s.defId == skinDefId) || (skin != null && Defs.Int(skin, "heroCardId", cardDefId) != cardDefId))))
+				return Fail("cannot equip that skin");
+			CardSkinEquip equip = p.data.skinsEquipped.FirstOrDefault(e => e.cardDefId == cardDefId);
+			if (equip == null) p.data.skinsEquipped.Add(equip = new CardSkinEquip { cardDefId = cardDefId });
+			equip.skinDefId = skinDefId;
+			return Ok(new { equippedSkins = new[] { equip } });
+		}
+		#endregion
+
+		#region chests
+		ChestInst ReadyChest(Player p, long id)
+		{
+			return p.data.chests.FirstOrDefault(c => c.id == id);
+		}
+
+		JsonObject UnlockChest(JsonObject req, Player p)
+		{
+			ChestInst chest = ReadyChest(p, req["chestId"]?.GetValue<long>() ?? -1);
+			int now = _players.Now;
+			// One chest unlocks at a time; a chest's timer starts once.
+			if (chest == null || chest.openedAfterUnixTime != 0 || p.data.chests.Any(c => c.openedAfterUnixTime > now))
+				return Fail("chest cannot start unlocking");
+			JsonObject def = _players.ChestDef(chest.chestDefId);
+			chest.openedAfterUnixTime = now + (int)Defs.Int(def, "unlockTimeSeconds|unlockSeconds|unlockTime|secondsToUnlock", 3 * 3600);
+			return Ok(new { chests = p.data.chests });
+		}
+
+		/// <summary>
+		/// Opens a chest whose timer has run out for free; with purchasedOpen (or a rush) a chest
+		/// still locked or unlocking opens for its gem cost. A rush needs a running timer.
+		/// </summary>
+		JsonObject OpenChest(Player p, long chestId, bool purchasedOpen, bool rush)
+		{
+			ChestInst chest = ReadyChest(p, chestId);
+			if (chest == null)
+				return Fail("no such chest");
+			int now = _players.Now;
+			bool ready = chest.openedAfterUnixTime != 0 && chest.openedAfterUnixTime <= now;
+			if (rush && (chest.openedAfterUnixTime == 0 || ready))
+				return Fail("chest is not unlocking");
+			int cost = ready ? 0 : _players.OpenNowGemCost(chest);
+			if (!ready && !purchasedOpen)
+				return Fail("chest is still locked");
+			if (p.data.hardCurrency < cost)
+				return Fail("not enough gems");
+			p.data.hardCurrency -= cost;
+			p.data.chests.Remove(chest);
+			RewardData rewards = _players.OpenChestRewards(p.data, chest.chestDefId, chest.tier);
+			return Ok(new { chests = p.data.chests, rewardData = rewards, hardCurrencyBalance = cost > 0 ? p.data.hardCurrency : -1 });
+		}
+
+		JsonObject OpenAllChests(JsonObject req, Player p)
+		{
+			int now = _players.Now;
+			var closed = p.data.chests.Take(Players.MAX_CHEST_SLOTS).Where(c => c.openedAfterUnixTime == 0 || c.openedAfterUnixTime > now).ToList();
+			int cost = closed.Sum(c => _players.OpenNowGemCost(c));
+			if (closed.Count == 0 || p.data.hardCurrency < cost)
+				return Fail("nothing to open or not enough gems");
+			p.data.hardCurrency -= cost;
+			var data = new List<OpenChestData>();
+			foreach (ChestInst chest in closed)
+			{
+				p.data.chests.Remove(chest);
+				data.Add(new OpenChestData { chestDefId = chest.chestDefId, rewardData = _players.OpenChestRewards(p.data, chest.chestDefId, chest.tier) });
+			}
+			return Ok(new { data, newHardCurrencyBalance = p.data.hardCurrency });
+		}
+
+		JsonObject AbandonChest(JsonObject req, Player p)
+		{
+			if (p.data.chests.Count <= Players.MAX_CHEST_SLOTS)
+				return Fail("no extra chests");
+			p.data.chests.RemoveRange(Players.MAX_CHEST_SLOTS, p.data.chests.Count - Players.MAX_CHEST_SLOTS);
+			return Ok(new { chests = p.data.chests });
+		}
+		#endregion
+
+		#region matches, quests, crowns
+		/// <summary>
+		/// Applies the oldest finished match the match side reported: trophies, gold, a chest in a
+		/// free slot for a win, win/loss counts, crowns and quest progress. notReady when none.
+		/// </summary>
+		JsonObject CheckMatchResults(JsonObject req, Player p)
+		{
+			PlayerClientData d = p.data;
+			if (p.pendingResults.Count == 0)
+				return Base(new JsonObject { ["notReady"] = true }, false);
+			MatchResult result = p.pendingResults.Dequeue();
+			JsonObject arena = _players.defs.All("arena").FirstOrDefault(a => Defs.Int(a, "tierNumber", -1) == d.tier);
+			long newChestId = -1, gold = 0;
+			bool maxGoldReached = false;
+			if (result.outcome > 0)
+			{
+				d.wins++;
+				if (d.tier == 0) d.trainingBattlesWon++;
+				gold = _players.random.Next((int)Defs.Int(arena, "goldWinMin", 10), (int)Defs.Int(arena, "goldWinMax", 20) + 1);
+				d.softCurrency += gold;
+				d.trophies += Defs.Int(arena, "trophiesPerWin", 30);
+				if (d.chests.Count < Players.MAX_CHEST_SLOTS)
+				{
+					var chestDefs = _players.defs.All("chest").Where(c => c.ContainsKey("cardRewards") || c.ContainsKey("goldRewards")).OrderBy(c => Defs.Int(c, "id", 0)).ToList();
+					if (chestDefs.Count > 0)
+					{
+						var chest = new ChestInst { id = _players.NewChestId(), chestDefId = (int)Defs.Int(chestDefs[d.wins % chestDefs.Count], "id", 0), tier = d.tier };
+						d.chests.Add(chest);
+						newChestId = chest.id;
+					}
+				}
+				foreach (PlayerQuestInst q in d.quests.Where(q => !q.collected))
+					Progress(q, 1);
+			}
+			else if (result.outcome < 0)
+			{
+				d.losses++;
+				d.trophies = Math.Max(0, d.trophies - Defs.Int(arena, "trophiesPerLoss", 20));
+			}
+			else
+			{
+				d.draws++;
+			}
+			if (!d.dailyCrownsData.collected)
+				d.dailyCrownsData.currentCrowns = Math.Min(d.dailyCrownsData.requiredCrowns, d.dailyCrownsData.currentCrowns + result.crowns);
+			d.highestTrophies = Math.Max(d.highestTrophies, d.trophies);
+			// The tier is the highest arena whose trophy floor the player has reached.
+			foreach (JsonObject a in _players.defs.All("arena").OrderBy(a => Defs.Int(a, "tierNumber", 0)))
+			{
+				if (Defs.Int(a, "tierNumber", 0) > 0 && d.trophies >= Defs.Int(a, "trophyLowerLimit|trophyMin", long.MaxValue))
+					d.tier = (int)Defs.Int(a, "tierNumber", d.tier);
+			}
+			d.highestTier = Math.Max(d.highestTier, d.tier);
+			return Ok(new
+			{
+				notReady = false, newChestId, softCurrency = gold, newSoftCurrencyBalance = d.softCurrency,
+				newTier = d.tier, newTrophyAmount = d.trophies, newHighestTrophies = d.highestTrophies,
+				newWins = d.wins, newLosses = d.losses, newDraws = d.draws, maxGoldReached, trainingBattlesWon = d.trainingBattlesWon,
+				chests = d.chests, offerData = d.offerData, packageData = d.packageData, dailyCrownsData = d.dailyCrownsData,
+				stats = d.stats, quests = d.quests
+			});
+		}
+
+		List<JsonObject> QuestLevels(PlayerQuestInst q)
+		{
+			JsonObject def = _players.defs.All("quest").FirstOrDefault(x => Defs.Int(x, "id", -1) == q.questDefId && x.ContainsKey("rewards"));
+			return (Defs.Get(def, "rewards") as JsonArray)?.OfType<JsonObject>().ToList() ?? new List<JsonObject>();
+		}
+
+		void Progress(PlayerQuestInst q, int amount)
+		{
+			var levels = QuestLevels(q);
+			q.progress += amount;
+			while (q.level < levels.Count && q.progress >= Defs.Int(levels[q.level], "goal", long.MaxValue))
+				q.level++;
+		}
+
+		/// <summary>A reward entry of the defs (a RewardInst, or one nested as "reward") as the server's RewardInst.</summary>
+		static RewardInst ReadReward(JsonNode node)
+		{
+			JsonNode r = Defs.Get(node, "reward") ?? node;
+			return new RewardInst { rewardType = (int)Defs.Int(r, "rewardType", E.RewardNone), defId = (int)Defs.Int(r, "defId", -1), amount = (int)Defs.Int(r, "amount", -1), tier = (int)Defs.Int(r, "tier", -1) };
+		}
+
+		JsonObject CollectQuestReward(JsonObject req, Player p)
+		{
+			long id = req["questId"]?.GetValue<long>() ?? -1;
+			PlayerQuestInst q = p.data.quests.FirstOrDefault(x => x.id == id);
+			var levels = q != null ? QuestLevels(q) : null;
+			if (q == null || q.collected || q.level == 0 || levels.Count == 0)
+				return Fail("no reward to collect");
+			var r = new RewardData();
+			_players.Grant(p.data, ReadReward(levels[Math.Min(q.level, levels.Count) - 1]), r);
+			q.collected = true;
+			r.quests.Add(q);
+			return Ok(new { rewardData = r });
+		}
+
+		JsonObject CollectDailyCrownsReward(JsonObject req, Player p)
+		{
+			PlayerDailyCrownData crowns = p.data.dailyCrownsData;
+			if (crowns.collected || crowns.currentCrowns < crowns.requiredCrowns)
+				return Fail("crown tower not complete");
+			JsonNode def = _players.defs.Value("global", "dailyCrownsDef");
+			var r = new RewardData();
+			_players.Grant(p.data, new RewardInst { rewardType = E.RewardChest, defId = (int)Defs.Int(def, "chestDefId", 1), tier = p.data.tier }, r);
+			crowns.collected = true;
+			return Ok(new { dailyCrownsData = crowns, rewardData = r });
+		}
+		#endregion
+
+		#region store and ads
+		JsonObject ShopDef(string listKey, int id)
+		{
+			foreach (string key in listKey.Split('|'))
+			{
+				JsonObject def = (_players.defs.Value("shop", key) as JsonArray)?.OfType<JsonObject>().FirstOrDefault(d => Defs.Int(d, "id", -1) == id);
+				if (def != null) return def;
+			}
+			return null;
+		}
+
+		bool Pay(PlayerClientData d, int currencyType, long cost)
+		{
+			if (currencyType == E.CurrencySoft) { if (d.softCurrency < cost) return false; d.softCurrency -= cost; }
+			else if (currencyType == E.CurrencyHard) { if (d.hardCurrency < cost) return false; d.hardCurrency -= cost; }
+			return true;
+		}
+
+		JsonObject PurchaseGoldItem(JsonObject req, Player p)
+		{
+			JsonObject item = ShopDef("goldItems", Int(req, "id"));
+			if (item == null || !Pay(p.data, E.CurrencyHard, Defs.Int(item, "starShardCost", 0)))
+				return Fail("cannot buy");
+			p.data.softCurrency += Defs.Int(item, "amount", 0);
+			return Ok(new { newHardCurrencyBalance = p.data.hardCurrency, newSoftCurrencyBalance = p.data.softCurrency });
+		}
+
+		JsonObject PurchaseIapChest(JsonObject req, Player p)
+		{
+			JsonObject item = ShopDef("iapChests|chests", Int(req, "iapChestDefId"));
+			int chestDefId = (int)Defs.Int(item, "chestDefId", -1);
+			JsonObject chest = _players.ChestDef(chestDefId);
+			if (chest == null || !Pay(p.data, (int)Defs.Int(chest, "currencyType", E.CurrencyHard), Defs.Int(chest, "cost", 0)))
+				return Fail("cannot buy");
+			return Ok(new { rewardData = _players.OpenChestRewards(p.data, chestDefId, p.data.tier) });
+		}
+
+		JsonObject PurchaseDailyItem(JsonObject req, Player p)
+		{
+			int slot = Int(req, "slotIndex");
+			PlayerDailyStoreItem[] items = p.data.dailyStoreData.items;
+			JsonArray unlockTiers = _players.defs.Value("shop", "slotUnlockTiers") as JsonArray;
+			if (slot < 0 || slot >= items.Length)
+				return Fail("no such item");
+			PlayerDailyStoreItem item = items[slot];
+			long unlockTier = unlockTiers != null && unlockTiers.Count > 0 ? unlockTiers[Math.Min(slot, unlockTiers.Count - 1)].GetValue<long>() : 0;
+			if (p.data.tier < unlockTier || (item.stockLimited && item.stockRemaining <= 0) || !Pay(p.data, item.currencyType, item.cost))
+				return Fail("cannot buy");
+			if (item.stockLimited) item.stockRemaining--;
+			var r = new RewardData();
+			_players.Grant(p.data, item.reward, r);
+			return Ok(new { rewardData = r, dailyStoreData = p.data.dailyStoreData });
+		}
+
+		JsonObject PurchaseDailySkin(JsonObject req, Player p)
+		{
+			int slot = Int(req, "slotIndex");
+			PlayerSkinsForSale[] skins = p.data.dailyStoreData.skins;
+			JsonObject def = slot >= 0 && slot < skins.Length ? _players.SkinDef(skins[slot].skinDefId) : null;
+			if (def == null || p.data.skins.Any(s => s.defId == skins[slot].skinDefId)
+				|| !Pay(p.data, (int)Defs.Int(def, "costType", E.CurrencyHard), Defs.Int(def, "cost", 0)))
+				return Fail("cannot buy");
+			var r = new RewardData();
+			_players.Grant(p.data, new RewardInst { rewardType = E.RewardSkin, defId = skins[slot].skinDefId, amount = 1 }, r);
+			return Ok(new { rewardData = r });
+		}
+
+		/// <summary>One watched ad: the day's next reward, the cooldown, one step of the ad chest.</summary>
+		JsonObject WatchedAd(JsonObject req, Player p)
+		{
+			AdData ad = p.data.currentAdData;
+			var rewards = _players.AdRewards();
+			if (ad.rewardsLeft <= 0 || ad.nextDatetimeUNIX > _players.Now || rewards.Count == 0)
+				return Fail("no ad reward available");
+			JsonObject reward = rewards[Math.Min(ad.rewardIndex, rewards.Count - 1)];
+			int currency = (int)Defs.Int(reward, "currency", E.CurrencySoft);
+			var r = new RewardData();
+			_players.Grant(p.data, new RewardInst { rewardType = currency == E.CurrencyHard ? E.RewardHard : E.RewardSoft, amount = (int)Defs.Int(reward, "amount", 0) }, r);
+			ad.rewardIndex++;
+			ad.rewardsLeft--;
+			ad.nextDatetimeUNIX = _players.Now + (int)_players.defs.IntValue("shop", "secondsBetweenAds", 0);
+			ad.RACAdWatches = Math.Min(ad.RACAdGoal, ad.RACAdWatches + 1);
+			return Ok(new { ourEntry = ad, rewardData = r });
+		}
+
+		JsonObject CollectAdChest(JsonObject req, Player p)
+		{
+			AdData ad = p.data.currentAdData;
+			var chests = _players.AdChests();
+			if (chests.Count == 0 || ad.RACAdGoal == 0 || ad.RACAdWatches != ad.RACAdGoal)
+				return Fail("ad chest not ready");
+			int chestDefId = (int)Defs.Int(chests[Math.Min(ad.RACIndex, chests.Count - 1)], "chestDefId", -1);
+			RewardData r = _players.OpenChestRewards(p.data, chestDefId, p.data.tier);
+			ad.RACIndex++;
+			ad.RACAdWatches = 0;
+			ad.RACAdGoal = _players.AdChestGoal(ad.RACIndex);
+			return Ok(new { ourEntry = ad, chestRewardData = r });
+		}
+		#endregion
+	}
+}
