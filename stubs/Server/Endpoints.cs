@@ -11,6 +11,8 @@ namespace StandInServer
 	public class WebApi
 	{
 		public const string SERVER_VERSION = "0.10.3";
+		public const int TROPHIES_PER_WIN = 30;
+		public const int TROPHIES_PER_LOSS = 20;
 
 		/// <summary>
 		/// Real-money purchases (android/verifyPurchase) are refused unless this says the payment
@@ -246,7 +248,7 @@ namespace StandInServer
 				return Fail("purchase not verified");
 			string productId = null;
 			try { productId = Str(JsonNode.Parse(json) as JsonObject ?? new JsonObject(), "productId"); } catch (JsonException) { }
-			JsonObject item = _players.defs.All("shop").FirstOrDefault(d => d["identifier"] is JsonValue v && v.TryGetValue(out string s) && s == productId);
+			JsonObject item = _players.defs.List("shop", "starShardItems").FirstOrDefault(d => d["identifier"] is JsonValue v && v.TryGetValue(out string s) && s == productId);
 			if (item == null)
 				return Fail("unknown product");
 			var r = new RewardData();
@@ -282,31 +284,14 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// The card's level-and-rarity row of the unit progressions: spare copies needed (amount),
-		/// gold (cost) and player xp gained. Null at max level or when the defs have no such row.
+		/// The upgrade out of level for a card of this rarity (unit progressions): spare copies
+		/// needed (amount), gold (cost) and player xp. Null at max level.
 		/// </summary>
 		JsonObject ProgressionRow(int level, int rarity)
 		{
-			foreach (JsonObject entry in _players.defs.All("progression").Concat(FindRarityRows()))
-			{
-				if (Defs.Int(entry, "rarity", -100) != rarity) continue;
-				if (Defs.Int(entry, "level", -100) == level) return entry;
-				if (Defs.Get(entry, "levels|progressions|rows") is JsonArray rows && level - 1 >= 0 && level - 1 < rows.Count)
-					return rows[level - 1] as JsonObject;
-			}
-			return null;
-		}
-
-		IEnumerable<JsonObject> FindRarityRows()
-		{
-			var list = new List<JsonObject>();
-			void Walk(JsonNode n)
-			{
-				if (n is JsonObject o) { if (o.ContainsKey("rarity") && !o.ContainsKey("id")) list.Add(o); foreach (var c in o) Walk(c.Value); }
-				else if (n is JsonArray a) foreach (var c in a) Walk(c);
-			}
-			Walk(_players.defs.Value("progression", "progressions") ?? _players.defs.Value("progression", "levels"));
-			return list;
+			JsonObject prog = _players.defs.List("unitProgressions", "rarityProgressions").FirstOrDefault(r => Defs.Int(r, "rarity", 0) == rarity);
+			JsonArray levels = Defs.Get(prog, "levels") as JsonArray;
+			return levels != null && level >= 1 && level - 1 < levels.Count ? levels[level - 1] as JsonObject : null;
 		}
 
 		JsonObject UpgradeCard(JsonObject req, Player p)
@@ -323,9 +308,6 @@ namespace StandInServer
 			card.level++;
 			p.data.softCurrency -= cost;
 			p.data.xp += (ulong)xp;
-			JsonArray levels = _players.defs.Value("global", "playerLevelXp") as JsonArray;
-			while (levels != null && p.data.level < levels.Count && p.data.xp >= (ulong)levels[(int)p.data.level].GetValue<long>())
-				p.data.level++;
 			return Ok(new { card, newSoftCurrencyBalance = p.data.softCurrency, newLevel = p.data.level, newXp = p.data.xp, stats = p.data.stats });
 		}
 
@@ -380,7 +362,7 @@ namespace StandInServer
 			if (chest == null || chest.openedAfterUnixTime != 0 || p.data.chests.Any(c => c.openedAfterUnixTime > now))
 				return Fail("chest cannot start unlocking");
 			JsonObject def = _players.ChestDef(chest.chestDefId);
-			chest.openedAfterUnixTime = now + (int)Defs.Int(def, "unlockTimeSeconds|unlockSeconds|unlockTime|secondsToUnlock", 3 * 3600);
+			chest.openedAfterUnixTime = now + (int)Defs.Int(def, "unlockSeconds", 0);
 			return Ok(new { chests = p.data.chests });
 		}
 
@@ -445,7 +427,8 @@ namespace StandInServer
 			if (p.pendingResults.Count == 0)
 				return Base(new JsonObject { ["notReady"] = true }, false);
 			MatchResult result = p.pendingResults.Dequeue();
-			JsonObject arena = _players.defs.All("arena").FirstOrDefault(a => Defs.Int(a, "tierNumber", -1) == d.tier);
+			var arenas = _players.defs.List("arenas", "arenas").OrderBy(a => Defs.Int(a, "tierNumber", 0)).ToList();
+			JsonObject arena = arenas.FirstOrDefault(a => Defs.Int(a, "tierNumber", 0) == d.tier);
 			long newChestId = -1, gold = 0;
 			bool maxGoldReached = false;
 			if (result.outcome > 0)
@@ -454,10 +437,10 @@ namespace StandInServer
 				if (d.tier == 0) d.trainingBattlesWon++;
 				gold = _players.random.Next((int)Defs.Int(arena, "goldWinMin", 10), (int)Defs.Int(arena, "goldWinMax", 20) + 1);
 				d.softCurrency += gold;
-				d.trophies += Defs.Int(arena, "trophiesPerWin", 30);
+				d.trophies += TROPHIES_PER_WIN;
 				if (d.chests.Count < Players.MAX_CHEST_SLOTS)
 				{
-					var chestDefs = _players.defs.All("chest").Where(c => c.ContainsKey("cardRewards") || c.ContainsKey("goldRewards")).OrderBy(c => Defs.Int(c, "id", 0)).ToList();
+					var chestDefs = _players.ChestDefs;
 					if (chestDefs.Count > 0)
 					{
 						var chest = new ChestInst { id = _players.NewChestId(), chestDefId = (int)Defs.Int(chestDefs[d.wins % chestDefs.Count], "id", 0), tier = d.tier };
@@ -471,7 +454,7 @@ namespace StandInServer
 			else if (result.outcome < 0)
 			{
 				d.losses++;
-				d.trophies = Math.Max(0, d.trophies - Defs.Int(arena, "trophiesPerLoss", 20));
+				d.trophies = Math.Max(0, d.trophies - TROPHIES_PER_LOSS);
 			}
 			else
 			{
@@ -481,10 +464,10 @@ namespace StandInServer
 				d.dailyCrownsData.currentCrowns = Math.Min(d.dailyCrownsData.requiredCrowns, d.dailyCrownsData.currentCrowns + result.crowns);
 			d.highestTrophies = Math.Max(d.highestTrophies, d.trophies);
 			// The tier is the highest arena whose trophy floor the player has reached.
-			foreach (JsonObject a in _players.defs.All("arena").OrderBy(a => Defs.Int(a, "tierNumber", 0)))
+			foreach (JsonObject a in arenas)
 			{
-				if (Defs.Int(a, "tierNumber", 0) > 0 && d.trophies >= Defs.Int(a, "trophyLowerLimit|trophyMin", long.MaxValue))
-					d.tier = (int)Defs.Int(a, "tierNumber", d.tier);
+				if (Defs.Int(a, "tierNumber", 0) > 0 && d.trophies >= Defs.Int(a, "trophyLowerLimit", 0))
+					d.tier = (int)Defs.Int(a, "tierNumber", 0);
 			}
 			d.highestTier = Math.Max(d.highestTier, d.tier);
 			return Ok(new
@@ -499,8 +482,7 @@ namespace StandInServer
 
 		List<JsonObject> QuestLevels(PlayerQuestInst q)
 		{
-			JsonObject def = _players.defs.All("quest").FirstOrDefault(x => Defs.Int(x, "id", -1) == q.questDefId && x.ContainsKey("rewards"));
-			return (Defs.Get(def, "rewards") as JsonArray)?.OfType<JsonObject>().ToList() ?? new List<JsonObject>();
+			return (Defs.Get(_players.defs.Find("quests", "quests", q.questDefId), "rewards") as JsonArray)?.OfType<JsonObject>().ToList() ?? new List<JsonObject>();
 		}
 
 		void Progress(PlayerQuestInst q, int amount)
@@ -537,9 +519,13 @@ namespace StandInServer
 			PlayerDailyCrownData crowns = p.data.dailyCrownsData;
 			if (crowns.collected || crowns.currentCrowns < crowns.requiredCrowns)
 				return Fail("crown tower not complete");
-			JsonNode def = _players.defs.Value("global", "dailyCrownsDef");
+			// The tower's chest: the first epic chest of the defs, else the last chest.
+			var chests = _players.ChestDefs;
+			JsonObject chest = chests.FirstOrDefault(c => Defs.Int(c, "rarity", 0) == E.RarityEpic) ?? chests.LastOrDefault();
+			if (chest == null)
+				return Fail("no chest");
 			var r = new RewardData();
-			_players.Grant(p.data, new RewardInst { rewardType = E.RewardChest, defId = (int)Defs.Int(def, "chestDefId", 1), tier = p.data.tier }, r);
+			_players.Grant(p.data, new RewardInst { rewardType = E.RewardChest, defId = (int)Defs.Int(chest, "id", 0), tier = p.data.tier }, r);
 			crowns.collected = true;
 			return Ok(new { dailyCrownsData = crowns, rewardData = r });
 		}
@@ -548,12 +534,7 @@ namespace StandInServer
 		#region store and ads
 		JsonObject ShopDef(string listKey, int id)
 		{
-			foreach (string key in listKey.Split('|'))
-			{
-				JsonObject def = (_players.defs.Value("shop", key) as JsonArray)?.OfType<JsonObject>().FirstOrDefault(d => Defs.Int(d, "id", -1) == id);
-				if (def != null) return def;
-			}
-			return null;
+			return _players.defs.Find("shop", listKey, id);
 		}
 
 		bool Pay(PlayerClientData d, int currencyType, long cost)
@@ -574,7 +555,7 @@ namespace StandInServer
 
 		JsonObject PurchaseIapChest(JsonObject req, Player p)
 		{
-			JsonObject item = ShopDef("iapChests|chests", Int(req, "iapChestDefId"));
+			JsonObject item = ShopDef("chests", Int(req, "iapChestDefId"));
 			int chestDefId = (int)Defs.Int(item, "chestDefId", -1);
 			JsonObject chest = _players.ChestDef(chestDefId);
 			if (chest == null || !Pay(p.data, (int)Defs.Int(chest, "currencyType", E.CurrencyHard), Defs.Int(chest, "cost", 0)))
@@ -586,7 +567,7 @@ namespace StandInServer
 		{
 			int slot = Int(req, "slotIndex");
 			PlayerDailyStoreItem[] items = p.data.dailyStoreData.items;
-			JsonArray unlockTiers = _players.defs.Value("shop", "slotUnlockTiers") as JsonArray;
+			JsonArray unlockTiers = Defs.Get(_players.defs.File("shop"), "slotUnlockTiers") as JsonArray;
 			if (slot < 0 || slot >= items.Length)
 				return Fail("no such item");
 			PlayerDailyStoreItem item = items[slot];
@@ -625,7 +606,7 @@ namespace StandInServer
 			_players.Grant(p.data, new RewardInst { rewardType = currency == E.CurrencyHard ? E.RewardHard : E.RewardSoft, amount = (int)Defs.Int(reward, "amount", 0) }, r);
 			ad.rewardIndex++;
 			ad.rewardsLeft--;
-			ad.nextDatetimeUNIX = _players.Now + (int)_players.defs.IntValue("shop", "secondsBetweenAds", 0);
+			ad.nextDatetimeUNIX = _players.Now;
 			ad.RACAdWatches = Math.Min(ad.RACAdGoal, ad.RACAdWatches + 1);
 			return Ok(new { ourEntry = ad, rewardData = r });
 		}
@@ -640,7 +621,7 @@ namespace StandInServer
 			RewardData r = _players.OpenChestRewards(p.data, chestDefId, p.data.tier);
 			ad.RACIndex++;
 			ad.RACAdWatches = 0;
-			ad.RACAdGoal = _players.AdChestGoal(ad.RACIndex);
+			ad.RACAdGoal = _players.AdChestGoal();
 			return Ok(new { ourEntry = ad, chestRewardData = r });
 		}
 		#endregion

@@ -15,9 +15,9 @@ namespace StandInServer
 		// eCurrencyType
 		public const int CurrencyNone = 0, CurrencySoft = 1, CurrencyHard = 2;
 		// eCardType
-		public const int CardHero = 0, CardTroop = 1, CardSpell = 2, CardEngine = 3;
+		public const int CardTroop = 0, CardSpell = 1, CardHero = 2, CardEngine = 3;
 		// eRarityType: the index into a chest's cardRewards
-		public const int RarityNull = 0, RarityCommon = 1, RarityRare = 2, RarityEpic = 3, RarityLegendary = 4, RarityHeroic = 5;
+		public const int RarityCommon = 0, RarityRare = 1, RarityEpic = 2, RarityLegendary = 3, RarityHeroic = 4, RarityNull = 5;
 	}
 
 	public class CardInst { public int cardDefId; public int level = 1; public int progress; }
@@ -130,8 +130,10 @@ namespace StandInServer
 		public const int TEAM_COUNT = 4;
 		public const int START_SOFT_CURRENCY = 1000;
 		public const int START_HARD_CURRENCY = 100;
-		/// <summary>Seconds of chest unlock time one gem buys, when the defs do not say.</summary>
-		public const int SECONDS_PER_GEM = 600;
+		/// <summary>Ads to watch for the rewarded-ad chest (the defs name only the chests).</summary>
+		public const int AD_CHEST_GOAL = 5;
+		/// <summary>Crowns that fill the daily crown tower (the defs name only the wins it needs to show).</summary>
+		public const int DAILY_CROWNS = 10;
 
 		public static Players current;
 		public readonly object sync = new object();
@@ -178,35 +180,30 @@ namespace StandInServer
 		}
 
 		#region defs
-		public List<JsonObject> CardDefs { get { return defs.All("card").Where(d => d.ContainsKey("cardType") || d.ContainsKey("rarity")).Where(d => Defs.Bool(d, "enabled", true)).OrderBy(d => Defs.Int(d, "id", 0)).ToList(); } }
-		public JsonObject CardDef(int id) { return CardDefs.FirstOrDefault(d => Defs.Int(d, "id", -1) == id); }
-		public JsonObject ChestDef(int id) { return defs.All("chest").FirstOrDefault(d => Defs.Int(d, "id", -1) == id && (d.ContainsKey("cardRewards") || d.ContainsKey("goldRewards") || d.ContainsKey("rarity"))); }
-		public JsonObject SkinDef(int id) { return defs.All("skin").FirstOrDefault(d => Defs.Int(d, "id", -1) == id && d.ContainsKey("heroCardId")); }
+		/// <summary>The enabled cards, in file order.</summary>
+		public List<JsonObject> CardDefs { get { return defs.List("cards", "cards").Where(d => Defs.Bool(d, "enabled", true)).ToList(); } }
+		public JsonObject CardDef(int id) { return CardDefs.FirstOrDefault(d => Defs.Int(d, "id", 0) == id); }
+		public List<JsonObject> ChestDefs { get { return defs.List("chests", "chests"); } }
+		public JsonObject ChestDef(int id) { return defs.Find("chests", "chests", id); }
+		public JsonObject SkinDef(int id) { return defs.Find("skins", "skins", id); }
 
-		int UnlockSeconds(JsonObject chestDef)
+		/// <summary>
+		/// Gems to finish a chest with secondsLeft to go: its openNowGemCost when the timer has not
+		/// run, else that cost in proportion to the time left, at least 1 (ChestDef.GemCostForSecondsLeft).
+		/// </summary>
+		public int GemCost(JsonObject chestDef, double secondsLeft)
 		{
-			return (int)Defs.Int(chestDef, "unlockTimeSeconds|unlockSeconds|unlockTime|secondsToUnlock", 3 * 3600);
+			long unlock = Defs.Int(chestDef, "unlockSeconds", 0), full = Defs.Int(chestDef, "openNowGemCost", 0);
+			if (secondsLeft <= 0) return 0;
+			if (unlock <= 0 || secondsLeft >= unlock) return (int)full;
+			return Math.Max(1, (int)Math.Ceiling((float)(full * secondsLeft / unlock)));
 		}
 
-		int SecondsPerGem()
-		{
-			return (int)Math.Max(1, defs.IntValue("global", "secondsPerGem", SECONDS_PER_GEM));
-		}
-
-		/// <summary>Gems to finish a chest that has `seconds` of unlocking left.</summary>
-		public int GemCostForSeconds(int seconds)
-		{
-			if (seconds <= 0) return 0;
-			return (seconds + SecondsPerGem() - 1) / SecondsPerGem();
-		}
-
-		/// <summary>Gems to open a chest now: its timer not started, or what is left of it.</summary>
+		/// <summary>Gems to open a chest now, whether its timer has started or not.</summary>
 		public int OpenNowGemCost(ChestInst chest)
 		{
 			JsonObject def = ChestDef(chest.chestDefId);
-			if (chest.openedAfterUnixTime == 0)
-				return (int)Defs.Int(def, "openImmediatelyGemCost|gemCost", GemCostForSeconds(UnlockSeconds(def)));
-			return GemCostForSeconds(chest.openedAfterUnixTime - Now);
+			return GemCost(def, chest.openedAfterUnixTime > 0 ? chest.openedAfterUnixTime - Now : Defs.Int(def, "unlockSeconds", 0));
 		}
 		#endregion
 
@@ -240,14 +237,14 @@ namespace StandInServer
 			d.connectedWithPlatform = !string.IsNullOrEmpty(googlePlayId);
 
 			// The first arena above the training one, or the training one when there is no other.
-			var tiers = defs.All("arena").Select(a => (int)Defs.Int(a, "tierNumber", -1)).Where(t => t >= 0).OrderBy(t => t).ToList();
+			var tiers = defs.List("arenas", "arenas").Select(a => (int)Defs.Int(a, "tierNumber", 0)).OrderBy(t => t).ToList();
 			d.tier = tiers.FirstOrDefault(t => t > 0, tiers.Count > 0 ? tiers[0] : 0);
 			d.highestTier = d.tier;
 
 			var cards = CardDefs;
-			JsonObject hero = cards.FirstOrDefault(c => Defs.Int(c, "cardType", -1) == E.CardHero);
-			JsonObject engine = cards.FirstOrDefault(c => Defs.Int(c, "cardType", -1) == E.CardEngine);
-			var fighters = cards.Where(c => Defs.Int(c, "cardType", -1) == E.CardTroop || Defs.Int(c, "cardType", -1) == E.CardSpell).Take(4).ToList();
+			JsonObject hero = cards.FirstOrDefault(c => Defs.Int(c, "cardType", 0) == E.CardHero);
+			JsonObject engine = cards.FirstOrDefault(c => Defs.Int(c, "cardType", 0) == E.CardEngine);
+			var fighters = cards.Where(c => Defs.Int(c, "cardType", 0) == E.CardTroop || Defs.Int(c, "cardType", 0) == E.CardSpell).Take(4).ToList();
 			foreach (JsonObject c in new[] { hero, engine }.Concat(fighters).Where(c => c != null))
 				d.cards.Add(new CardInst { cardDefId = (int)Defs.Int(c, "id", 0), level = 1, progress = 0 });
 			for (int i = 0; i < TEAM_COUNT; i++)
@@ -261,14 +258,14 @@ namespace StandInServer
 				});
 			}
 
-			foreach (JsonObject chest in defs.All("chest").Where(c => c.ContainsKey("cardRewards") || c.ContainsKey("goldRewards")).OrderBy(c => Defs.Int(c, "id", 0)).Take(2))
+			foreach (JsonObject chest in ChestDefs.Take(2))
 				d.chests.Add(new ChestInst { id = _nextChestId++, chestDefId = (int)Defs.Int(chest, "id", 0), tier = d.tier });
 
-			var icon = defs.All("profileIcon").FirstOrDefault();
+			var icon = defs.List("globalGameDefs", "profileIcons").FirstOrDefault();
 			d.profileIconId = icon != null ? (int)Defs.Int(icon, "id", 0) : 0;
 			d.ownedProfileIconIds.Add(d.profileIconId);
 			int slot = 0;
-			foreach (JsonObject emote in defs.All("emote").OrderBy(e => Defs.Int(e, "id", 0)).Take(3))
+			foreach (JsonObject emote in defs.List("emotes", "emotes").Take(3))
 				d.emotes.Add(new EmoteInst { defId = (int)Defs.Int(emote, "id", 0), slot = slot++ });
 
 			var p = new Player { guid = guid, googlePlayId = string.IsNullOrEmpty(googlePlayId) ? null : googlePlayId, data = d };
@@ -288,13 +285,14 @@ namespace StandInServer
 			if (d.quests.Count == 0 || d.quests.All(q => q.collected || q.endTime <= now))
 			{
 				d.quests.RemoveAll(q => q.collected || q.endTime <= now);
-				foreach (JsonObject quest in defs.All("quest").Where(q => q.ContainsKey("rewards") || q.ContainsKey("goalType")).OrderBy(q => Defs.Int(q, "id", 0)).Take(3))
+				var styles = defs.List("quests", "styles");
+				foreach (JsonObject quest in defs.List("quests", "quests").Take(3))
 				{
 					d.quests.Add(new PlayerQuestInst
 					{
 						id = _nextQuestId++,
 						questDefId = (int)Defs.Int(quest, "id", 0),
-						styleDefId = (int)Defs.Int(quest, "styleDefId|colorStyleDefId", 0),
+						styleDefId = styles.Count > 0 ? (int)Defs.Int(styles[d.quests.Count % styles.Count], "id", 0) : 0,
 						endTime = NextDay
 					});
 				}
@@ -303,8 +301,7 @@ namespace StandInServer
 				d.dailyStoreData = NewDailyStore(d);
 			if (d.dailyCrownsData.endUnixTimestamp <= now)
 			{
-				JsonNode crownDef = defs.Value("global", "dailyCrownsDef");
-				d.dailyCrownsData = new PlayerDailyCrownData { requiredCrowns = (int)Defs.Int(crownDef, "requiredCrowns", 10), endUnixTimestamp = NextDay };
+				d.dailyCrownsData = new PlayerDailyCrownData { requiredCrowns = DAILY_CROWNS, endUnixTimestamp = NextDay };
 			}
 			if (d.currentAdData.nextDayDatetimeUNIX <= now)
 			{
@@ -314,7 +311,7 @@ namespace StandInServer
 				ad.nextDatetimeUNIX = now;
 				ad.nextDayDatetimeUNIX = NextDay;
 				if (ad.RACAdGoal == 0)
-					ad.RACAdGoal = AdChestGoal(ad.RACIndex);
+					ad.RACAdGoal = AdChestGoal();
 			}
 		}
 
@@ -326,32 +323,31 @@ namespace StandInServer
 		{
 			var items = new List<PlayerDailyStoreItem>();
 			items.Add(new PlayerDailyStoreItem { cost = 0, currencyType = E.CurrencyNone, reward = new RewardInst { rewardType = E.RewardSoft, amount = 50 }, stockLimited = true, stockRemaining = 1 });
-			var owned = d.cards.Select(c => CardDef(c.cardDefId)).Where(c => c != null && Defs.Int(c, "cardType", -1) != E.CardHero && Defs.Int(c, "cardType", -1) != E.CardEngine).ToList();
+			var owned = d.cards.Select(c => CardDef(c.cardDefId)).Where(c => c != null && Defs.Int(c, "cardType", 0) != E.CardHero && Defs.Int(c, "cardType", 0) != E.CardEngine).ToList();
 			foreach (JsonObject card in owned.OrderBy(c => random.Next()).Take(2))
 			{
-				int rarity = (int)Defs.Int(card, "rarity", E.RarityCommon);
+				int rarity = (int)Defs.Int(card, "rarity", 0);
 				int amount = rarity <= E.RarityCommon ? 10 : rarity == E.RarityRare ? 5 : 1;
 				int price = rarity <= E.RarityCommon ? 20 : rarity == E.RarityRare ? 200 : 2000;
 				items.Add(new PlayerDailyStoreItem { cost = amount * price, currencyType = E.CurrencySoft, reward = new RewardInst { rewardType = E.RewardCard, defId = (int)Defs.Int(card, "id", 0), amount = amount }, stockLimited = true, stockRemaining = 1 });
 			}
-			var skins = defs.All("skin").Where(s => s.ContainsKey("heroCardId")).OrderBy(s => Defs.Int(s, "id", 0)).Take(2).Select(s => new PlayerSkinsForSale { skinDefId = (int)Defs.Int(s, "id", 0) }).ToArray();
+			var skins = defs.List("skins", "skins").Take(2).Select(s => new PlayerSkinsForSale { skinDefId = (int)Defs.Int(s, "id", 0) }).ToArray();
 			return new PlayerDailyStoreData { expiresAtUnixTimestamp = NextDay, items = items.ToArray(), skins = skins };
 		}
 
 		public List<JsonObject> AdRewards()
 		{
-			return (defs.Value("shop", "adRewards") as JsonArray)?.OfType<JsonObject>().ToList() ?? new List<JsonObject>();
+			return defs.List("shop", "rewardedAdsConfig.adRewards");
 		}
 
 		public List<JsonObject> AdChests()
 		{
-			return (defs.Value("shop", "chestSequenceAds") as JsonArray)?.OfType<JsonObject>().ToList() ?? new List<JsonObject>();
+			return defs.List("shop", "chestSequenceAds");
 		}
 
-		public int AdChestGoal(int index)
+		public int AdChestGoal()
 		{
-			var chests = AdChests();
-			return chests.Count == 0 ? 0 : (int)Defs.Int(chests[Math.Min(index, chests.Count - 1)], "adGoal|adsRequired|goal", 5);
+			return AdChests().Count == 0 ? 0 : AD_CHEST_GOAL;
 		}
 		#endregion
 
@@ -394,7 +390,7 @@ namespace StandInServer
 				}
 				case E.RewardRandomCardOfRarity:
 				{
-					JsonObject def = RandomCardOfRarity(reward.defId);
+					JsonObject def = RandomCardOfRarity(reward.defId, d.tier);
 					if (def == null) return;
 					reward = new RewardInst { rewardType = E.RewardCard, defId = (int)Defs.Int(def, "id", 0), amount = reward.amount };
 					Grant(d, reward, r);
@@ -417,23 +413,24 @@ namespace StandInServer
 			Balances(d, r);
 		}
 
-		JsonObject RandomCardOfRarity(int rarity)
+		/// <summary>A random enabled card of this rarity that arena tier has unlocked (no engines).</summary>
+		JsonObject RandomCardOfRarity(int rarity, int tier)
 		{
-			var pool = CardDefs.Where(c => Defs.Int(c, "rarity", -1) == rarity && Defs.Int(c, "cardType", -1) != E.CardEngine).ToList();
+			var pool = CardDefs.Where(c => Defs.Int(c, "rarity", 0) == rarity && Defs.Int(c, "cardType", 0) != E.CardEngine && Defs.Int(c, "unlockTier", 0) <= tier).ToList();
 			return pool.Count == 0 ? null : pool[random.Next(pool.Count)];
 		}
 
-		/// <summary>An amount from a chest's reward entry: its chance, its min..max (or amount), per tier when listed.</summary>
+		/// <summary>
+		/// An amount from a chest's ChestRewardChance: none unless its chance comes up, else between
+		/// min and max, each raised by perTier for every arena tier.
+		/// </summary>
 		int RollAmount(JsonNode entry, int tier)
 		{
-			if (entry == null) return 0;
-			double chance = Defs.Num(entry, "chance", 1);
+			double chance = Defs.Num(entry, "chance", 0);
 			if (chance <= 0 || (chance < 1 && random.NextDouble() >= chance)) return 0;
-			JsonNode perTier = Defs.Get(entry, "perTier|tiers|amounts");
-			if (perTier is JsonArray arr && arr.Count > 0)
-				entry = arr[Math.Clamp(tier, 0, arr.Count - 1)];
-			long min = Defs.Int(entry, "min|minAmount|amount", 0);
-			long max = Math.Max(min, Defs.Int(entry, "max|maxAmount|amount", min));
+			long perTier = Defs.Int(entry, "perTier", 0) * Math.Max(0, tier);
+			long min = Defs.Int(entry, "min", 0) + perTier;
+			long max = Math.Max(min, Defs.Int(entry, "max", 0) + perTier);
 			return (int)(min + random.NextInt64(max - min + 1));
 		}
 
@@ -448,11 +445,12 @@ namespace StandInServer
 			if (gems > 0) Grant(d, new RewardInst { rewardType = E.RewardHard, amount = gems }, r);
 			if (Defs.Get(def, "cardRewards") is JsonArray cardRewards)
 			{
+				// The index is the rarity; heroes do not come out of chests.
 				for (int rarity = 0; rarity < cardRewards.Count; rarity++)
 				{
 					if (rarity == E.RarityNull || rarity == E.RarityHeroic) continue;
 					int count = RollAmount(cardRewards[rarity], tier);
-					JsonObject card = count > 0 ? RandomCardOfRarity(rarity) : null;
+					JsonObject card = count > 0 ? RandomCardOfRarity(rarity, tier) : null;
 					if (card != null)
 						Grant(d, new RewardInst { rewardType = E.RewardCard, defId = (int)Defs.Int(card, "id", 0), amount = count }, r);
 				}

@@ -10,8 +10,8 @@ using System.Text.Json.Nodes;
 namespace StandInServer
 {
 	/// <summary>
-	/// The def files by their path relative to server/defs (without ".json"), and every def object
-	/// (one holding an "id") found in them, grouped by file. Rules look defs up by file and id.
+	/// The def files by their path relative to server/defs without ".json" (the game's file keys),
+	/// read as JSON; rules look defs up by file, array and id.
 	/// </summary>
 	public class Defs
 	{
@@ -27,7 +27,7 @@ namespace StandInServer
 				foreach (string path in Directory.GetFiles(root, "*.json", SearchOption.AllDirectories).OrderBy(p => p, StringComparer.Ordinal))
 				{
 					string name = Rel(path).Replace(".json", string.Empty);
-					try { _files[name] = JsonNode.Parse(File.ReadAllText(path)); }
+					try { _files[name] = JsonNode.Parse(System.IO.File.ReadAllText(path)); }
 					catch (Exception e) { Console.Error.WriteLine("[defs] " + name + ": " + e.Message); }
 				}
 			}
@@ -60,122 +60,42 @@ namespace StandInServer
 			}
 		}
 
-		/// <summary>
-		/// Every def object in the files whose name contains fileKey (case-insensitive).
-		/// </summary>
-		public List<JsonObject> All(string fileKey)
+		/// <summary>The def file of this key (its path under server/defs without ".json"), or null.</summary>
+		public JsonNode File(string key)
 		{
-			var list = new List<JsonObject>();
-			foreach (var pair in _files)
-			{
-				if (pair.Key.IndexOf(fileKey, StringComparison.OrdinalIgnoreCase) >= 0)
-					Collect(pair.Value, list);
-			}
-			return list;
+			JsonNode node;
+			return _files.TryGetValue(key, out node) ? node : null;
 		}
 
-		static void Collect(JsonNode node, List<JsonObject> list)
+		/// <summary>The objects of the array at path (keys joined by '.') in the def file, or none.</summary>
+		public List<JsonObject> List(string file, string path)
 		{
-			if (node is JsonObject obj)
-			{
-				if (obj.ContainsKey("id"))
-				{
-					list.Add(obj);
-					return;
-				}
-				foreach (var child in obj)
-					Collect(child.Value, list);
-			}
-			else if (node is JsonArray arr)
-			{
-				foreach (var child in arr)
-					Collect(child, list);
-			}
+			JsonNode node = File(file);
+			foreach (string key in path.Split('.'))
+				node = Get(node, key);
+			return (node as JsonArray)?.OfType<JsonObject>().ToList() ?? new List<JsonObject>();
 		}
 
-		public JsonObject Find(string fileKey, long id)
+		public JsonObject Find(string file, string path, long id)
 		{
-			return All(fileKey).FirstOrDefault(d => Int(d, "id", -1) == id);
+			return List(file, path).FirstOrDefault(d => Int(d, "id", 0) == id);
 		}
 
-		/// <summary>
-		/// The first value named key anywhere in the files whose name contains fileKey.
-		/// </summary>
-		public JsonNode Value(string fileKey, string key)
+		/// <summary>A number (or bool) field of a def, or def when it is missing (as a C# field default).</summary>
+		public static long Int(JsonNode node, string key, long def)
 		{
-			foreach (var pair in _files)
+			if (Get(node, key) is JsonValue val)
 			{
-				if (pair.Key.IndexOf(fileKey, StringComparison.OrdinalIgnoreCase) >= 0)
-				{
-					JsonNode found = Search(pair.Value, key);
-					if (found != null)
-						return found;
-				}
-			}
-			return null;
-		}
-
-		public long IntValue(string fileKey, string key, long def)
-		{
-			return Value(fileKey, key) is JsonValue v && v.TryGetValue(out double d) ? (long)d : def;
-		}
-
-		static JsonNode Search(JsonNode node, string key)
-		{
-			if (node is JsonObject obj)
-			{
-				if (obj.TryGetPropertyValue(key, out JsonNode v) && v != null)
-					return v;
-				foreach (var child in obj)
-				{
-					JsonNode found = Search(child.Value, key);
-					if (found != null)
-						return found;
-				}
-			}
-			else if (node is JsonArray arr)
-			{
-				foreach (var child in arr)
-				{
-					JsonNode found = Search(child, key);
-					if (found != null)
-						return found;
-				}
-			}
-			return null;
-		}
-
-		/// <summary>
-		/// Reads the first of the given keys that the object holds as a number (or bool), else def.
-		/// </summary>
-		public static long Int(JsonNode node, string keys, long def)
-		{
-			if (node is JsonObject obj)
-			{
-				foreach (string key in keys.Split('|'))
-				{
-					if (obj.TryGetPropertyValue(key, out JsonNode v) && v is JsonValue val)
-					{
-						if (val.TryGetValue(out long l)) return l;
-						if (val.TryGetValue(out double d)) return (long)d;
-						if (val.TryGetValue(out bool b)) return b ? 1 : 0;
-					}
-				}
+				if (val.TryGetValue(out long l)) return l;
+				if (val.TryGetValue(out double d)) return (long)d;
+				if (val.TryGetValue(out bool b)) return b ? 1 : 0;
 			}
 			return def;
 		}
 
-		public static double Num(JsonNode node, string keys, double def)
+		public static double Num(JsonNode node, string key, double def)
 		{
-			if (node is JsonObject obj)
-			{
-				foreach (string key in keys.Split('|'))
-				{
-					if (obj.TryGetPropertyValue(key, out JsonNode v) && v is JsonValue val && val.TryGetValue(out double d))
-						return d;
-				}
-			}
-			return def;
+			return Get(node, key) is JsonValue val && val.TryGetValue(out double d) ? d : def;
 		}
 
 		public static bool Bool(JsonNode node, string key, bool def)
@@ -183,17 +103,10 @@ namespace StandInServer
 			return Int(node, key, def ? 1 : 0) != 0;
 		}
 
-		public static JsonNode Get(JsonNode node, string keys)
+		public static JsonNode Get(JsonNode node, string key)
 		{
-			if (node is JsonObject obj)
-			{
-				foreach (string key in keys.Split('|'))
-				{
-					if (obj.TryGetPropertyValue(key, out JsonNode v) && v != null)
-						return v;
-				}
-			}
-			return null;
+			JsonNode v;
+			return node is JsonObject obj && obj.TryGetPropertyValue(key, out v) ? v : null;
 		}
 
 		/// <summary>
@@ -204,7 +117,7 @@ namespace StandInServer
 		{
 			for (var d = new DirectoryInfo(dir); d != null; d = d.Parent)
 			{
-				if (File.Exists(Path.Combine(d.FullName, "ArenaStars.slnx")))
+				if (System.IO.File.Exists(Path.Combine(d.FullName, "ArenaStars.slnx")))
 					return Path.Combine(d.FullName, "server", "defs");
 			}
 			return null;
