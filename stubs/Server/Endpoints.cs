@@ -306,9 +306,10 @@ namespace StandInServer
 				return Fail("not enough cards or gold");
 			card.progress -= amount;
 			card.level++;
+			var quests = _players.Count(p.data, E.StatCardsUpgraded, 1);
 			p.data.softCurrency -= cost;
 			p.data.xp += (ulong)xp;
-			return Ok(new { card, newSoftCurrencyBalance = p.data.softCurrency, newLevel = p.data.level, newXp = p.data.xp, stats = p.data.stats });
+			return Ok(new { card, newSoftCurrencyBalance = p.data.softCurrency, newLevel = p.data.level, newXp = p.data.xp, stats = p.data.stats, quests });
 		}
 
 		JsonObject SetSettingValue(JsonObject req, Player p)
@@ -430,67 +431,58 @@ namespace StandInServer
 			var arenas = _players.defs.List("arenas", "arenas").OrderBy(a => Defs.Int(a, "tierNumber", 0)).ToList();
 			JsonObject arena = arenas.FirstOrDefault(a => Defs.Int(a, "tierNumber", 0) == d.tier);
 			long newChestId = -1, gold = 0;
-			bool maxGoldReached = false;
+			var quests = new List<PlayerQuestInst>();
 			if (result.outcome > 0)
 			{
 				d.wins++;
 				if (d.tier == 0) d.trainingBattlesWon++;
-				gold = _players.random.Next((int)Defs.Int(arena, "goldWinMin", 10), (int)Defs.Int(arena, "goldWinMax", 20) + 1);
+				gold = _players.random.Next((int)Defs.Int(arena, "goldWinMin", 0), (int)Defs.Int(arena, "goldWinMax", 0) + 1);
 				d.softCurrency += gold;
 				d.trophies += TROPHIES_PER_WIN;
-				if (d.chests.Count < Players.MAX_CHEST_SLOTS)
+				// A win earns the next chest of the cycle (the chests not sold in the store) when a slot is free.
+				var cycle = _players.ChestDefs.Where(c => Defs.Int(c, "cost", 0) == 0).ToList();
+				if (d.chests.Count < Players.MAX_CHEST_SLOTS && cycle.Count > 0)
 				{
-					var chestDefs = _players.ChestDefs;
-					if (chestDefs.Count > 0)
-					{
-						var chest = new ChestInst { id = _players.NewChestId(), chestDefId = (int)Defs.Int(chestDefs[d.wins % chestDefs.Count], "id", 0), tier = d.tier };
-						d.chests.Add(chest);
-						newChestId = chest.id;
-					}
+					var chest = new ChestInst { id = _players.NewChestId(), chestDefId = (int)Defs.Int(cycle[(d.wins - 1) % cycle.Count], "id", 0), tier = d.tier };
+					d.chests.Add(chest);
+					newChestId = chest.id;
 				}
-				foreach (PlayerQuestInst q in d.quests.Where(q => !q.collected))
-					Progress(q, 1);
+				quests.AddRange(_players.Count(d, E.StatWins, 1));
+				if (d.tier >= 1) quests.AddRange(_players.Count(d, E.StatArena1PlusWins, 1));
 			}
 			else if (result.outcome < 0)
 			{
 				d.losses++;
 				d.trophies = Math.Max(0, d.trophies - TROPHIES_PER_LOSS);
+				quests.AddRange(_players.Count(d, E.StatLosses, 1));
 			}
 			else
 			{
 				d.draws++;
+				quests.AddRange(_players.Count(d, E.StatDraws, 1));
 			}
 			if (!d.dailyCrownsData.collected)
 				d.dailyCrownsData.currentCrowns = Math.Min(d.dailyCrownsData.requiredCrowns, d.dailyCrownsData.currentCrowns + result.crowns);
 			d.highestTrophies = Math.Max(d.highestTrophies, d.trophies);
-			// The tier is the highest arena whose trophy floor the player has reached.
-			foreach (JsonObject a in arenas)
+			// Out of training, the tier is the highest arena whose trophy floor the player has reached.
+			if (d.tier > 0)
 			{
-				if (Defs.Int(a, "tierNumber", 0) > 0 && d.trophies >= Defs.Int(a, "trophyLowerLimit", 0))
-					d.tier = (int)Defs.Int(a, "tierNumber", 0);
+				foreach (JsonObject a in arenas)
+				{
+					if (Defs.Int(a, "tierNumber", 0) > 0 && d.trophies >= Defs.Int(a, "trophyLowerLimit", 0))
+						d.tier = (int)Defs.Int(a, "tierNumber", 0);
+				}
 			}
 			d.highestTier = Math.Max(d.highestTier, d.tier);
+			_players.Count(d, E.StatTrophies, (int)(d.trophies - (d.stats.FirstOrDefault(s => s.stat == E.StatTrophies)?.value ?? 0)));
 			return Ok(new
 			{
 				notReady = false, newChestId, softCurrency = gold, newSoftCurrencyBalance = d.softCurrency,
 				newTier = d.tier, newTrophyAmount = d.trophies, newHighestTrophies = d.highestTrophies,
-				newWins = d.wins, newLosses = d.losses, newDraws = d.draws, maxGoldReached, trainingBattlesWon = d.trainingBattlesWon,
+				newWins = d.wins, newLosses = d.losses, newDraws = d.draws, maxGoldReached = false, trainingBattlesWon = d.trainingBattlesWon,
 				chests = d.chests, offerData = d.offerData, packageData = d.packageData, dailyCrownsData = d.dailyCrownsData,
-				stats = d.stats, quests = d.quests
+				stats = d.stats, quests = quests.Distinct()
 			});
-		}
-
-		List<JsonObject> QuestLevels(PlayerQuestInst q)
-		{
-			return (Defs.Get(_players.defs.Find("quests", "quests", q.questDefId), "rewards") as JsonArray)?.OfType<JsonObject>().ToList() ?? new List<JsonObject>();
-		}
-
-		void Progress(PlayerQuestInst q, int amount)
-		{
-			var levels = QuestLevels(q);
-			q.progress += amount;
-			while (q.level < levels.Count && q.progress >= Defs.Int(levels[q.level], "goal", long.MaxValue))
-				q.level++;
 		}
 
 		/// <summary>A reward entry of the defs (a RewardInst, or one nested as "reward") as the server's RewardInst.</summary>
@@ -504,7 +496,7 @@ namespace StandInServer
 		{
 			long id = req["questId"]?.GetValue<long>() ?? -1;
 			PlayerQuestInst q = p.data.quests.FirstOrDefault(x => x.id == id);
-			var levels = q != null ? QuestLevels(q) : null;
+			var levels = q != null ? _players.QuestLevels(q) : null;
 			if (q == null || q.collected || q.level == 0 || levels.Count == 0)
 				return Fail("no reward to collect");
 			var r = new RewardData();

@@ -16,6 +16,8 @@ namespace StandInServer
 		public const int CurrencyNone = 0, CurrencySoft = 1, CurrencyHard = 2;
 		// eCardType
 		public const int CardTroop = 0, CardSpell = 1, CardHero = 2, CardEngine = 3;
+		// ePlayerStatType
+		public const int StatWins = 0, StatLosses = 1, StatDraws = 2, StatTrophies = 3, StatChestsOpened = 4, StatCardsUpgraded = 5, StatArena1PlusWins = 6;
 		// eRarityType: the index into a chest's cardRewards
 		public const int RarityCommon = 0, RarityRare = 1, RarityEpic = 2, RarityLegendary = 3, RarityHeroic = 4, RarityNull = 5;
 	}
@@ -351,6 +353,36 @@ namespace StandInServer
 		}
 		#endregion
 
+		#region stats and quests
+		public List<JsonObject> QuestLevels(PlayerQuestInst q)
+		{
+			return (Defs.Get(defs.Find("quests", "quests", q.questDefId), "rewards") as JsonArray)?.OfType<JsonObject>().ToList() ?? new List<JsonObject>();
+		}
+
+		/// <summary>
+		/// Raises a player stat, and the progress (and reached level) of the open quests that count
+		/// it (QuestDef.goalType). Answers the quests that moved.
+		/// </summary>
+		public List<PlayerQuestInst> Count(PlayerClientData d, int statType, int amount)
+		{
+			PlayerStat stat = d.stats.FirstOrDefault(s => s.stat == statType);
+			if (stat == null) d.stats.Add(stat = new PlayerStat { stat = statType });
+			stat.value += amount;
+			stat.changed = true;
+			var moved = new List<PlayerQuestInst>();
+			foreach (PlayerQuestInst q in d.quests.Where(q => !q.collected && q.endTime > Now))
+			{
+				if (Defs.Int(defs.Find("quests", "quests", q.questDefId), "goalType", E.StatWins) != statType || amount <= 0) continue;
+				var levels = QuestLevels(q);
+				q.progress += amount;
+				while (q.level < levels.Count && q.progress >= Defs.Int(levels[q.level], "goal", long.MaxValue))
+					q.level++;
+				moved.Add(q);
+			}
+			return moved;
+		}
+		#endregion
+
 		#region rewards
 		RewardData Balances(PlayerClientData d, RewardData r)
 		{
@@ -438,6 +470,7 @@ namespace StandInServer
 		public RewardData OpenChestRewards(PlayerClientData d, int chestDefId, int tier)
 		{
 			var r = new RewardData();
+			r.quests.AddRange(Count(d, E.StatChestsOpened, 1));
 			JsonObject def = ChestDef(chestDefId);
 			int gold = RollAmount(Defs.Get(def, "goldRewards"), tier);
 			if (gold > 0) Grant(d, new RewardInst { rewardType = E.RewardSoft, amount = gold }, r);
