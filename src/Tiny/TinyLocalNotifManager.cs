@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using PRIDALIN.ArenaStars;
+
+/// <summary>
+/// What the game tells the notification manager: how many notifications may wait at once,
+/// whether the player allows them (all, or one kind), and which to schedule when the app goes to
+/// the background.
+/// </summary>
+public interface ITinyLocalNotifHandler
+{
+	int GetMaxActiveNotification();
+	bool AreNotificationsAllowed();
+	bool IsSpecificNotificationAllowed(int id);
+	void SetClosingNotifications();
+}
+
+/// <summary>
+/// Local notifications. They are scheduled while the app goes to the background and all cancelled
+/// when it comes back (Init), so only the ones for the time away ever fire. At most the handler's
+/// maximum wait at once, the soonest kept; one of an id replaces the earlier one.
+/// </summary>
+public static class TinyLocalNotifManager
+{
+	public class LocalNotif
+	{
+		public int id;
+		public DateTime fireTime;
+		public TinyLocSubStringToken[] tokens;
+	}
+
+	static ITinyLocalNotifHandler _handler;
+	static int _defaultMax;
+	static readonly List<LocalNotif> _pending = new List<LocalNotif>();
+
+	public static List<LocalNotif> pending
+	{
+		get { return _pending; }
+	}
+
+	public static void Init(ITinyLocalNotifHandler handler, int defaultMaxActive)
+	{
+		_handler = handler;
+		_defaultMax = defaultMaxActive;
+		_pending.Clear();
+	}
+
+	/// <summary>
+	/// Replaces what is scheduled with what the game schedules for its time in the background.
+	/// </summary>
+	public static void SetClosingNotifications()
+	{
+		_pending.Clear();
+		if (_handler != null)
+		{
+			_handler.SetClosingNotifications();
+		}
+	}
+
+	public static void QueueLocalNotification(int id, int secondsFromNow, TinyLocSubStringToken[] tokens = null)
+	{
+		if (secondsFromNow <= 0 || _handler == null)
+		{
+			return;
+		}
+		if (!_handler.AreNotificationsAllowed() || !_handler.IsSpecificNotificationAllowed(id))
+		{
+			return;
+		}
+		_pending.RemoveAll(n => n.id == id);
+		_pending.Add(new LocalNotif { id = id, fireTime = DateTime.UtcNow.AddSeconds(secondsFromNow), tokens = tokens });
+		_pending.Sort((a, b) => a.fireTime.CompareTo(b.fireTime));
+		int max = _handler.GetMaxActiveNotification();
+		if (max <= 0)
+		{
+			max = _defaultMax;
+		}
+		if (_pending.Count > max)
+		{
+			_pending.RemoveRange(max, _pending.Count - max);
+		}
+	}
+
+	/// <summary>
+	/// Schedules the news item's notification, under an id of its own past the personal ones.
+	/// </summary>
+	public static void QueueNewsNotification(PersistentNewsNotif newsNotif)
+	{
+		if (newsNotif == null)
+		{
+			return;
+		}
+		QueueLocalNotification((int)eTinyLocalNotifType.NewsNotif + newsNotif.newsDefId, (int)newsNotif.SecondsRemaining());
+	}
+}
+
+/// <summary>
+/// Messages from the Java side of an Android build, as "name:argument".
+/// </summary>
+public static class TinyPlugin
+{
+	public static event Action<string, string> OnMessage;
+
+	public static void HandleJavaMessage(string message)
+	{
+		if (string.IsNullOrEmpty(message))
+		{
+			return;
+		}
+		int colon = message.IndexOf(':');
+		string name = colon < 0 ? message : message.Substring(0, colon);
+		string arg = colon < 0 ? string.Empty : message.Substring(colon + 1);
+		UnityEngine.Debug.Log("[TinyPlugin] " + name + " " + arg);
+		if (OnMessage != null)
+		{
+			OnMessage(name, arg);
+		}
+	}
+}
