@@ -45,9 +45,10 @@ namespace PRIDALIN.ArenaStars
 
 		/// <summary>
 		/// With follow set, the text starts over that object's screen point and keeps up with it;
-		/// otherwise it starts at position. A null text only readies a pooled instance.
+		/// otherwise it starts at position. A depth above 0 puts the label at that depth. A null
+		/// text only readies a pooled instance.
 		/// </summary>
-		public static CmpText Spawn(Transform parent, Vector2 position, string text, Transform follow)
+		public static CmpText Spawn(Transform parent, Vector2 position, string text, Transform follow, eLabelColorType color = eLabelColorType.White, int depth = 0)
 		{
 			var cmp = ObjFromPrefab<CmpText>(ref prefab, CMP_NAME, parent) as CmpText;
 			if (!cmp.instafound)
@@ -60,6 +61,11 @@ namespace PRIDALIN.ArenaStars
 			}
 
 			cmp.Text_UILabel.text = text;
+			cmp.Text_TinyLabel.SetColor(color);
+			if (depth > 0)
+			{
+				cmp.Text_UILabel.depth = depth;
+			}
 			cmp.CmpText_UIWidget.alpha = 1f;
 			cmp._follow = follow;
 			cmp._start = position;
