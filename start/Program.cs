@@ -1,0 +1,126 @@
+// The start: does Unity's part. It builds the scene, points the game's web address at the
+// stand-in server, and runs the engine stand-in's player loop, reading the device's lines
+// (tap NAME, touch X Y, wait SECONDS, screen, quit) from standard input between frames.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Globalization;
+using System.Threading;
+using UnityEngine;
+
+namespace ArenaStarsStart {
+    public static class Program {
+        public static int Main(string[] args) {
+            Scene.PointWebAddressAtStandInServer();
+            Scene.Build();
+
+            var lines = new BlockingCollection<string>();
+            new Thread(() => {
+                string line;
+                while ((line = Console.In.ReadLine()) != null) {
+                    lines.Add(line);
+                }
+                lines.CompleteAdding();
+            }) { IsBackground = true }.Start();
+
+            var clock = Stopwatch.StartNew();
+            double nextFrame = 0;
+            int waitFrames = 0;
+            while (!PlayerLoop.quitting) {
+                if (waitFrames == 0 && lines.TryTake(out string line)) {
+                    waitFrames = Device.Run(line);
+                    continue;
+                }
+                if (waitFrames == 0 && lines.IsCompleted) {
+                    break;
+                }
+                // Frames run in real time, so web requests and timers keep their pace.
+                double wait = nextFrame - clock.Elapsed.TotalSeconds;
+                if (wait > 0) {
+                    Thread.Sleep(TimeSpan.FromSeconds(wait));
+                }
+                nextFrame = Math.Max(nextFrame, clock.Elapsed.TotalSeconds - PlayerLoop.fixedStep) + PlayerLoop.fixedStep;
+                PlayerLoop.Frame();
+                if (waitFrames > 0) {
+                    waitFrames--;
+                }
+            }
+            PlayerLoop.Quit();
+            return 0;
+        }
+    }
+
+    /// <summary>The stand-in phone's screen and touch panel.</summary>
+    public static class Device {
+        /// <summary>Runs one device line; returns how many frames to run before the next one.</summary>
+        public static int Run(string line) {
+            string[] parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) {
+                return 0;
+            }
+            string arg = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+            switch (parts[0]) {
+            case "tap":
+                GameObject target = FindActive(arg);
+                if (target == null) {
+                    Console.WriteLine("no active object named " + arg);
+                } else {
+                    UICamera.Tap(target);
+                }
+                return 1;
+            case "touch":
+                string[] xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                UnityEngine.Device.Touch(new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
+                return 1;
+            case "wait":
+                return Math.Max(1, (int)Math.Round(double.Parse(arg, CultureInfo.InvariantCulture) / PlayerLoop.fixedStep));
+            case "screen":
+                Console.Write(Screen());
+                return 0;
+            case "quit":
+                PlayerLoop.quitting = true;
+                return 0;
+            default:
+                Console.WriteLine("unknown line: " + line);
+                return 0;
+            }
+        }
+
+        public static GameObject FindActive(string name) {
+            foreach (GameObject go in PlayerLoop.AllGameObjects) {
+                if (go.activeInHierarchy && go.name == name) {
+                    return go;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Each active object with a label's text or a sprite's name, indented by depth.</summary>
+        public static string Screen() {
+            var text = new System.Text.StringBuilder();
+            foreach (GameObject go in PlayerLoop.AllGameObjects) {
+                if (!go.activeInHierarchy) {
+                    continue;
+                }
+                UILabel label = go.GetComponent<UILabel>();
+                UISprite sprite = go.GetComponent<UISprite>();
+                if (label == null && sprite == null) {
+                    continue;
+                }
+                int depth = 0;
+                for (Transform t = go.transform.parent; t != null; t = t.parent) {
+                    depth++;
+                }
+                text.Append(' ', depth * 2).Append(go.name);
+                if (label != null) {
+                    text.Append(" \"").Append(label.text).Append('"');
+                }
+                if (sprite != null) {
+                    text.Append(" [").Append(sprite.spriteName).Append(']');
+                }
+                text.Append('\n');
+            }
+            return text.ToString();
+        }
+    }
+}
