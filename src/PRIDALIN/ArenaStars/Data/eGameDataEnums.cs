@@ -159,24 +159,6 @@ namespace PRIDALIN.ArenaStars
     }
 
     //================================================================//
-    public enum PrincessVoiceType
-    {
-        Spawn,
-        Move,
-        Attack,
-        TapAttack,
-        TakeDamage,
-        KO,
-        FinalKO,
-        Victory,
-        MatchFound,
-        Equiped,
-        Ability_1,
-        Ability_2,
-        Ability_3,
-    }
-
-    //================================================================//
     public enum eGenEffectType
     {
         None,
