@@ -512,30 +512,18 @@ namespace PRIDALIN.ArenaStars
     }
 
     /// <summary>
-    /// An event keyed into a spine animation
+    /// The length of one animation of a unit's skeleton
     /// </summary>
-    [Serializable]
-    public class ProcessedSpineEventData
-    {
-        public string animationName;
-        public string eventName;
-        public float time;
-        public int intValue;
-        public float floatValue;
-        public string stringValue;
-    }
-
     [Serializable]
     public class ProcessedSpineAnimation
     {
-        public string animationDef;
+        public string skeletonDataAsset;
         public string animationName;
         public float length;
-        public ProcessedSpineEventData[] events = new ProcessedSpineEventData[0];
     }
 
     /// <summary>
-    /// Animation lengths and events read out of each unit skeleton, by animation def name.
+    /// Animation lengths read out of each unit skeleton, by skeleton name.
     /// </summary>
     [Serializable]
     [TinyDefFile("spineAnimations")]

@@ -235,14 +235,4 @@ namespace PRIDALIN.ArenaStars
         public ArenaStarPlayerSettings settings;
         public long tutorialId;
     }
-
-    /// <summary>
-    /// The shuffled loading tips left for the player's arena tier
-    /// </summary>
-    [Serializable]
-    public class TipData
-    {
-        public int currentPlayerTier;
-        public Stack<string> currentTips;
-    }
 }
