@@ -250,42 +250,6 @@ namespace PRIDALIN.ArenaStars
         public float losingTeamDeathDelay = 0.15f;
     }
 
-    /// <summary>
-    /// A word for a value range: the first token whose maxValue the value does not pass.
-    /// </summary>
-    [Serializable]
-    public class ValueToken
-    {
-        public float maxValue;
-        public string token;
-
-        public ValueToken()
-        {
-        }
-
-        public ValueToken(float maxValue, string token)
-        {
-            this.maxValue = maxValue;
-            this.token = token;
-        }
-
-        public static string GetText(ValueToken[] tokens, float value)
-        {
-            if (tokens == null || tokens.Length == 0)
-            {
-                return value.ToString();
-            }
-            for (int i = 0; i < tokens.Length; i++)
-            {
-                if (value <= tokens[i].maxValue)
-                {
-                    return TinyLoc.GetText(tokens[i].token);
-                }
-            }
-            return TinyLoc.GetText(tokens[tokens.Length - 1].token);
-        }
-    }
-
     [Serializable]
     public class RarityLookupEntry
     {
@@ -495,9 +459,9 @@ namespace PRIDALIN.ArenaStars
         public bool useInnerScreenScrolling = true;
         public bool trackMenuTabTaps;
         public ValueToken[] speedValueTokens = new ValueToken[] {
-            new ValueToken(1f, "ui_speed_slow"),
-            new ValueToken(1.6f, "ui_speed_medium"),
-            new ValueToken(float.MaxValue, "ui_speed_fast"),
+            new ValueToken { value = 0f, token = "ui_speed_slow" },
+            new ValueToken { value = 1.2f, token = "ui_speed_medium" },
+            new ValueToken { value = 1.8f, token = "ui_speed_fast" },
         };
         #endregion
 

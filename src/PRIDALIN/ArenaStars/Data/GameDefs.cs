@@ -501,7 +501,7 @@ namespace PRIDALIN.ArenaStars
     [Serializable]
     public class AIDef : TinyDefinition
     {
-        public eAIPlayStyleType playStyle;
+        public fb.eAIPlayStyleType playStyle;
     }
 
     [Serializable]

@@ -123,14 +123,6 @@ namespace PRIDALIN.ArenaStars
     }
 
     //================================================================//
-    public enum eAIPlayStyleType
-    {
-        None,
-        Aggressive,
-        Defensive,
-    }
-
-    //================================================================//
     /// <summary>
     /// Player statistics the server keeps; achievements name one as their goal
     /// </summary>
