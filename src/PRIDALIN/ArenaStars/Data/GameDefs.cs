@@ -273,9 +273,13 @@ namespace PRIDALIN.ArenaStars
         public RewardInst reward;
     }
 
+    /// <summary>
+    /// A quest: each rise of the player's goalType stat advances it through its reward steps.
+    /// </summary>
     [Serializable]
     public partial class QuestDef : TinyDefinition
     {
+        public ePlayerStatType goalType = ePlayerStatType.Wins;
         public string nameToken;
         public string descToken;
         public string iconName;

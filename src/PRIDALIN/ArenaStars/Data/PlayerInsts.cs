@@ -235,4 +235,15 @@ namespace PRIDALIN.ArenaStars
         public ArenaStarPlayerSettings settings;
         public long tutorialId;
     }
+
+    /// <summary>
+    /// The loading tips still to show, kept in the local settings; refilled when the player's
+    /// arena tier changes or they run out.
+    /// </summary>
+    [Serializable]
+    public class TipData
+    {
+        public int currentPlayerTier;
+        public Stack<string> currentTips;
+    }
 }
