@@ -69,6 +69,14 @@ namespace PRIDALIN.ArenaStars
         }
 
         /// <summary>
+        /// The name of a main-screen tab
+        /// </summary>
+        public static string Localized(this eMainSelectionType tab)
+        {
+            return TinyLoc.GetText(EnumToken("ui_main_tab_", tab));
+        }
+
+        /// <summary>
         /// The localization token of an archetype, for labels that localize themselves
         /// </summary>
         public static string Token(this eUnitArchetype archetype)
@@ -186,6 +194,41 @@ namespace PRIDALIN.ArenaStars
         public string Name
         {
             get { return TinyLoc.GetText(nameToken); }
+        }
+    }
+
+    public partial class IAPStarShardItemDef
+    {
+        public string Name
+        {
+            get { return TinyLoc.GetText(nameToken); }
+        }
+    }
+
+    public partial class PlayerProfileIconDef
+    {
+        /// <summary>
+        /// Whether the player has the icon; when not, lockedText says how it is got.
+        /// </summary>
+        public bool PlayerOwns(out string lockedText)
+        {
+            lockedText = string.Empty;
+            PlayerClientData player = PlayerManager.playerData;
+            if (player != null && player.ownedProfileIconIds != null && Array.IndexOf(player.ownedProfileIconIds, id) >= 0)
+            {
+                return true;
+            }
+            if (unlockTier >= 0)
+            {
+                if (player != null && PlayerManager.HighestArenaTier >= unlockTier)
+                {
+                    return true;
+                }
+                lockedText = TinyLoc.GetText("ui_unlocks_at_arena").Replace("{ID}", unlockTier.ToString());
+                return false;
+            }
+            lockedText = TinyLoc.GetText("ui_icon_locked");
+            return false;
         }
     }
 

@@ -122,14 +122,17 @@ namespace PRIDALIN.ArenaStars
     }
 
     /// <summary>
-    /// A status effect a unit can carry: the tint it flashes and the spine effects (each a JSON
-    /// SpineEffectControlDef) run when it starts and when it ends.
+    /// A status effect a unit can carry: the tint it flashes, the sound its holder makes when hit
+    /// (None keeps the unit's own) and the spine effects (each a JSON SpineEffectControlDef) run
+    /// when it starts, when its holder is hit and when it ends.
     /// </summary>
     [Serializable]
     public class StatusEffectDef : TinyDefinition
     {
         public NamedColor effectColor;
+        public eSoundFXType modifiedHitSound;
         public string[] createEffectJSON = new string[0];
+        public string[] hitEffectJSON = new string[0];
         public string[] destroyEffectJSON = new string[0];
     }
 
@@ -211,6 +214,8 @@ namespace PRIDALIN.ArenaStars
         public string bodyToken;
         public string icon;
         public bool iconIsURL;
+        public string infoBoxIcon;
+        public string infoBoxSubtitleToken;
         public DefDateTime showTime = new DefDateTime();
         public DefDateTime notifTime = new DefDateTime();
         public int availableMinutes;
@@ -323,10 +328,15 @@ namespace PRIDALIN.ArenaStars
         public int tierNumber;
         public string nameToken;
         public string largeImage;
-        public long trophyLowerLimit;
-        public long trophyUpperLimit;
+        public int trophyLowerLimit;
+        public int trophyUpperLimit;
         public int goldWinMin;
         public int goldWinMax;
+        public eMusicType musicTrack = eMusicType.battle_start;
+        /// <summary>
+        /// Size of the ground the battle camera may look over, centred on the arena
+        /// </summary>
+        public Vector3 cameraBounds = new Vector3(20f, 0f, 12f);
         public Color ambientColor = Color.white;
         public ArenaSpawnInfo[] spawnInfo = new ArenaSpawnInfo[0];
 
@@ -397,10 +407,15 @@ namespace PRIDALIN.ArenaStars
         }
     }
 
+    /// <summary>
+    /// A profile icon: owned when the player got it, or once they reach its arena tier (-1 means
+    /// it must be got).
+    /// </summary>
     [Serializable]
-    public class PlayerProfileIconDef : TinyDefinition
+    public partial class PlayerProfileIconDef : TinyDefinition
     {
         public string spriteName;
+        public int unlockTier = -1;
 
         public string SpriteName
         {

@@ -32,8 +32,9 @@ namespace PRIDALIN.ArenaStars
     /// Star shards sold for money under a store product identifier
     /// </summary>
     [Serializable]
-    public class IAPStarShardItemDef : TinyDefinition
+    public partial class IAPStarShardItemDef : TinyDefinition
     {
+        public string nameToken;
         public string identifier;
         public string iconName;
         public int amount;
@@ -53,6 +54,7 @@ namespace PRIDALIN.ArenaStars
     {
         public string titleToken;
         public string bgName;
+        public string infoBoxIcon;
         public int availableForMinutes;
         public int representHours;
         public int purchaseLimit;

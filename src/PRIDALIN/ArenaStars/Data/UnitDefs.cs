@@ -152,7 +152,7 @@ namespace PRIDALIN.ArenaStars
         public float hpBarPerspectiveRatio;
         public float moveAnimSpeedRatio = 1f;
         public float shadowZOffset;
-        public eSpineBoneName tracerBone;
+        public string tracerBone = eSpineBoneName.Root;
         public Vector3 tracerOffset;
         /// <summary>
         /// Where this unit's hits land on a target, from the target's position; left is for a

@@ -219,19 +219,22 @@ namespace PRIDALIN.ArenaStars
     }
 
     //================================================================//
-    public enum eSpineBoneName
+    /// <summary>
+    /// Bone names a def may give as text; Root means the unit's own position.
+    /// </summary>
+    public static class eSpineBoneName
     {
-        Root,
-        Head,
-        Body,
-        Weapon,
+        public const string Root = "Root";
     }
 
     //================================================================//
-    public enum eSpineFacingDirection
+    /// <summary>
+    /// The facings of a skeleton, as the units' facing values.
+    /// </summary>
+    public static class eSpineFacingDirection
     {
-        Right,
-        Left,
+        public const eUnitFacingDirection Right = eUnitFacingDirection.Right;
+        public const eUnitFacingDirection Left = eUnitFacingDirection.Left;
     }
 
     //================================================================//
