@@ -112,13 +112,14 @@ namespace PRIDALIN.ArenaStars
 
     //================================================================//
     /// <summary>
-    /// The three inner screens of the main screen; 0 to 2 are their indices and prefab names.
+    /// The three inner screens of the main screen, left to right; 0 to 2 are their indices and
+    /// prefab names.
     /// </summary>
     public enum eMainSelectionType
     {
-        Store,
-        Home,
         Team,
+        Home,
+        Store,
         None,
     }
 
