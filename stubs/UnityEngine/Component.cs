@@ -10,6 +10,10 @@ namespace UnityEngine
 		// Player-loop state, kept by PlayerLoop for MonoBehaviours.
 		[NonSerialized] internal bool awoken, enableCalled, started, startQueued;
 
+		// Engine components (not scripts) that react to their object turning on and off.
+		internal virtual void EngineActivated() { }
+		internal virtual void EngineDeactivated() { }
+
 		public GameObject gameObject => gameObjectRef;
 		public Transform transform => gameObjectRef?.transformRef;
 		public override string name { get => gameObjectRef != null ? gameObjectRef.name : base.name; set { if (gameObjectRef != null) gameObjectRef.name = value; else base.name = value; } }

@@ -78,5 +78,7 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) => Input.QueueKey(key);
 		// Holds an axis ("Horizontal", "Vertical") at a value until set again.
 		public static void SetAxis(string axisName, float value) => Input.SetAxis(axisName, value);
+		// Every address the game asked the phone to open (Application.OpenURL), oldest first.
+		public static readonly List<string> OpenedUrls = new List<string>();
 	}
 }

@@ -99,6 +99,8 @@ namespace UnityEngine
 			Time.timeScale = 1f;
 			levelLoadTime = 0f;
 			Input.ResetAll();
+			Screen.SetResolution(720, 1280, true);
+			Device.OpenedUrls.Clear();
 			OnReset?.Invoke();
 		}
 
@@ -149,6 +151,7 @@ namespace UnityEngine
 		internal static void ComponentAdded(Component c)
 		{
 			if (c is MonoBehaviour mb) { Register(mb); Wake(mb); }
+			else c.EngineActivated();
 		}
 
 		static void Register(MonoBehaviour mb) { if (!behaviours.Contains(mb)) behaviours.Add(mb); }
@@ -183,6 +186,7 @@ namespace UnityEngine
 		{
 			foreach (var c in g.components.ToArray())
 				if (c is MonoBehaviour mb && !mb.destroyed && g.activeInHierarchy) { Register(mb); Wake(mb); }
+				else if (!(c is MonoBehaviour) && !c.destroyed && g.activeInHierarchy) c.EngineActivated();
 			foreach (var ch in g.transformRef.children.ToArray())
 				if (ch.gameObjectRef.activeSelf && g.activeInHierarchy) Activate(ch.gameObjectRef);
 		}
@@ -191,6 +195,7 @@ namespace UnityEngine
 		{
 			foreach (var c in g.components.ToArray())
 				if (c is MonoBehaviour mb && !mb.destroyed) Sleep(mb, true);
+				else if (!(c is MonoBehaviour) && !c.destroyed) c.EngineDeactivated();
 			foreach (var ch in g.transformRef.children.ToArray())
 				if (ch.gameObjectRef.activeSelf) Deactivate(ch.gameObjectRef);
 		}

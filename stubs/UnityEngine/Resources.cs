@@ -1,0 +1,215 @@
+// Part of the stand-in for Unity's engine: Resources and AssetBundle, answering placeholder prefabs built from the game's classes.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		readonly byte[] data;
+		public TextAsset(string text) { data = new UTF8Encoding(false).GetBytes(text ?? ""); }
+		internal TextAsset(byte[] data) { this.data = data; }
+		public string text => new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF');
+		public byte[] bytes => data;
+		public override string ToString() => text;
+	}
+
+	public class ResourceRequest : AsyncOperation
+	{
+		internal Object loaded;
+		public Object asset => loaded;
+	}
+
+	public static class Resources
+	{
+		static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
+
+		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+		public static Object Load(string path) => Load(path, typeof(Object));
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			lock (cache)
+			{
+				if (!cache.TryGetValue((path, systemTypeInstance), out var o))
+				{
+					o = Placeholders.Make(path, systemTypeInstance, true);
+					cache[(path, systemTypeInstance)] = o;
+				}
+				return o;
+			}
+		}
+
+		public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
+		public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
+		public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest { loaded = Load(path, type) };
+
+		// Text files under Assets/Resources/<path>; the stand-in holds no other assets to list.
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			var list = new List<T>();
+			if (typeof(T).IsAssignableFrom(typeof(TextAsset)))
+			{
+				var dir = Path.Combine(Application.dataPath, "Resources", path);
+				if (Directory.Exists(dir))
+					foreach (var f in Directory.GetFiles(dir))
+						if (!f.EndsWith(".meta")) list.Add((T)(Object)new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) });
+			}
+			return list.ToArray();
+		}
+
+		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
+	}
+
+	public class AssetBundleRequest : AsyncOperation
+	{
+		internal Object loaded;
+		public Object asset => loaded;
+	}
+
+	public class AssetBundleCreateRequest : AsyncOperation
+	{
+		internal AssetBundle bundle;
+		public AssetBundle assetBundle => bundle;
+	}
+
+	// A bundle answers every name with a placeholder, like Resources; its file need not exist.
+	public sealed class AssetBundle : Object
+	{
+		readonly Dictionary<(string, Type), Object> assets = new Dictionary<(string, Type), Object>();
+
+		public static AssetBundle LoadFromFile(string path) => new AssetBundle { name = Path.GetFileName(path) };
+		public static AssetBundleCreateRequest LoadFromFileAsync(string path) => new AssetBundleCreateRequest { bundle = LoadFromFile(path) };
+		public static AssetBundle LoadFromMemory(byte[] binary) => new AssetBundle { name = "memory" };
+		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) => new AssetBundleCreateRequest { bundle = LoadFromMemory(binary) };
+
+		public bool Contains(string name) => !destroyed;
+		public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
+		public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
+		public Object LoadAsset(string name, Type type)
+		{
+			if (destroyed) return null;
+			if (!assets.TryGetValue((name, type), out var o))
+			{
+				o = Placeholders.Make(name, type, false);
+				assets[(name, type)] = o;
+			}
+			return o;
+		}
+		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => LoadAssetAsync(name, typeof(T));
+		public AssetBundleRequest LoadAssetAsync(string name, Type type) => new AssetBundleRequest { loaded = LoadAsset(name, type) };
+		public string[] GetAllAssetNames() => new string[0];
+		public void Unload(bool unloadAllLoadedObjects)
+		{
+			if (unloadAllLoadedObjects) foreach (var o in assets.Values) if (o is GameObject g) PlayerLoop.DestroyNow(g);
+			assets.Clear();
+			destroyed = true;
+		}
+	}
+
+	static class Placeholders
+	{
+		internal static Object Make(string path, Type type, bool fromResources)
+		{
+			string name = Path.GetFileNameWithoutExtension(path.Replace('\\', '/').TrimEnd('/'));
+			if (type == typeof(TextAsset) || (fromResources && type == typeof(Object) && TextFile(path) != null))
+			{
+				var file = TextFile(path);
+				return file != null ? new TextAsset(File.ReadAllBytes(file)) { name = name } : null;
+			}
+			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+			{
+				var prefab = Prefab(name);
+				if (type == typeof(Object) || type == typeof(GameObject)) return prefab;
+				return prefab.GetComponent(type);
+			}
+			if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(8, 8) { name = name };
+			if (type == typeof(Sprite)) return Sprite.Create(new Texture2D(8, 8) { name = name }, new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
+			if (type == typeof(Material)) return new Material((Shader)null) { name = name };
+			if (type == typeof(AudioClip)) return AudioClip.Create(name, 44100, 1, 44100, false);
+			if (type == typeof(Mesh)) return new Mesh { name = name };
+			if (type == typeof(Shader)) return Shader.Find(name);
+			if (!type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
+			{
+				var o = (Object)Activator.CreateInstance(type);
+				o.name = name;
+				return o;
+			}
+			return null;
+		}
+
+		// A text asset's file under Assets/Resources, whatever its extension.
+		static string TextFile(string path)
+		{
+			var full = Path.Combine(Application.dataPath, "Resources", path);
+			var dir = Path.GetDirectoryName(full);
+			if (!Directory.Exists(dir)) return null;
+			foreach (var f in Directory.GetFiles(dir, Path.GetFileName(full) + ".*"))
+				if (!f.EndsWith(".meta")) return f;
+			return null;
+		}
+
+		// The component class of that name, one child per Name_Type finder field; a blank object if no class matches.
+		internal static GameObject Prefab(string name)
+		{
+			PlayerLoop.buildingAssets++;
+			try
+			{
+				var root = new GameObject(name);
+				var type = FindClass(name);
+				if (type == null) return root;
+				root.AddComponent(type);
+				var children = new Dictionary<string, GameObject>();
+				var chain = new List<Type>();
+				for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType) chain.Insert(0, t);
+				foreach (var t in chain)
+					foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					{
+						var ft = f.FieldType;
+						if (!f.Name.EndsWith("_" + ft.Name) || f.Name.Length <= ft.Name.Length + 1) continue;
+						if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
+						string part = f.Name.Substring(0, f.Name.Length - ft.Name.Length - 1);
+						GameObject target;
+						if (part == type.Name) target = root;
+						else if (!children.TryGetValue(part, out target))
+						{
+							target = new GameObject(part);
+							target.transform.SetParent(root.transform, false);
+							children[part] = target;
+						}
+						if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && target.GetComponent(ft) == null)
+							target.AddComponent(ft);
+					}
+				return root;
+			}
+			finally { PlayerLoop.buildingAssets--; }
+		}
+
+		static readonly Dictionary<string, Type> classes = new Dictionary<string, Type>();
+		static Type FindClass(string name)
+		{
+			lock (classes)
+			{
+				if (classes.TryGetValue(name, out var found)) return found;
+				Type standIn = null;
+				foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+				{
+					Type[] types;
+					try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
+					foreach (var t in types)
+					{
+						if (t == null || t.Name != name || t.IsAbstract || !typeof(Component).IsAssignableFrom(t)) continue;
+						if (t.Assembly == typeof(Object).Assembly || t.Assembly.GetName().Name == "Plugins") standIn ??= t;
+						else { found = t; break; }
+					}
+					if (found != null) break;
+				}
+				found ??= standIn;
+				classes[name] = found;
+				return found;
+			}
+		}
+	}
+}
