@@ -1,4 +1,5 @@
 // Part of the stand-in for Unity's engine: Instantiate's deep copy, copying fields as Unity copies serialized ones.
+#pragma warning disable SYSLIB0050 // Unity's rules read the [Serializable] and [NonSerialized] flags.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -86,7 +87,7 @@ namespace UnityEngine
 		{
 			foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 			{
-				if (f.IsInitOnly || f.IsNotSerialized) continue;
+				if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
 				if (!all && !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
 				if (!Serializable(f.FieldType, all)) continue;
 				f.SetValue(dst, Copy(f.GetValue(src), f.FieldType, map, all, depth));
@@ -102,8 +103,8 @@ namespace UnityEngine
 			if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType(), all);
 			if (IsList(t)) return Serializable(t.GetGenericArguments()[0], all);
 			if (t.Assembly == typeof(object).Assembly) return false;
-			if (t.IsValueType) return t.IsSerializable || all;
-			return t.IsSerializable && !t.IsAbstract && !t.IsInterface;
+			if (t.IsValueType) return (t.Attributes & TypeAttributes.Serializable) != 0 || all;
+			return (t.Attributes & TypeAttributes.Serializable) != 0 && !t.IsAbstract && !t.IsInterface;
 		}
 
 		static object Copy(object v, Type declared, Dictionary<Object, Object> map, bool all, int depth)

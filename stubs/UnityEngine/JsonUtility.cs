@@ -1,4 +1,5 @@
 // Part of the stand-in for Unity's engine: JsonUtility over Newtonsoft.Json, with Unity's field rules.
+#pragma warning disable SYSLIB0050 // Unity's rules read the [Serializable] and [NonSerialized] flags.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -22,7 +23,7 @@ namespace UnityEngine
 				foreach (var t in chain)
 					foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 					{
-						if (f.IsInitOnly || f.IsNotSerialized) continue;
+						if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
 						if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
 						if (typeof(Object).IsAssignableFrom(f.FieldType) || !Serializes(f.FieldType)) continue;
 						members.Add(f);
@@ -54,7 +55,7 @@ namespace UnityEngine
 				if (t.IsArray) return t.GetArrayRank() == 1 && Serializes(t.GetElementType());
 				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializes(t.GetGenericArguments()[0]);
 				if (t.Assembly == typeof(object).Assembly) return false;
-				return t.IsSerializable && !t.IsAbstract && !t.IsInterface;
+				return (t.Attributes & TypeAttributes.Serializable) != 0 && !t.IsAbstract && !t.IsInterface;
 			}
 		}
 
