@@ -20,6 +20,14 @@ namespace UnityEngine
 		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 	}
 
+	public enum SystemLanguage
+	{
+		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish,
+		French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian,
+		Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian,
+		Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
+	}
+
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
 
 	public static class Application
@@ -30,6 +38,20 @@ namespace UnityEngine
 		public static RuntimePlatform platform => RuntimePlatform.Android;
 		public static int targetFrameRate { get; set; } = -1;
 		public static string version => "1.0";
+
+		// The language of this machine's user interface culture; English when it has none.
+		public static SystemLanguage systemLanguage
+		{
+			get
+			{
+				var c = System.Globalization.CultureInfo.CurrentUICulture;
+				if (string.IsNullOrEmpty(c.Name)) return SystemLanguage.English;
+				while (!c.IsNeutralCulture && !string.IsNullOrEmpty(c.Parent.Name)) c = c.Parent;
+				var english = c.EnglishName.Split(' ')[0];
+				if (english == "Norwegian" || c.TwoLetterISOLanguageName == "nb" || c.TwoLetterISOLanguageName == "nn") return SystemLanguage.Norwegian;
+				return Enum.TryParse(english, out SystemLanguage l) ? l : SystemLanguage.Unknown;
+			}
+		}
 
 		static string dataPathValue, persistentPathValue;
 

@@ -49,6 +49,9 @@ namespace UnityEngine
 			RunStarts();
 			foreach (var b in behaviours.ToArray())
 				if (b.started && b.isActiveAndEnabled) Call(b, Messages.Of(b).LateUpdate);
+			// Cameras would draw here.
+			foreach (var b in behaviours.ToArray())
+				if (b.started && b.isActiveAndEnabled) Call(b, Messages.Of(b).OnRenderObject);
 			StepCoroutines(true);
 			ProcessDestroys();
 			Input.EndFrame();
@@ -406,7 +409,7 @@ namespace UnityEngine
 		sealed class Messages
 		{
 			static readonly Dictionary<Type, Messages> cache = new Dictionary<Type, Messages>();
-			public MethodInfo Awake, Start, Update, LateUpdate, OnEnable, OnDisable, OnDestroy, OnApplicationQuit, OnApplicationPause, OnApplicationFocus;
+			public MethodInfo Awake, Start, Update, LateUpdate, OnRenderObject, OnEnable, OnDisable, OnDestroy, OnApplicationQuit, OnApplicationPause, OnApplicationFocus;
 			public static Messages Of(MonoBehaviour mb)
 			{
 				var t = mb.GetType();
@@ -417,7 +420,7 @@ namespace UnityEngine
 						m = new Messages
 						{
 							Awake = FindMethod(t, "Awake", 0), Start = FindMethod(t, "Start", 0), Update = FindMethod(t, "Update", 0),
-							LateUpdate = FindMethod(t, "LateUpdate", 0), OnEnable = FindMethod(t, "OnEnable", 0), OnDisable = FindMethod(t, "OnDisable", 0),
+							LateUpdate = FindMethod(t, "LateUpdate", 0), OnRenderObject = FindMethod(t, "OnRenderObject", 0), OnEnable = FindMethod(t, "OnEnable", 0), OnDisable = FindMethod(t, "OnDisable", 0),
 							OnDestroy = FindMethod(t, "OnDestroy", 0), OnApplicationQuit = FindMethod(t, "OnApplicationQuit", 0),
 							OnApplicationPause = FindMethod(t, "OnApplicationPause", 1), OnApplicationFocus = FindMethod(t, "OnApplicationFocus", 1),
 						};
