@@ -10,6 +10,11 @@ namespace UnityEngine
 	public static class PlayerLoop
 	{
 		public static float fixedStep = 1f / 30f;
+		// When set, each frame lasts at least fixedStep of real time (for a run against real servers);
+		// otherwise frames run back to back, waiting only while a WWW request is in flight.
+		public static bool paced;
+		static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		static double lastFrameAt;
 		// Exceptions thrown by messages and coroutines; logged and kept, as Unity logs and goes on.
 		public static readonly List<Exception> Errors = new List<Exception>();
 		public static bool quitRequested { get; private set; }
@@ -32,7 +37,13 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
-			if (Volatile.Read(ref pendingNet) > 0) netSignal.Wait(TimeSpan.FromSeconds(fixedStep));
+			if (paced)
+			{
+				double wait = lastFrameAt + fixedStep - clock.Elapsed.TotalSeconds;
+				if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
+				lastFrameAt = Math.Max(lastFrameAt + fixedStep, clock.Elapsed.TotalSeconds - fixedStep);
+			}
+			else if (Volatile.Read(ref pendingNet) > 0) netSignal.Wait(TimeSpan.FromSeconds(fixedStep));
 			while (netSignal.CurrentCount > 0) netSignal.Wait(0);
 			Time.frameCount++;
 			Time.unscaledDeltaTime = fixedStep;
