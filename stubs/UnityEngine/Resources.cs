@@ -26,6 +26,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
+		static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 		public static Object Load(string path) => Load(path, typeof(Object));
@@ -35,7 +36,7 @@ namespace UnityEngine
 			{
 				if (!cache.TryGetValue((path, systemTypeInstance), out var o))
 				{
-					o = Placeholders.Make(path, systemTypeInstance, true);
+					o = Placeholders.Make(path, systemTypeInstance, true, prefabs);
 					cache[(path, systemTypeInstance)] = o;
 				}
 				return o;
@@ -79,6 +80,7 @@ namespace UnityEngine
 	public sealed class AssetBundle : Object
 	{
 		readonly Dictionary<(string, Type), Object> assets = new Dictionary<(string, Type), Object>();
+		readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
 		public static AssetBundle LoadFromFile(string path) => new AssetBundle { name = Path.GetFileName(path) };
 		public static AssetBundleCreateRequest LoadFromFileAsync(string path) => new AssetBundleCreateRequest { bundle = LoadFromFile(path) };
@@ -93,7 +95,7 @@ namespace UnityEngine
 			if (destroyed) return null;
 			if (!assets.TryGetValue((name, type), out var o))
 			{
-				o = Placeholders.Make(name, type, false);
+				o = Placeholders.Make(name, type, false, prefabs);
 				assets[(name, type)] = o;
 			}
 			return o;
@@ -103,15 +105,17 @@ namespace UnityEngine
 		public string[] GetAllAssetNames() => new string[0];
 		public void Unload(bool unloadAllLoadedObjects)
 		{
-			if (unloadAllLoadedObjects) foreach (var o in assets.Values) if (o is GameObject g) PlayerLoop.DestroyNow(g);
+			if (unloadAllLoadedObjects) foreach (var g in prefabs.Values) PlayerLoop.DestroyNow(g);
 			assets.Clear();
+			prefabs.Clear();
 			destroyed = true;
 		}
 	}
 
 	static class Placeholders
 	{
-		internal static Object Make(string path, Type type, bool fromResources)
+		// One prefab per path, whichever type it is asked for as.
+		internal static Object Make(string path, Type type, bool fromResources, Dictionary<string, GameObject> prefabs)
 		{
 			string name = Path.GetFileNameWithoutExtension(path.Replace('\\', '/').TrimEnd('/'));
 			if (type == typeof(TextAsset) || (fromResources && type == typeof(Object) && TextFile(path) != null))
@@ -121,8 +125,14 @@ namespace UnityEngine
 			}
 			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
-				var prefab = Prefab(name);
+				if (!prefabs.TryGetValue(path, out var prefab)) prefabs[path] = prefab = Prefab(name);
 				if (type == typeof(Object) || type == typeof(GameObject)) return prefab;
+				// Asked for a component the class does not hold: the prefab holds one on its root.
+				if (prefab.GetComponent(type) == null && !type.IsAbstract)
+				{
+					PlayerLoop.buildingAssets++;
+					try { prefab.AddComponent(type); } finally { PlayerLoop.buildingAssets--; }
+				}
 				return prefab.GetComponent(type);
 			}
 			if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(8, 8) { name = name };
