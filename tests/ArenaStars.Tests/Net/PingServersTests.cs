@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using Google.FlatBuffers;
+using PRIDALIN.ArenaStars;
+using PRIDALIN.ArenaStars.fb;
+using Xunit;
+
+namespace ArenaStars.Tests.Net {
+    public class PingServersTests {
+        static List<ServerSettings> Servers(params string[] addresses) {
+            var list = new List<ServerSettings>();
+            for (int i = 0; i < addresses.Length; i++) {
+                list.Add(new ServerSettings { serverAddress = addresses[i], serverPort = 47190 + i });
+            }
+            return list;
+        }
+
+        // A ping reply as a server sends it: the request's timestamp echoed back.
+        static byte[] PingReply(ulong echoedTimestamp) {
+            var b = new FlatBufferBuilder(64);
+            var reply = NetMatchPingResponse.CreateNetMatchPingResponse(b, true, echoedTimestamp);
+            var table = NetMessageTable.CreateNetMessageTable(b, NetMessageType.NetMatchPingResponse, reply.Value);
+            var msg = NetMessage.CreateNetMessage(b, 0, TTServerConnection.MESSAGE_VERSION, NetMessage.CreateMessageVector(b, new[] { table }));
+            b.Finish(msg.Value);
+            return b.SizedByteArray();
+        }
+
+        // Servers are pinged in turn (each for up to 10 s); the lowest round trip wins, not the first.
+        [Fact]
+        public void PicksTheServerWithTheLowestRoundTrip() {
+            var conn = new TTServerConnection();
+            conn.FindBestServerFromPing(Servers("127.0.0.1", "127.0.0.1"));
+            Assert.True(conn.pingInProgress);
+
+            conn.HandleNetMesage(PingReply(conn.GetTimeStampInMS() - 300));
+            conn.Tick(11f);
+            conn.HandleNetMesage(PingReply(conn.GetTimeStampInMS() - 30));
+            conn.Tick(11f);
+
+            Assert.Equal(1, conn.bestServerIndex);
+            Assert.False(conn.pingInProgress);
+            Assert.IsType<NullServerState>(conn.state);
+        }
+
+        // Servers that cannot be connected to are dropped from the shared list; none left is a failure.
+        [Fact]
+        public void NoReachableServerRaisesFailedToConnect() {
+            var conn = new TTServerConnection();
+            var events = new List<eServerConnectionEvent>();
+            conn.OnServerEvent += (e, s) => events.Add(e);
+            var servers = Servers("999.1.1.1", "not a host");
+
+            conn.FindBestServerFromPing(servers);
+
+            Assert.Empty(servers);
+            Assert.Equal(new[] { eServerConnectionEvent.FailedToConnect }, events);
+        }
+    }
+}
