@@ -152,10 +152,12 @@ namespace PRIDALIN.ArenaStars
 		}
 
 		/// <summary>
-		/// A card or ability button by slot: seconds of cooldown left and whether it can be used.
+		/// A card or ability button by slot: the card (or ability) it holds now, seconds of
+		/// cooldown left and whether it can be used.
 		/// </summary>
 		public struct ButtonState
 		{
+			public int defId;
 			public float cooldown;
 			public bool canUse;
 		}
@@ -392,16 +394,21 @@ namespace PRIDALIN.ArenaStars
 			int cardCount = reader.ReadByte();
 			for (int i = 0; i < cardCount; i++)
 			{
-				info.cardButtons.Add(new ButtonState { cooldown = reader.ReadSingle(), canUse = reader.ReadBoolean() });
+				info.cardButtons.Add(ReadButtonState(reader));
 			}
 
 			int abilityCount = reader.ReadByte();
 			for (int i = 0; i < abilityCount; i++)
 			{
-				info.abilityButtons.Add(new ButtonState { cooldown = reader.ReadSingle(), canUse = reader.ReadBoolean() });
+				info.abilityButtons.Add(ReadButtonState(reader));
 			}
 
 			return info;
+		}
+
+		private static ButtonState ReadButtonState(BinaryReader reader)
+		{
+			return new ButtonState { defId = reader.ReadInt32(), cooldown = reader.ReadSingle(), canUse = reader.ReadBoolean() };
 		}
 
 		private static Vector3 ReadVector3(BinaryReader reader)

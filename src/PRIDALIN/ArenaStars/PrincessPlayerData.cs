@@ -83,6 +83,7 @@ namespace PRIDALIN.ArenaStars
 
 			for (int i = 0; i < cardButtons.Count && i < info.cardButtons.Count; i++)
 			{
+				cardButtons[i].cardDefId = info.cardButtons[i].defId;
 				cardButtons[i].cooldown = info.cardButtons[i].cooldown;
 				cardButtons[i].canUse = info.cardButtons[i].canUse;
 			}
