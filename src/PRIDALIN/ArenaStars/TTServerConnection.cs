@@ -26,6 +26,11 @@ namespace PRIDALIN.ArenaStars
         private static readonly byte[] DEFAULT_WRITE_KEY = new byte[MBedCrypto.CHACHA20POLY1305_KEYSIZE];
 
         private ENetHost _host;
+        private bool _peerConnected;
+        /// <summary>
+        /// Messages sent while the peer is still connecting, sent once it connects.
+        /// </summary>
+        private readonly List<KeyValuePair<int, byte[]>> _pendingSends = new List<KeyValuePair<int, byte[]>>();
         private readonly Stopwatch _localClock = Stopwatch.StartNew();
 
         public ENetPeer clientPeer;
@@ -148,10 +153,21 @@ namespace PRIDALIN.ArenaStars
                     continue;
                 }
 
-                if (e.type == ENetEventType.DISCONNECT)
+                if (e.type == ENetEventType.CONNECT)
+                {
+                    _peerConnected = true;
+                    for (int i = 0; i < _pendingSends.Count; i++)
+                    {
+                        clientPeer.Send((byte)_pendingSends[i].Key, _pendingSends[i].Value, ENetPacketFlags.Reliable);
+                    }
+                    _pendingSends.Clear();
+                }
+                else if (e.type == ENetEventType.DISCONNECT)
                 {
                     // The library may reuse the peer's slot from here on.
                     clientPeer = null;
+                    _peerConnected = false;
+                    _pendingSends.Clear();
                 }
 
                 state.HandleEvent(e);
@@ -161,8 +177,8 @@ namespace PRIDALIN.ArenaStars
         }
 
         /// <summary>
-        /// Sends a finished NetMessage to the current peer on a channel; dropped when there is no
-        /// peer.
+        /// Sends a finished NetMessage to the current peer on a channel. While the peer is still
+        /// connecting it is held (and then sent reliably); with no peer it is dropped.
         /// </summary>
         public void Send(byte[] data, int channel, bool reliable)
         {
@@ -172,6 +188,12 @@ namespace PRIDALIN.ArenaStars
             }
 
             messageSequence++;
+            if (!_peerConnected)
+            {
+                _pendingSends.Add(new KeyValuePair<int, byte[]>(channel, data));
+                return;
+            }
+
             clientPeer.Send((byte)channel, data, reliable ? ENetPacketFlags.Reliable : ENetPacketFlags.None);
             _host.Flush();
         }
@@ -293,16 +315,20 @@ namespace PRIDALIN.ArenaStars
         }
 
         /// <summary>
-        /// Lets go of the current peer: politely (the server hears a disconnect) or at once.
+        /// Lets go of the current peer: politely when it is connected (the server hears a
+        /// disconnect), else at once.
         /// </summary>
         private void DropPeer(bool polite)
         {
+            bool wasConnected = _peerConnected;
+            _peerConnected = false;
+            _pendingSends.Clear();
             if (clientPeer == null)
             {
                 return;
             }
 
-            if (polite)
+            if (polite && wasConnected)
             {
                 clientPeer.Disconnect();
             }

@@ -41,6 +41,33 @@ namespace ArenaStars.Tests.Net {
             Assert.IsType<NullServerState>(conn.state);
         }
 
+        // The ping PingServersState builds (sent once the peer connects), as a server reads it.
+        [Fact]
+        public void PingRequestReachesTheServerWithVersionAndTimestamp() {
+            using (var server = ENetHost.CreateServer("127.0.0.1", 47210, 4, 2)) {
+                var conn = new TTServerConnection();
+                var servers = Servers("127.0.0.1", "127.0.0.1");
+                servers.ForEach(s => s.serverPort = 47210);
+                conn.FindBestServerFromPing(servers);
+
+                byte[] packet = null;
+                for (int i = 0; i < 200 && packet == null; i++) {
+                    conn.Tick(0.01f);
+                    ENetEvent e;
+                    while (server.Service(5, out e)) {
+                        if (e.type == ENetEventType.RECEIVE) packet = e.packet;
+                    }
+                }
+
+                var msg = NetMessage.GetRootAsNetMessage(new ByteBuffer(packet));
+                Assert.Equal(TTServerConnection.MESSAGE_VERSION, msg.Version);
+                Assert.Equal(NetMessageType.NetMatchPingRequest, msg.Message(0).Value.MessageType);
+                var ping = msg.Message(0).Value.Message<NetMatchPingRequest>().Value;
+                Assert.Equal("TITONv0.10.3", ping.Version);
+                Assert.InRange(conn.GetTimeStampInMS() - ping.Timestamp, 0UL, 5000UL);
+            }
+        }
+
         // Servers that cannot be connected to are dropped from the shared list; none left is a failure.
         [Fact]
         public void NoReachableServerRaisesFailedToConnect() {
