@@ -59,6 +59,8 @@ public static class TinyAudio
 	public static readonly Lookup LookupSound = new Lookup("Sounds");
 	public static readonly Lookup LookupVoice = new Lookup("Voices");
 
+	public static bool musicEnabled = true;
+	public static bool soundEnabled = true;
 	public static GameObject host;
 	public static int currentMusic;
 	public static int queuedMusic;
@@ -85,7 +87,7 @@ public static class TinyAudio
 	public static float PlaySound(Lookup lookup, int id, float delay = 0f, float pitchVariance = 0f, float volumeOffset = 0f,
 		Func<float, bool> loopCondition = null, Action onFinished = null, Transform follow = null, AudioClip clip = null, int loopCount = -1)
 	{
-		if (lookup == null)
+		if (lookup == null || !soundEnabled)
 		{
 			return 0f;
 		}

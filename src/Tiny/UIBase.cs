@@ -138,6 +138,19 @@ public class UIBase : MonoBehaviour
 		TinyUI.Close(this);
 	}
 
+	/// <summary>
+	/// Flashes every widget under the target (a white flash without args).
+	/// </summary>
+	public void FullFlash(Transform target, TinySprite.HighlightArgs args = null)
+	{
+		if (target == null)
+		{
+			return;
+		}
+		TinySprite.HighlightArgs flash = args ?? new TinySprite.HighlightArgs();
+		TinySprite.Init(target.GetComponentsInChildren<UIWidget>()).RunFuncOnAll(s => s.Highlight(flash));
+	}
+
 	#region Transition helpers
 
 	public IEnumerator FadeInCR(UIWidget widget, float to = 1f, float from = 0f, Action onFinished = null)
