@@ -246,7 +246,7 @@ public static class TinyApiServer
     }
 
     public static void SendRequest(string endpoint, BaseServerRequest request,
-        Action<string> completeCallback, Action<string> errorCallback = null)
+        Action<string> completeCallback = null, Action<string> errorCallback = null)
     {
         var index = endpoint.LastIndexOf("/");
         if (index == endpoint.Length - 1)

@@ -11,7 +11,7 @@ public static class NGUIExtensions
 	/// Moves the value toward the target like a critically damped spring (as Mathf.SmoothDamp),
 	/// keeping its speed in velocity between calls.
 	/// </summary>
-	public static float SmoothTo(float current, float target, ref float velocity, float smoothTime)
+	public static float SmoothTo(this float current, float target, ref float velocity, float smoothTime)
 	{
 		float dt = Time.deltaTime;
 		smoothTime = Mathf.Max(0.0001f, smoothTime);

@@ -27,6 +27,23 @@ public class TinyButton : MonoBehaviour
 	[NonSerialized] public bool isEnabled = true;
 	[NonSerialized] public bool pressed;
 
+	BoxCollider2D _boxCollider;
+
+	/// <summary>
+	/// The collider touches land on.
+	/// </summary>
+	public BoxCollider2D boxCollider
+	{
+		get
+		{
+			if (_boxCollider == null)
+			{
+				_boxCollider = GetComponent<BoxCollider2D>();
+			}
+			return _boxCollider;
+		}
+	}
+
 	const float PRESSED_SCALE = 0.95f;
 
 	Vector3 _releasedScale = Vector3.one;
@@ -38,10 +55,9 @@ public class TinyButton : MonoBehaviour
 	public void EnableButton(bool enable)
 	{
 		isEnabled = enable;
-		Collider2D col = GetComponent<Collider2D>();
-		if (col != null)
+		if (boxCollider != null)
 		{
-			col.enabled = enable;
+			boxCollider.enabled = enable;
 		}
 		if (!enable && pressed)
 		{

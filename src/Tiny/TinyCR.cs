@@ -17,18 +17,18 @@ public static class TinyCR
 	/// <summary>
 	/// Feeds the setter the shaped progress from 0 to 1.
 	/// </summary>
-	static IEnumerator Tween(Action<float> onProgress, float time, AnimationCurve curve, float delay, Action onFinished)
+	static IEnumerator Tween(Action<float> onProgress, float time, AnimationCurve curve, float delay, Action onFinished, bool realTime = false)
 	{
 		if (delay > 0f)
 		{
-			yield return new WaitForSeconds(delay);
+			yield return realTime ? (object)new WaitForSecondsRealtime(delay) : new WaitForSeconds(delay);
 		}
 		float elapsed = 0f;
 		while (elapsed < time)
 		{
 			onProgress(Shape(curve, elapsed / time));
 			yield return null;
-			elapsed += Time.deltaTime;
+			elapsed += realTime ? Time.unscaledDeltaTime : Time.deltaTime;
 		}
 		onProgress(Shape(curve, 1f));
 		onFinished.SafeInvoke();
@@ -39,9 +39,12 @@ public static class TinyCR
 		return Tween(t => setAlpha(Mathf.LerpUnclamped(from, to, t)), time, hint, delay, onFinished);
 	}
 
-	public static IEnumerator FloatCounter(Action<float> onValue, float from, float to, float time, AnimationCurve curve = null, float delay = 0f, Action onFinished = null)
+	/// <summary>
+	/// With realTime the count runs in real seconds, unaffected by the time scale.
+	/// </summary>
+	public static IEnumerator FloatCounter(Action<float> onValue, float from, float to, float time, AnimationCurve curve = null, float delay = 0f, Action onFinished = null, bool realTime = false)
 	{
-		return Tween(t => onValue(Mathf.LerpUnclamped(from, to, t)), time, curve, delay, onFinished);
+		return Tween(t => onValue(Mathf.LerpUnclamped(from, to, t)), time, curve, delay, onFinished, realTime);
 	}
 
 	/// <summary>
@@ -150,30 +153,30 @@ public static class TinyCR
 	/// "count/goal" to the label as it goes; onLabelChange runs each time the count shown changes.
 	/// Without animate the bar and label are set at once.
 	/// </summary>
-	public static Coroutine FillEffect(int from, int to, int goal, UILabel label, UISprite fill, AnimationCurve curve = null, float time = 1f,
+	public static Coroutine FillEffect(float from, float to, float goal, UILabel label, UISprite fill, AnimationCurve curve = null, float time = 1f,
 		eSoundFXType tickSound = eSoundFXType.None, Action onFinished = null, Action onLabelChange = null, bool animate = true)
 	{
 		Action<int> show = count =>
 		{
 			if (label != null)
 			{
-				label.text = count + "/" + goal;
+				label.text = count.ToCommaString() + "/" + goal.ToCommaString();
 			}
 			if (fill != null)
 			{
 				fill.fillAmount = goal > 0 ? Mathf.Clamp01(count / (float)goal) : 0f;
 			}
 		};
-		if (!animate || from == to)
+		if (!animate || Mathf.RoundToInt(from) == Mathf.RoundToInt(to))
 		{
-			show(to);
+			show(Mathf.RoundToInt(to));
 			onFinished.SafeInvoke();
 			return null;
 		}
 		return MonoBehaviorUtility.StartCR(IntCounter(count =>
 		{
 			show(count);
-			if (count != from)
+			if (count != Mathf.RoundToInt(from))
 			{
 				if (tickSound != eSoundFXType.None)
 				{
@@ -181,6 +184,6 @@ public static class TinyCR
 				}
 				onLabelChange.SafeInvoke();
 			}
-		}, from, to, time, curve, 0f, onFinished));
+		}, Mathf.RoundToInt(from), Mathf.RoundToInt(to), time, curve, 0f, onFinished));
 	}
 }

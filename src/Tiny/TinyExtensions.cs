@@ -85,6 +85,11 @@ public static class TinyStringExtensions
 		return value.ToString("N0", CultureInfo.InvariantCulture);
 	}
 
+	public static string ToCommaString(this float value)
+	{
+		return Mathf.RoundToInt(value).ToCommaString();
+	}
+
 	public static string ToCommaString(this long value)
 	{
 		return value.ToString("N0", CultureInfo.InvariantCulture);
@@ -225,6 +230,38 @@ public static class TinyCollectionExtensions
 	}
 
 	/// <summary>
+	/// Removes and returns the first element.
+	/// </summary>
+	public static T Dequeue<T>(this List<T> items)
+	{
+		if (items.Count == 0)
+		{
+			return default(T);
+		}
+		T first = items[0];
+		items.RemoveAt(0);
+		return first;
+	}
+
+	/// <summary>
+	/// The first element that matches, or default.
+	/// </summary>
+	public static T FindElement<T>(this IList<T> items, Func<T, bool> match)
+	{
+		if (items != null)
+		{
+			for (int i = 0; i < items.Count; i++)
+			{
+				if (match(items[i]))
+				{
+					return items[i];
+				}
+			}
+		}
+		return default(T);
+	}
+
+	/// <summary>
 	/// The element at the index clamped into the list (default for an empty list).
 	/// </summary>
 	public static T ClampedElement<T>(this IList<T> items, int index)
@@ -294,6 +331,17 @@ public static class TinyTransformExtensions
 	}
 
 	/// <summary>
+	/// Enables or disables the behaviour only when that changes it.
+	/// </summary>
+	public static void SetEnabledIfNot(this Behaviour b, bool enabled)
+	{
+		if (b != null && b.enabled != enabled)
+		{
+			b.enabled = enabled;
+		}
+	}
+
+	/// <summary>
 	/// Turns the object off and on again, so its widgets and grids lay themselves out anew.
 	/// </summary>
 	public static void GoodOldDoubleToggle(this Transform t)
@@ -350,9 +398,9 @@ public static class TinyTransformExtensions
 	/// <summary>
 	/// Gives the transform a quick bump in size.
 	/// </summary>
-	public static Coroutine Pop(this Transform t)
+	public static Coroutine Pop(this Transform t, float time = 0.2f, float amount = 0.2f)
 	{
-		return TinyCR.Pop(t);
+		return TinyCR.Pop(t, time, amount);
 	}
 
 	/// <summary>
@@ -418,11 +466,12 @@ public static class TinyVectorExtensions
 
 	public static Vector3 AddOffset(this Vector3 v, Vector3 offset) { return v + offset; }
 	public static Vector3 AddOffset(this Vector3 v, Vector2 offset) { return new Vector3(v.x + offset.x, v.y + offset.y, v.z); }
-	public static Vector3 AddOffset(this Vector3 v, float x, float y) { return new Vector3(v.x + x, v.y + y, v.z); }
+	public static Vector3 AddOffset(this Vector3 v, float x, float y, float z = 0f) { return new Vector3(v.x + x, v.y + y, v.z + z); }
 	public static Vector2 AddOffset(this Vector2 v, Vector2 offset) { return v + offset; }
 	public static Vector2 AddOffset(this Vector2 v, float x, float y) { return new Vector2(v.x + x, v.y + y); }
 
 	public static Vector2 Vec2(this Vector3 v) { return new Vector2(v.x, v.y); }
+	public static Vector2 xy(this Vector3 v) { return new Vector2(v.x, v.y); }
 
 	/// <summary>
 	/// The midpoint between the two points pushed sideways by the offset, its direction turned by

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using PRIDALIN.ArenaStars;
 
 /// <summary>
 /// A quadratic Bezier curve through A, bent toward B, ending at C.
@@ -282,16 +283,6 @@ public class TinyCenterOnClick : MonoBehaviour
 }
 
 /// <summary>
-/// A link shown under a news post: its text and the address it opens.
-/// </summary>
-[Serializable]
-public class TinyLink
-{
-	public string textToken;
-	public string url;
-}
-
-/// <summary>
 /// The links of a news post, one tappable label each in a grid; bounds is the room they take.
 /// </summary>
 public class TinyLinks
@@ -299,7 +290,7 @@ public class TinyLinks
 	public Bounds bounds;
 	readonly List<GameObject> _links = new List<GameObject>();
 
-	public void Init(UIGrid grid, TinyLink[] links)
+	public void Init(UIGrid grid, NewsLinkDef[] links)
 	{
 		_links.RunFuncOnAll(l => UnityEngine.Object.Destroy(l));
 		_links.Clear();
@@ -310,7 +301,7 @@ public class TinyLinks
 		}
 		for (int i = 0; i < links.Length; i++)
 		{
-			TinyLink link = links[i];
+			NewsLinkDef link = links[i];
 			GameObject obj = new GameObject("Link" + i);
 			obj.transform.SetParent(grid.transform, false);
 			UILabel label = obj.AddComponent<UILabel>();

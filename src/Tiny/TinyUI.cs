@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using PRIDALIN.ArenaStars;
 
 /// <summary>
 /// The screen and popup stack. Each UI is a prefab named after its class (under ScreensPath),
@@ -201,7 +202,7 @@ public static class TinyUI
 			ui.gameObject.SetActive(true);
 			ui.SetContent(null);
 			ui.Init();
-			ui.state = UIBase.State.Active;
+			ui.state = DisplayState.Focused;
 		}
 		return ui;
 	}
@@ -228,7 +229,7 @@ public static class TinyUI
 		ui.transform.SetAsLastSibling();
 		ui.gameObject.SetActive(true);
 		ui.hasFocus = false;
-		ui.state = UIBase.State.In;
+		ui.state = DisplayState.TransitioningIn;
 		ui.SetContent(request);
 		ui.Init();
 		ui.SetFocus(true);
@@ -241,9 +242,9 @@ public static class TinyUI
 		{
 			yield return ui.TransInCR();
 		}
-		if (ui.state == UIBase.State.In)
+		if (ui.state == DisplayState.TransitioningIn)
 		{
-			ui.state = UIBase.State.Active;
+			ui.state = ui.hasFocus ? DisplayState.Focused : DisplayState.Unfocused;
 		}
 	}
 
@@ -253,29 +254,29 @@ public static class TinyUI
 	/// </summary>
 	public static void Close(UIBase ui)
 	{
-		if (ui == null || !_stack.Contains(ui) || ui.state == UIBase.State.Out || ui.state == UIBase.State.Closed)
+		if (ui == null || !_stack.Contains(ui) || ui.state == DisplayState.TransitioningOut || ui.state == DisplayState.Hidden)
 		{
 			return;
 		}
-		ui.state = UIBase.State.Out;
 		ui.SetFocus(false);
+		ui.state = DisplayState.TransitioningOut;
 		MonoBehaviorUtility.StartCR(TransOutCR(ui));
 	}
 
 	static IEnumerator TransOutCR(UIBase ui)
 	{
 		yield return ui.TransOutCR();
-		if (ui.state != UIBase.State.Out)
+		if (ui.state != DisplayState.TransitioningOut)
 		{
 			// Shown again while transitioning out.
 			yield break;
 		}
-		ui.state = UIBase.State.Closed;
+		ui.state = DisplayState.Hidden;
 		ui.Cleanup();
 		_stack.Remove(ui);
 		ui.gameObject.SetActive(false);
 		UIBase top = Top();
-		if (top != null && top.state != UIBase.State.Out)
+		if (top != null && top.state != DisplayState.TransitioningOut)
 		{
 			top.SetFocus(true);
 		}
@@ -306,7 +307,7 @@ public static class TinyUI
 	{
 		for (int i = 0; i < _stack.Count; i++)
 		{
-			if (_stack[i] is T && _stack[i].state != UIBase.State.Closed)
+			if (_stack[i] is T && _stack[i].state != DisplayState.Hidden)
 			{
 				return true;
 			}
@@ -335,7 +336,7 @@ public static class TinyUI
 	{
 		for (int i = 0; i < _stack.Count; i++)
 		{
-			if (_stack[i].state == UIBase.State.In || _stack[i].state == UIBase.State.Out)
+			if (_stack[i].state == DisplayState.TransitioningIn || _stack[i].state == DisplayState.TransitioningOut)
 			{
 				return true;
 			}
@@ -373,14 +374,14 @@ public static class TinyUI
 		for (int i = 0; i < _ticking.Count; i++)
 		{
 			UIBase ui = _ticking[i];
-			if (ui != null && ui.state != UIBase.State.Closed)
+			if (ui != null && ui.state != DisplayState.Hidden)
 			{
 				ui.Tick(dt);
 			}
 		}
 
 		UIBase top = Top();
-		if (top != null && top.state == UIBase.State.Active && top.hasFocus && Input.GetKeyDown(KeyCode.Escape) && top.CanCloseWithEscape())
+		if (top != null && top.state == DisplayState.Focused && Input.GetKeyDown(KeyCode.Escape) && top.CanCloseWithEscape())
 		{
 			top.Close();
 		}

@@ -2,23 +2,24 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using PRIDALIN.ArenaStars;
 
 /// <summary>
 /// Base of every screen and popup shown by TinyUI. TinyUI drives the life cycle: SetContent, Init,
-/// TransInCR (state In, then Active), Tick each frame while shown, and on Close TransOutCR (state
-/// Out), Cleanup, OnClosed (state Closed). The object is kept and reused the next time it is shown.
+/// TransInCR (TransitioningIn, then Focused, or Unfocused while another UI is over it), Tick each
+/// frame while shown, and on Close TransOutCR (TransitioningOut), Cleanup, OnClosed (Hidden). The object is kept and reused the next time it is shown.
 /// </summary>
 public class UIBase : MonoBehaviour
 {
-	public enum State
+	/// <summary>
+	/// The display states by the names some screens use.
+	/// </summary>
+	public static class State
 	{
-		Closed,
-		In,
-		Active,
-		Out
+		public const DisplayState Active = DisplayState.Focused;
 	}
 
-	[NonSerialized] public State state = State.Closed;
+	[NonSerialized] public DisplayState state = DisplayState.Hidden;
 	[NonSerialized] public bool hasFocus;
 	[NonSerialized] public bool inServerRequest;
 	[NonSerialized] public object content;
@@ -123,6 +124,10 @@ public class UIBase : MonoBehaviour
 			return;
 		}
 		hasFocus = focus;
+		if (state == DisplayState.Focused || state == DisplayState.Unfocused)
+		{
+			state = focus ? DisplayState.Focused : DisplayState.Unfocused;
+		}
 		if (focus)
 		{
 			OnGainFocus();
