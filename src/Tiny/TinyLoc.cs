@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
-using System.Text;
 using UnityEngine;
 
 public enum eTinyLocLanguage
@@ -74,14 +71,14 @@ public class ValueToken
 }
 
 /// <summary>
-/// Localized texts. Each language is a text file of "key=value" lines (Resources/Loc/Language.txt,
-/// built into the game); "\n" in a value is a line break and lines starting with '#' are comments.
+/// Localized texts. Each language is a text file of "key=value" lines (Resources/Loc/Language.txt);
+/// "\n" in a value is a line break and lines starting with '#' are comments.
 /// A language without a file falls back to English, and a key without a text shows as "#key#".
 /// </summary>
 public static class TinyLoc
 {
 	public const eTinyLocLanguage DefaultLanguage = eTinyLocLanguage.English;
-	const string RESOURCE_PREFIX = "Loc.";
+	const string LOC_PATH = "Loc";
 
 	static Dictionary<string, string> _texts;
 	static eTinyLocLanguage _currentLanguage = DefaultLanguage;
@@ -187,20 +184,8 @@ public static class TinyLoc
 
 	static string ReadLanguageFile(eTinyLocLanguage language)
 	{
-		Assembly assembly = typeof(TinyLoc).Assembly;
-		string suffix = RESOURCE_PREFIX + language + ".txt";
-		foreach (string name in assembly.GetManifestResourceNames())
-		{
-			if (name.EndsWith(suffix, StringComparison.Ordinal))
-			{
-				using (Stream stream = assembly.GetManifestResourceStream(name))
-				using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
-				{
-					return reader.ReadToEnd();
-				}
-			}
-		}
-		return null;
+		TextAsset asset = Resources.Load<TextAsset>(LOC_PATH + "/" + language);
+		return asset != null ? asset.text : null;
 	}
 
 	static Dictionary<string, string> Parse(string text)

@@ -13,20 +13,18 @@ public enum eAssetBundleType
 
 /// <summary>
 /// Loads resources by path, once each. A component type is loaded as the prefab at the path and
-/// answered as that prefab's component. Bundled assets live under "Bundles/type/" and can be
-/// loaded only once their bundle is in.
+/// answered as that prefab's component. Bundled assets come from the asset bundles kept in the
+/// platform's bundle cache, once LoadInBundlesCR has loaded them.
 /// </summary>
 public static class TinyRes
 {
-	const string BUNDLES_PATH = "Bundles";
-
 	static readonly Dictionary<string, UnityEngine.Object> _cache = new Dictionary<string, UnityEngine.Object>();
-	static readonly HashSet<eAssetBundleType> _loadedBundles = new HashSet<eAssetBundleType>();
+	static readonly Dictionary<eAssetBundleType, AssetBundle> _bundles = new Dictionary<eAssetBundleType, AssetBundle>();
 
 	public static void Initialize()
 	{
 		_cache.Clear();
-		_loadedBundles.Clear();
+		_bundles.Clear();
 	}
 
 	public static T LoadRes<T>(string path) where T : UnityEngine.Object
@@ -56,29 +54,41 @@ public static class TinyRes
 		return res;
 	}
 
-	public static T LoadResFromBundle<T>(eAssetBundleType bundle, string name) where T : UnityEngine.Object
+	public static T LoadResFromBundle<T>(eAssetBundleType bundleType, string name) where T : UnityEngine.Object
 	{
-		if (!_loadedBundles.Contains(bundle))
+		AssetBundle bundle;
+		if (!_bundles.TryGetValue(bundleType, out bundle) || bundle == null)
 		{
-			Debug.LogError("[TinyRes] Bundle " + bundle + " is not loaded, cannot load " + name);
+			Debug.LogError("[TinyRes] Bundle " + bundleType + " is not loaded, cannot load " + name);
 			return null;
 		}
-		return LoadRes<T>(BUNDLES_PATH + "/" + bundle + "/" + name);
+		if (typeof(Component).IsAssignableFrom(typeof(T)))
+		{
+			GameObject prefab = bundle.LoadAsset<GameObject>(name);
+			return prefab != null ? prefab.GetComponent(typeof(T)) as T : null;
+		}
+		return bundle.LoadAsset<T>(name);
 	}
 
 	/// <summary>
-	/// Brings every bundle in, one per frame, telling the caller of each as it arrives.
+	/// Loads every bundle from the bundle cache, telling the caller of each as it arrives.
 	/// </summary>
 	public static IEnumerator LoadInBundlesCR(Action<eAssetBundleType> onBundleLoaded)
 	{
-		foreach (eAssetBundleType bundle in Enum.GetValues(typeof(eAssetBundleType)))
+		foreach (eAssetBundleType bundleType in Enum.GetValues(typeof(eAssetBundleType)))
 		{
-			if (!_loadedBundles.Contains(bundle))
+			if (!_bundles.ContainsKey(bundleType))
 			{
-				yield return null;
-				_loadedBundles.Add(bundle);
+				AssetBundleCreateRequest request = AssetBundle.LoadFromFileAsync(TinyPlatform.BundleCachePath + "/" + bundleType);
+				yield return request;
+				if (request.assetBundle == null)
+				{
+					Debug.LogError("[TinyRes] Could not load bundle " + bundleType);
+					continue;
+				}
+				_bundles[bundleType] = request.assetBundle;
 			}
-			onBundleLoaded.SafeInvoke(bundle);
+			onBundleLoaded.SafeInvoke(bundleType);
 		}
 	}
 }
