@@ -21,7 +21,7 @@ public enum eLabelStrokeType
 
 /// <summary>
 /// Sits beside a UILabel: shows a localization token's text (again when the language changes)
-/// and sets the label's color and stroke from the game's named styles.
+/// and sets the label's color and stroke (its effect color) from the game's named styles.
 /// </summary>
 public class TinyLabel : MonoBehaviour
 {
@@ -120,5 +120,9 @@ public class TinyLabel : MonoBehaviour
 		SetColor(type);
 		strokeType = stroke;
 		strokeColor = GetStrokeColor(stroke);
+		if (Label != null)
+		{
+			Label.effectColor = strokeColor;
+		}
 	}
 }

@@ -390,10 +390,22 @@ public static class TinyUI
 	}
 
 	/// <summary>
-	/// Tells every shown UI that the language changed.
+	/// Redraws the labels that take their text from a localizer and tells every shown UI that the
+	/// language changed.
 	/// </summary>
 	public static void LocalizationChanged(eTinyLocLanguage language)
 	{
+		if (_root != null)
+		{
+			UILabel[] labels = _root.GetComponentsInChildren<UILabel>(true);
+			for (int i = 0; i < labels.Length; i++)
+			{
+				if (labels[i].localizer != null)
+				{
+					labels[i].localizer = labels[i].localizer;
+				}
+			}
+		}
 		_ticking.Clear();
 		_ticking.AddRange(_overlays);
 		_ticking.AddRange(_stack);

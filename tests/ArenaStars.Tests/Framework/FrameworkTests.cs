@@ -6,7 +6,17 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-public class ScreenFwA : UIBase { }
+public class ScreenFwA : UIBase
+{
+	[NonSerialized] public TinyButton play_TinyButton;
+
+	void Awake()
+	{
+		Dictionary<string, Component> dic;
+		gameObject.Dic(out dic);
+		InstaFinderUtils.Set(ref play_TinyButton, "play_TinyButton", dic);
+	}
+}
 public class ScreenFwB : UIBase { }
 public class PopupFwA : UIBase
 {
@@ -46,8 +56,9 @@ namespace ArenaStars.Tests.Framework
 			}
 		}
 
-		// Show puts a UI on top, a popup takes the focus from the screen under it, a queued popup
-		// waits for the popup on top to close, and a screen shown with closeOthers closes them all.
+		// Show puts a UI on top, a popup takes the focus (and the touches) from the screen under it,
+		// a queued popup waits for the popup on top to close, and a screen shown with closeOthers
+		// closes them all.
 		[Fact]
 		public void ScreenStackShowsQueuesAndCloses()
 		{
@@ -60,18 +71,27 @@ namespace ArenaStars.Tests.Framework
 			Assert.Equal("start", screen.content);
 			Assert.Equal(UIBase.State.Active, screen.state);
 
+			int clicks = 0;
+			screen.play_TinyButton.clickCallback = () => clicks++;
 			PopupFwA popup = TinyUI.Show<PopupFwA>();
 			TinyUI.Queue<PopupFwB>(true, 5);
 			Frames(3);
 			Assert.True(TinyUI.IsShowingPopup());
 			Assert.False(screen.hasFocus);
 			Assert.False(TinyUI.IsShowingUI<PopupFwB>());
+			UICamera.Tap(screen.play_TinyButton.gameObject);
+			Assert.Equal(0, clicks);
 
 			popup.Close();
 			Frames(3);
 			Assert.Equal(1, PopupFwA.closed);
 			Assert.False(popup.gameObject.activeSelf);
 			Assert.True(TinyUI.IsTopUI<PopupFwB>());
+			TinyUI.Show<PopupFwB>().Close();
+			Frames(3);
+			Assert.True(screen.hasFocus);
+			UICamera.Tap(screen.play_TinyButton.gameObject);
+			Assert.Equal(1, clicks);
 
 			TinyUI.Show<ScreenFwB>(true);
 			Frames(3);
