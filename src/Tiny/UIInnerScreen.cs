@@ -9,6 +9,7 @@ using UnityEngine;
 public class UIInnerScreen : MonoBehaviour
 {
 	[NonSerialized] public int index;
+	[NonSerialized] public bool initialized;
 	[NonSerialized] public bool isVisible = true;
 
 	public virtual void Init(bool initialInit = false)
