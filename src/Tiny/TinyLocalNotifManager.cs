@@ -26,7 +26,8 @@ public static class TinyLocalNotifManager
 	{
 		public int id;
 		public DateTime fireTime;
-		public TinyLocSubStringToken[] tokens;
+		public string title;
+		public string body;
 	}
 
 	static ITinyLocalNotifHandler _handler;
@@ -57,7 +58,19 @@ public static class TinyLocalNotifManager
 		}
 	}
 
+	/// <summary>
+	/// Schedules the notification of the id (its texts from its def, tokens filled in) to fire
+	/// after the seconds, unless the player turned it off.
+	/// </summary>
 	public static void QueueLocalNotification(int id, int secondsFromNow, TinyLocSubStringToken[] tokens = null)
+	{
+		TinyLocalNotifDef def = TinyDefinition.LookupDefinition<TinyLocalNotifDef>(id);
+		string title = def != null ? TinyLoc.GetText(def.titleToken, tokens) : string.Empty;
+		string body = def != null ? TinyLoc.GetText(def.bodyToken, tokens) : string.Empty;
+		Queue(id, secondsFromNow, title, body);
+	}
+
+	static void Queue(int id, int secondsFromNow, string title, string body)
 	{
 		if (secondsFromNow <= 0 || _handler == null)
 		{
@@ -68,7 +81,7 @@ public static class TinyLocalNotifManager
 			return;
 		}
 		_pending.RemoveAll(n => n.id == id);
-		_pending.Add(new LocalNotif { id = id, fireTime = DateTime.UtcNow.AddSeconds(secondsFromNow), tokens = tokens });
+		_pending.Add(new LocalNotif { id = id, fireTime = DateTime.UtcNow.AddSeconds(secondsFromNow), title = title, body = body });
 		_pending.Sort((a, b) => a.fireTime.CompareTo(b.fireTime));
 		int max = _handler.GetMaxActiveNotification();
 		if (max <= 0)
@@ -90,7 +103,12 @@ public static class TinyLocalNotifManager
 		{
 			return;
 		}
-		QueueLocalNotification((int)eTinyLocalNotifType.NewsNotif + newsNotif.newsDefId, (int)newsNotif.SecondsRemaining());
+		NewsDef def = newsNotif.Def;
+		if (def == null)
+		{
+			return;
+		}
+		Queue((int)eTinyLocalNotifType.NewsNotif + newsNotif.newsDefId, newsNotif.SecondsRemaining(), def.Title, def.Body);
 	}
 }
 

@@ -49,6 +49,14 @@ namespace PRIDALIN.ArenaStars
         Count, // sentinel, max limit for personal local notifications
         
         NewsNotif = 10000,
+
+        // The names the scheduling code in ArenaStars uses for the types above.
+        ForgotChestNotif = ChestForgotten,
+        MissYou1 = MissYou,
+        MissYou2 = WeMissYou,
+        ReadyDailyCrowns = ForgotDailyCrownChest,
+        DailyQuestsReset = NewDailyCrownsAvailable,
+        QuestAvailable = NextScheduledQuest,
     }
 
 }
