@@ -1,15 +1,11 @@
 namespace PRIDALIN.ArenaStars
 {
 	/// <summary>
-	/// Where a screen or popup is in its life: moving in, shown and taking input, shown under
-	/// another UI, or moving out.
+	/// Names for the states of a screen's life (UIBase.state) as the main screen reads them:
+	/// Focused is the state in which it is shown and taking input.
 	/// </summary>
-	public enum DisplayState
+	public static class DisplayState
 	{
-		Hidden,
-		TransitioningIn,
-		Focused,
-		Unfocused,
-		TransitioningOut,
+		public const UIBase.State Focused = UIBase.State.Active;
 	}
 }
