@@ -5,14 +5,13 @@ using UnityEngine;
 namespace PRIDALIN.ArenaStars
 {
 	/// <summary>
-	/// Moves the management camera (which looks along +z) so that a box fits its view: it stays
-	/// level with the box's centre and backs off until the box's height, or its width over the
-	/// screen's aspect, fills the field of view.
+	/// Moves the management camera so that a box fits its view: it keeps its rotation, aims at
+	/// the box's centre and backs off along its view until the box's height, or its width over
+	/// the screen's aspect, fills the field of view.
 	/// </summary>
 	public class CamBoundsFocus : MonoBehaviour
 	{
 		public Camera cam;
-		public float fieldOfView = 30f;
 		public float moveTime = 0.5f;
 		public AnimationCurve moveCurve;
 
@@ -41,20 +40,20 @@ namespace PRIDALIN.ArenaStars
 			}
 
 			float aspect = Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
-			Vector3 target = FramingPosition(bounds.center, bounds.size, fieldOfView, aspect);
+			Vector3 target = FramingPosition(bounds.center, bounds.size, cam.fieldOfView, aspect, transform.forward);
 			_centerCR = StartCoroutine(CenterCR(target, onFinished));
 		}
 
 		/// <summary>
-		/// Where the camera stands to frame a box: in line with its centre, far enough back along
-		/// -z that the larger of its height and its width over the aspect fills the vertical field
-		/// of view (in degrees).
+		/// Where a camera looking along forward stands to frame a box: on the line through the
+		/// box's centre, in front of the box by the distance at which the larger of its height and
+		/// its width over the aspect fills the vertical field of view (in degrees).
 		/// </summary>
-		public static Vector3 FramingPosition(Vector3 center, Vector3 size, float fieldOfView, float aspect)
+		public static Vector3 FramingPosition(Vector3 center, Vector3 size, float fieldOfView, float aspect, Vector3 forward)
 		{
 			float extent = Mathf.Max(size.y, aspect > 0f ? size.x / aspect : size.x) * 0.5f;
-			float distance = extent / Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-			return new Vector3(center.x, center.y, center.z - size.z * 0.5f - distance);
+			float distance = extent / (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) + size.z * 0.5f;
+			return center - forward.normalized * distance;
 		}
 
 		IEnumerator CenterCR(Vector3 target, Action onFinished)
