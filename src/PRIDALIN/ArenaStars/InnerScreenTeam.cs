@@ -236,7 +236,7 @@ namespace PRIDALIN.ArenaStars
 			}
 
 			float targetX = _showSlideout && _showMainElements ? _slideoutShownX : _slideoutShownX + SLIDEOUT_HIDDEN_X_OFFSET;
-			float x = PrincessSlideout_Transform.localPosition.x.SmoothTo(targetX, ref _slideoutV, SLIDEOUT_SMOOTH_TIME);
+			float x = NGUIExtensions.SmoothTo(PrincessSlideout_Transform.localPosition.x, targetX, ref _slideoutV, SLIDEOUT_SMOOTH_TIME);
 			PrincessSlideout_Transform.SetLocalX(x);
 			PrincessButton_BoxCollider2D.enabled = _showSlideout;
 

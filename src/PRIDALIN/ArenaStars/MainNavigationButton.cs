@@ -60,7 +60,7 @@ namespace PRIDALIN.ArenaStars
 				return;
 
 			float target = selected ? SELECTED_SCALE : 1f;
-			_scale = _scale.SmoothTo(target, ref _scaleV, SCALE_SMOOTH_TIME);
+			_scale = NGUIExtensions.SmoothTo(_scale, target, ref _scaleV, SCALE_SMOOTH_TIME);
 			button.transform.localScale = new Vector3(_scale, _scale, 1f);
 		}
 
