@@ -1,11 +1,15 @@
 namespace PRIDALIN.ArenaStars
 {
 	/// <summary>
-	/// Names for the states of a screen's life (UIBase.state) as the main screen reads them:
-	/// Focused is the state in which it is shown and taking input.
+	/// Where a screen or popup is in its life: moving in, shown and taking input, shown under
+	/// another UI, or moving out.
 	/// </summary>
-	public static class DisplayState
+	public enum DisplayState
 	{
-		public const UIBase.State Focused = UIBase.State.Active;
+		Hidden,
+		TransitioningIn,
+		Focused,
+		Unfocused,
+		TransitioningOut,
 	}
 }
