@@ -109,9 +109,9 @@ namespace PRIDALIN.ArenaStars
 		public static string ResultToken( int winningTeam, int myTeam )
 		{
 			if( winningTeam == -1 )
-				return "ui_match_result_draw";
+				return "ui_battle_draw";
 
-			return winningTeam == myTeam ? "ui_match_result_victory" : "ui_match_result_defeat";
+			return winningTeam == myTeam ? "ui_screen_game_victory" : "ui_screen_game_defeat";
 		}
 
 		/// <summary>
