@@ -39,6 +39,13 @@ namespace PRIDALIN.ArenaStars
 			if(!showing || ScreenMain.instance == null)
 				return;
 
+			// The store stays shut while the player is in the training arena.
+			if(type == eMainSelectionType.Store && PlayerManager.InTrainingArena)
+			{
+				Game.PlaySound(eSoundFXType.UIUnitLocked);
+				return;
+			}
+
 			if(type != eMainSelectionType.None)
 			{
 				ScreenMain.instance.CenterTo(type);
