@@ -219,16 +219,14 @@ namespace PRIDALIN.ArenaStars
 			UpdateScriptedBattleStep("Creating account");
 			bool done = false;
 			PlayerClientData created = null;
-			string guid = null;
-			TinyPlatform.platform.CreatePlayer(new CreatePlayerData
+			TinyPlatform.CreatePlayer(new CreatePlayerData
 			{
 				name = string.Empty,
 				settings = ArenaStars.localSettings,
 				tutorialId = _trackingId
-			}, (pcd, newGuid, nameError) =>
+			}, (pcd, guid, nameError) =>
 			{
 				created = pcd;
-				guid = newGuid;
 				done = true;
 			});
 			while (!done)
@@ -250,7 +248,6 @@ namespace PRIDALIN.ArenaStars
 				yield break;
 			}
 
-			TinyPlatform.CreateNewSaveFile(guid, false);
 			UsePlayerData(created);
 			_step = eStep.WaitForMainScreen;
 			ArenaStars.instance.ShowMainScreen(eMainSelectionType.Home);
