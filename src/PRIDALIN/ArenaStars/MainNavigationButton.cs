@@ -39,6 +39,13 @@ namespace PRIDALIN.ArenaStars
 			if(!showing || ScreenMain.instance == null)
 				return;
 
+			// The store stays shut while the player is in the training arena.
+			if(type == eMainSelectionType.Store && PlayerManager.InTrainingArena)
+			{
+				Game.PlaySound(eSoundFXType.UIUnitLocked);
+				return;
+			}
+
 			if(type != eMainSelectionType.None)
 			{
 				ScreenMain.instance.CenterTo(type);
@@ -60,7 +67,7 @@ namespace PRIDALIN.ArenaStars
 				return;
 
 			float target = selected ? SELECTED_SCALE : 1f;
-			_scale = _scale.SmoothTo(target, ref _scaleV, SCALE_SMOOTH_TIME);
+			_scale = NGUIExtensions.SmoothTo(_scale, target, ref _scaleV, SCALE_SMOOTH_TIME);
 			button.transform.localScale = new Vector3(_scale, _scale, 1f);
 		}
 
