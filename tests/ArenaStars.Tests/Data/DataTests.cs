@@ -96,6 +96,8 @@ namespace ArenaStars.Tests.Data {
         public void ChestsUnlockOneAtATimeAndRushingCostsTheTimeLeft() {
             LoadDefs();
             ChestDef def = TinyDefinition.LookupDefinition<ChestDef>(3);
+            // The server's clock as the last response set it.
+            typeof(TinyApiServer).GetField("_lastServerTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 1700000000);
             int now = TinyApiServer.CurrentUnixTime;
             var unlocking = new ChestInst { id = 1, chestDefId = def.id, openedAfterUnixTime = now + def.unlockSeconds / 4 };
             var waiting = new ChestInst { id = 2, chestDefId = def.id };

@@ -18,4 +18,15 @@ namespace PRIDALIN.ArenaStars
     {
         public ServerListData serverData;
     }
+
+    /// <summary>
+    /// What a store purchase the server verified gave: the product and the rewards it granted
+    /// (android/verifyPurchase's purchaseResult).
+    /// </summary>
+    [Serializable]
+    public class PurchaseResult
+    {
+        public string identifier;
+        public RewardData rewardData;
+    }
 }
