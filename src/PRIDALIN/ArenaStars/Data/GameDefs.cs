@@ -468,7 +468,6 @@ namespace PRIDALIN.ArenaStars
     {
         public float startMana;
         public float maxMana;
-        public float manaPerSecond;
         public int heroLives;
     }
 
@@ -479,7 +478,6 @@ namespace PRIDALIN.ArenaStars
     public class MatchRoundData
     {
         public float roundTime;
-        public float manaMultiplier = 1f;
     }
 
     [Serializable]
