@@ -595,7 +595,7 @@ namespace StandInServer
 			JsonObject reward = rewards[Math.Min(ad.rewardIndex, rewards.Count - 1)];
 			int currency = (int)Defs.Int(reward, "currency", E.CurrencySoft);
 			var r = new RewardData();
-			_players.Grant(p.data, new RewardInst { rewardType = currency == E.CurrencyHard ? E.RewardHard : E.RewardSoft, amount = (int)Defs.Int(reward, "amount", 0) }, r);
+			_players.Grant(p.data, new RewardInst { rewardType = currency == E.CurrencyHard ? E.RewardHard : E.RewardSoft, amount = (int)(Defs.Int(reward, "amount", 0) + Defs.Int(reward, "growthPerTier", 0) * Math.Max(0, p.data.tier)) }, r);
 			ad.rewardIndex++;
 			ad.rewardsLeft--;
 			ad.nextDatetimeUNIX = _players.Now;
