@@ -435,15 +435,22 @@ namespace StandInServer
 			if (result.outcome > 0)
 			{
 				d.wins++;
-				if (d.tier == 0) d.trainingBattlesWon++;
+				bool training = d.tier == 0;
+				if (training) d.trainingBattlesWon++;
+				// The first training win gives the tutorial chest; a training win after it (or with no
+				// such chest in the defs) moves the player on to the first arena.
+				bool tutorialChest = training && d.trainingBattlesWon == 1 && _players.ChestDef(Players.FIRST_CHEST_DEF_ID) != null;
+				if (training && !tutorialChest)
+					_players.LeaveTraining(d);
 				gold = _players.random.Next((int)Defs.Int(arena, "goldWinMin", 0), (int)Defs.Int(arena, "goldWinMax", 0) + 1);
 				d.softCurrency += gold;
 				d.trophies += TROPHIES_PER_WIN;
 				// A win earns the next chest of the cycle (the chests not sold in the store) when a slot is free.
-				var cycle = _players.ChestDefs.Where(c => Defs.Int(c, "cost", 0) == 0).ToList();
-				if (d.chests.Count < Players.MAX_CHEST_SLOTS && cycle.Count > 0)
+				var cycle = _players.ChestDefs.Where(c => Defs.Int(c, "cost", 0) == 0 && Defs.Int(c, "id", 0) != Players.FIRST_CHEST_DEF_ID).ToList();
+				if (d.chests.Count < Players.MAX_CHEST_SLOTS && (cycle.Count > 0 || tutorialChest))
 				{
-					var chest = new ChestInst { id = _players.NewChestId(), chestDefId = (int)Defs.Int(cycle[(d.wins - 1) % cycle.Count], "id", 0), tier = d.tier };
+					int chestDefId = tutorialChest ? Players.FIRST_CHEST_DEF_ID : (int)Defs.Int(cycle[(d.wins - 1) % cycle.Count], "id", 0);
+					var chest = new ChestInst { id = _players.NewChestId(), chestDefId = chestDefId, tier = d.tier };
 					d.chests.Add(chest);
 					newChestId = chest.id;
 				}

@@ -136,6 +136,8 @@ namespace StandInServer
 		public const int AD_CHEST_GOAL = 5;
 		/// <summary>Crowns that fill the daily crown tower (the defs name only the wins it needs to show).</summary>
 		public const int DAILY_CROWNS = 10;
+		/// <summary>The tutorial chest the first training win gives (TutorialManager's FIRST_CHEST_DEF_ID).</summary>
+		public const int FIRST_CHEST_DEF_ID = 8;
 
 		public static Players current;
 		public readonly object sync = new object();
@@ -238,10 +240,8 @@ namespace StandInServer
 			d.hardCurrency = START_HARD_CURRENCY;
 			d.connectedWithPlatform = !string.IsNullOrEmpty(googlePlayId);
 
-			// The first arena above the training one, or the training one when there is no other.
-			var tiers = defs.List("arenas", "arenas").Select(a => (int)Defs.Int(a, "tierNumber", 0)).OrderBy(t => t).ToList();
-			d.tier = tiers.FirstOrDefault(t => t > 0, tiers.Count > 0 ? tiers[0] : 0);
-			d.highestTier = d.tier;
+			// A new player starts in the training arena (tier 0), where the tutorial's battle is fought.
+			d.tier = 0;
 
 			var cards = CardDefs;
 			JsonObject hero = cards.FirstOrDefault(c => Defs.Int(c, "cardType", 0) == E.CardHero);
@@ -260,7 +260,7 @@ namespace StandInServer
 				});
 			}
 
-			foreach (JsonObject chest in ChestDefs.Take(2))
+			foreach (JsonObject chest in ChestDefs.Where(c => Defs.Int(c, "cost", 0) == 0 && Defs.Int(c, "id", 0) != FIRST_CHEST_DEF_ID).Take(2))
 				d.chests.Add(new ChestInst { id = _nextChestId++, chestDefId = (int)Defs.Int(chest, "id", 0), tier = d.tier });
 
 			var icon = defs.List("globalGameDefs", "profileIcons").FirstOrDefault();
@@ -352,6 +352,15 @@ namespace StandInServer
 			return AdChests().Count == 0 ? 0 : AD_CHEST_GOAL;
 		}
 		#endregion
+
+		/// <summary>Moves a player out of the training arena into the first real one.</summary>
+		public void LeaveTraining(PlayerClientData d)
+		{
+			if (d.tier != 0) return;
+			var tiers = defs.List("arenas", "arenas").Select(a => (int)Defs.Int(a, "tierNumber", 0)).Where(t => t > 0).OrderBy(t => t).ToList();
+			d.tier = tiers.Count > 0 ? tiers[0] : 0;
+			d.highestTier = Math.Max(d.highestTier, d.tier);
+		}
 
 		#region stats and quests
 		public List<JsonObject> QuestLevels(PlayerQuestInst q)
@@ -471,6 +480,12 @@ namespace StandInServer
 		{
 			var r = new RewardData();
 			r.quests.AddRange(Count(d, E.StatChestsOpened, 1));
+			// Opening the tutorial chest ends the first-chest tutorial and the training arena.
+			if (chestDefId == FIRST_CHEST_DEF_ID)
+			{
+				d.firstTutorialChestStep = 4;
+				LeaveTraining(d);
+			}
 			JsonObject def = ChestDef(chestDefId);
 			int gold = RollAmount(Defs.Get(def, "goldRewards"), tier);
 			if (gold > 0) Grant(d, new RewardInst { rewardType = E.RewardSoft, amount = gold }, r);
