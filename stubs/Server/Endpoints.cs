@@ -117,8 +117,10 @@ namespace StandInServer
 				case "game/getServers": return GetServers();
 				case "game/startTutorial": return Ok(new { tutorialId = _players.NewTutorialId() });
 				case "android/checkForAccount": return CheckForAccount(req);
-				case "android/createPlayer": return CreatePlayer(req);
-				case "android/login": return Login(req);
+				case "android/createPlayer":
+				case "editor/createPlayer": return CreatePlayer(req);
+				case "android/login":
+				case "editor/login": return Login(req);
 				case "android/verifyPurchase": return VerifyPurchase(req);
 			}
 			Func<JsonObject, Player, JsonObject> handler;
