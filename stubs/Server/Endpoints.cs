@@ -39,8 +39,8 @@ namespace StandInServer
 				["player/upgradeCard"] = UpgradeCard,
 				["player/checkMatchResults"] = CheckMatchResults,
 				["player/abandonChest"] = AbandonChest,
-				["player/openChest"] = (req, p) => OpenChest(p, req["chestId"]?.GetValue<long>() ?? -1, Flag(req, "purchasedOpen"), false),
-				["player/rushChest"] = (req, p) => OpenChest(p, req["chestId"]?.GetValue<long>() ?? -1, true, true),
+				["player/openChest"] = (req, p) => OpenChest(p, Long(req, "chestId"), Flag(req, "purchasedOpen"), false),
+				["player/rushChest"] = (req, p) => OpenChest(p, Long(req, "chestId"), true, true),
 				["player/unlockChest"] = UnlockChest,
 				["player/openAllChests"] = OpenAllChests,
 				["player/collectDailyCrownsReward"] = CollectDailyCrownsReward,
@@ -112,6 +112,7 @@ namespace StandInServer
 
 		JsonObject Dispatch(string endpoint, JsonObject req)
 		{
+			// Before sign-in: no session needed.
 			switch (endpoint)
 			{
 				case "game/getServers": return GetServers();
@@ -123,10 +124,11 @@ namespace StandInServer
 				case "editor/login": return Login(req);
 				case "android/verifyPurchase": return VerifyPurchase(req);
 			}
+			// The signed-in player's endpoints: the session must match.
 			Func<JsonObject, Player, JsonObject> handler;
 			if (!_routes.TryGetValue(endpoint, out handler))
 				return null;
-			Player p = _players.ById((uint)(req["playerId"]?.GetValue<long>() ?? 0));
+			Player p = _players.ById((uint)Long(req, "playerId"));
 			if (p == null || p.data.authToken != Str(req, "authToken"))
 				return Base(new JsonObject { ["invalidSession"] = true }, false);
 			_players.RefreshTimers(p);
@@ -166,9 +168,14 @@ namespace StandInServer
 			return req[key] is JsonValue v && v.TryGetValue(out string s) ? s : null;
 		}
 
+		static long Long(JsonObject req, string key, long def = -1)
+		{
+			return Defs.AsLong(req[key], def);
+		}
+
 		static int Int(JsonObject req, string key, int def = -1)
 		{
-			return req[key] is JsonValue v && v.TryGetValue(out long l) ? (int)l : def;
+			return (int)Long(req, key, def);
 		}
 
 		static bool Flag(JsonObject req, string key)
@@ -273,11 +280,13 @@ namespace StandInServer
 		JsonObject SaveTeam(JsonObject req, Player p)
 		{
 			int index = Int(req, "teamIndex");
-			int[] equipped = (req["equippedCardsDefIds"] as JsonArray)?.Select(n => (int)n.GetValue<long>()).ToArray() ?? new int[0];
+			int[] equipped = (req["equippedCardsDefIds"] as JsonArray)?.Select(n => (int)Defs.AsLong(n, -1)).ToArray() ?? new int[0];
 			var team = new TeamInst { teamIndex = index, princessCardDefId = Int(req, "princessCardDefId"), engineCardDefId = Int(req, "engineCardDefId"), equippedCardsDefIds = equipped };
-			Func<int, bool> owns = id => p.data.cards.Any(c => c.cardDefId == id);
-			if (index < 0 || index >= Players.TEAM_COUNT || !owns(team.princessCardDefId) || (team.engineCardDefId != -1 && !owns(team.engineCardDefId))
-				|| !equipped.All(owns) || equipped.Distinct().Count() != equipped.Length)
+			// Every card owned and in its place: the hero as princess, an engine, troops and spells.
+			Func<int, int, bool> owns = (id, type) => p.data.cards.Any(c => c.cardDefId == id) && Defs.Int(_players.CardDef(id), "cardType", -1) == type;
+			Func<int, bool> fighter = id => owns(id, E.CardTroop) || owns(id, E.CardSpell);
+			if (index < 0 || index >= Players.TEAM_COUNT || !owns(team.princessCardDefId, E.CardHero) || (team.engineCardDefId != -1 && !owns(team.engineCardDefId, E.CardEngine))
+				|| !equipped.All(fighter) || equipped.Distinct().Count() != equipped.Length)
 				return Fail("invalid team");
 			p.data.teams.RemoveAll(t => t.teamIndex == index);
 			p.data.teams.Add(team);
@@ -359,7 +368,7 @@ namespace StandInServer
 
 		JsonObject UnlockChest(JsonObject req, Player p)
 		{
-			ChestInst chest = ReadyChest(p, req["chestId"]?.GetValue<long>() ?? -1);
+			ChestInst chest = ReadyChest(p, Long(req, "chestId"));
 			int now = _players.Now;
 			// One chest unlocks at a time; a chest's timer starts once.
 			if (chest == null || chest.openedAfterUnixTime != 0 || p.data.chests.Any(c => c.openedAfterUnixTime > now))
@@ -503,7 +512,7 @@ namespace StandInServer
 
 		JsonObject CollectQuestReward(JsonObject req, Player p)
 		{
-			long id = req["questId"]?.GetValue<long>() ?? -1;
+			long id = Long(req, "questId");
 			PlayerQuestInst q = p.data.quests.FirstOrDefault(x => x.id == id);
 			var levels = q != null ? _players.QuestLevels(q) : null;
 			if (q == null || q.collected || q.level == 0 || levels.Count == 0)
@@ -572,7 +581,7 @@ namespace StandInServer
 			if (slot < 0 || slot >= items.Length)
 				return Fail("no such item");
 			PlayerDailyStoreItem item = items[slot];
-			long unlockTier = unlockTiers != null && unlockTiers.Count > 0 ? unlockTiers[Math.Min(slot, unlockTiers.Count - 1)].GetValue<long>() : 0;
+			long unlockTier = unlockTiers != null && unlockTiers.Count > 0 ? Defs.AsLong(unlockTiers[Math.Min(slot, unlockTiers.Count - 1)], 0) : 0;
 			if (p.data.tier < unlockTier || (item.stockLimited && item.stockRemaining <= 0) || !Pay(p.data, item.currencyType, item.cost))
 				return Fail("cannot buy");
 			if (item.stockLimited) item.stockRemaining--;

@@ -84,7 +84,12 @@ namespace StandInServer
 		/// <summary>A number (or bool) field of a def, or def when it is missing (as a C# field default).</summary>
 		public static long Int(JsonNode node, string key, long def)
 		{
-			if (Get(node, key) is JsonValue val)
+			return AsLong(Get(node, key), def);
+		}
+
+		public static long AsLong(JsonNode node, long def)
+		{
+			if (node is JsonValue val)
 			{
 				if (val.TryGetValue(out long l)) return l;
 				if (val.TryGetValue(out double d)) return (long)d;
