@@ -454,10 +454,12 @@ namespace StandInServer
 			Balances(d, r);
 		}
 
-		/// <summary>A random enabled card of this rarity that arena tier has unlocked (no engines).</summary>
+		/// <summary>A random enabled card of this rarity whose arena (arenaUnlockId) tier has reached (no engines).</summary>
 		JsonObject RandomCardOfRarity(int rarity, int tier)
 		{
-			var pool = CardDefs.Where(c => Defs.Int(c, "rarity", 0) == rarity && Defs.Int(c, "cardType", 0) != E.CardEngine && Defs.Int(c, "unlockTier", 0) <= tier).ToList();
+			var arenas = defs.List("arenas", "arenas");
+			Func<JsonObject, long> unlockTier = c => Defs.Int(arenas.FirstOrDefault(a => Defs.Int(a, "id", 0) == Defs.Int(c, "arenaUnlockId", 0)), "tierNumber", 0);
+			var pool = CardDefs.Where(c => Defs.Int(c, "rarity", 0) == rarity && Defs.Int(c, "cardType", 0) != E.CardEngine && unlockTier(c) <= tier).ToList();
 			return pool.Count == 0 ? null : pool[random.Next(pool.Count)];
 		}
 
