@@ -81,8 +81,7 @@ namespace StandInServer
 			using (var web = new WebServer(webPort, matchPort, defs))
 			{
 				Console.WriteLine("stand-in server: web http://127.0.0.1:" + webPort + ", match 127.0.0.1:" + matchPort + ", defs " + defs);
-				// The match side (Match/) is started when it is built in.
-				Type.GetType("StandInServer.Match.MatchServer")?.GetMethod("Start")?.Invoke(null, new object[] { matchPort });
+				Match.MatchServer.Start(matchPort);
 				var quit = new ManualResetEventSlim();
 				Console.CancelKeyPress += (s, e) => { e.Cancel = true; quit.Set(); };
 				AppDomain.CurrentDomain.ProcessExit += (s, e) => quit.Set();
