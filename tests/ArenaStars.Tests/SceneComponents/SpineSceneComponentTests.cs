@@ -83,8 +83,9 @@ namespace ArenaStars.Tests.SceneComponents {
                 float speed = skeleton.state.TimeScale;
                 Assert.InRange(speed, 0.8f, 1.2f);
                 float start = skeleton.state.GetCurrent(0).TrackTime - PlayerLoop.fixedStep * speed;
-                Assert.InRange(start, 0f, 59f);
-                Assert.Equal(Math.Round(start), start, 3);
+                double whole = Math.Round(start);
+                Assert.InRange(whole, 0, 59);
+                Assert.Equal(whole, start, 3);
             }
             Assert.InRange(skeletons.Count(s => s.skeleton.FlipX), 1, 39);
         }
