@@ -39,8 +39,8 @@ namespace StandInServer
 				["player/upgradeCard"] = UpgradeCard,
 				["player/checkMatchResults"] = CheckMatchResults,
 				["player/abandonChest"] = AbandonChest,
-				["player/openChest"] = (req, p) => OpenChest(p, req["chestId"]?.GetValue<long>() ?? -1, Flag(req, "purchasedOpen"), false),
-				["player/rushChest"] = (req, p) => OpenChest(p, req["chestId"]?.GetValue<long>() ?? -1, true, true),
+				["player/openChest"] = (req, p) => OpenChest(p, Long(req, "chestId"), Flag(req, "purchasedOpen"), false),
+				["player/rushChest"] = (req, p) => OpenChest(p, Long(req, "chestId"), true, true),
 				["player/unlockChest"] = UnlockChest,
 				["player/openAllChests"] = OpenAllChests,
 				["player/collectDailyCrownsReward"] = CollectDailyCrownsReward,
@@ -112,19 +112,23 @@ namespace StandInServer
 
 		JsonObject Dispatch(string endpoint, JsonObject req)
 		{
+			// Before sign-in: no session needed.
 			switch (endpoint)
 			{
 				case "game/getServers": return GetServers();
 				case "game/startTutorial": return Ok(new { tutorialId = _players.NewTutorialId() });
 				case "android/checkForAccount": return CheckForAccount(req);
-				case "android/createPlayer": return CreatePlayer(req);
-				case "android/login": return Login(req);
+				case "android/createPlayer":
+				case "editor/createPlayer": return CreatePlayer(req);
+				case "android/login":
+				case "editor/login": return Login(req);
 				case "android/verifyPurchase": return VerifyPurchase(req);
 			}
+			// The signed-in player's endpoints: the session must match.
 			Func<JsonObject, Player, JsonObject> handler;
 			if (!_routes.TryGetValue(endpoint, out handler))
 				return null;
-			Player p = _players.ById((uint)(req["playerId"]?.GetValue<long>() ?? 0));
+			Player p = _players.ById((uint)Long(req, "playerId"));
 			if (p == null || p.data.authToken != Str(req, "authToken"))
 				return Base(new JsonObject { ["invalidSession"] = true }, false);
 			_players.RefreshTimers(p);
@@ -164,9 +168,14 @@ namespace StandInServer
 			return req[key] is JsonValue v && v.TryGetValue(out string s) ? s : null;
 		}
 
+		static long Long(JsonObject req, string key, long def = -1)
+		{
+			return Defs.AsLong(req[key], def);
+		}
+
 		static int Int(JsonObject req, string key, int def = -1)
 		{
-			return req[key] is JsonValue v && v.TryGetValue(out long l) ? (int)l : def;
+			return (int)Long(req, key, def);
 		}
 
 		static bool Flag(JsonObject req, string key)
@@ -271,11 +280,13 @@ namespace StandInServer
 		JsonObject SaveTeam(JsonObject req, Player p)
 		{
 			int index = Int(req, "teamIndex");
-			int[] equipped = (req["equippedCardsDefIds"] as JsonArray)?.Select(n => (int)n.GetValue<long>()).ToArray() ?? new int[0];
+			int[] equipped = (req["equippedCardsDefIds"] as JsonArray)?.Select(n => (int)Defs.AsLong(n, -1)).ToArray() ?? new int[0];
 			var team = new TeamInst { teamIndex = index, princessCardDefId = Int(req, "princessCardDefId"), engineCardDefId = Int(req, "engineCardDefId"), equippedCardsDefIds = equipped };
-			Func<int, bool> owns = id => p.data.cards.Any(c => c.cardDefId == id);
-			if (index < 0 || index >= Players.TEAM_COUNT || !owns(team.princessCardDefId) || (team.engineCardDefId != -1 && !owns(team.engineCardDefId))
-				|| !equipped.All(owns) || equipped.Distinct().Count() != equipped.Length)
+			// Every card owned and in its place: the hero as princess, an engine, troops and spells.
+			Func<int, int, bool> owns = (id, type) => p.data.cards.Any(c => c.cardDefId == id) && Defs.Int(_players.CardDef(id), "cardType", -1) == type;
+			Func<int, bool> fighter = id => owns(id, E.CardTroop) || owns(id, E.CardSpell);
+			if (index < 0 || index >= Players.TEAM_COUNT || !owns(team.princessCardDefId, E.CardHero) || (team.engineCardDefId != -1 && !owns(team.engineCardDefId, E.CardEngine))
+				|| !equipped.All(fighter) || equipped.Distinct().Count() != equipped.Length)
 				return Fail("invalid team");
 			p.data.teams.RemoveAll(t => t.teamIndex == index);
 			p.data.teams.Add(team);
@@ -357,7 +368,7 @@ namespace StandInServer
 
 		JsonObject UnlockChest(JsonObject req, Player p)
 		{
-			ChestInst chest = ReadyChest(p, req["chestId"]?.GetValue<long>() ?? -1);
+			ChestInst chest = ReadyChest(p, Long(req, "chestId"));
 			int now = _players.Now;
 			// One chest unlocks at a time; a chest's timer starts once.
 			if (chest == null || chest.openedAfterUnixTime != 0 || p.data.chests.Any(c => c.openedAfterUnixTime > now))
@@ -435,15 +446,22 @@ namespace StandInServer
 			if (result.outcome > 0)
 			{
 				d.wins++;
-				if (d.tier == 0) d.trainingBattlesWon++;
+				bool training = d.tier == 0;
+				if (training) d.trainingBattlesWon++;
+				// The first training win gives the tutorial chest; a training win after it (or with no
+				// such chest in the defs) moves the player on to the first arena.
+				bool tutorialChest = training && d.trainingBattlesWon == 1 && _players.ChestDef(Players.FIRST_CHEST_DEF_ID) != null;
+				if (training && !tutorialChest)
+					_players.LeaveTraining(d);
 				gold = _players.random.Next((int)Defs.Int(arena, "goldWinMin", 0), (int)Defs.Int(arena, "goldWinMax", 0) + 1);
 				d.softCurrency += gold;
 				d.trophies += TROPHIES_PER_WIN;
 				// A win earns the next chest of the cycle (the chests not sold in the store) when a slot is free.
-				var cycle = _players.ChestDefs.Where(c => Defs.Int(c, "cost", 0) == 0).ToList();
-				if (d.chests.Count < Players.MAX_CHEST_SLOTS && cycle.Count > 0)
+				var cycle = _players.ChestDefs.Where(c => Defs.Int(c, "cost", 0) == 0 && Defs.Int(c, "id", 0) != Players.FIRST_CHEST_DEF_ID).ToList();
+				if (d.chests.Count < Players.MAX_CHEST_SLOTS && (cycle.Count > 0 || tutorialChest))
 				{
-					var chest = new ChestInst { id = _players.NewChestId(), chestDefId = (int)Defs.Int(cycle[(d.wins - 1) % cycle.Count], "id", 0), tier = d.tier };
+					int chestDefId = tutorialChest ? Players.FIRST_CHEST_DEF_ID : (int)Defs.Int(cycle[(d.wins - 1) % cycle.Count], "id", 0);
+					var chest = new ChestInst { id = _players.NewChestId(), chestDefId = chestDefId, tier = d.tier };
 					d.chests.Add(chest);
 					newChestId = chest.id;
 				}
@@ -494,7 +512,7 @@ namespace StandInServer
 
 		JsonObject CollectQuestReward(JsonObject req, Player p)
 		{
-			long id = req["questId"]?.GetValue<long>() ?? -1;
+			long id = Long(req, "questId");
 			PlayerQuestInst q = p.data.quests.FirstOrDefault(x => x.id == id);
 			var levels = q != null ? _players.QuestLevels(q) : null;
 			if (q == null || q.collected || q.level == 0 || levels.Count == 0)
@@ -563,7 +581,7 @@ namespace StandInServer
 			if (slot < 0 || slot >= items.Length)
 				return Fail("no such item");
 			PlayerDailyStoreItem item = items[slot];
-			long unlockTier = unlockTiers != null && unlockTiers.Count > 0 ? unlockTiers[Math.Min(slot, unlockTiers.Count - 1)].GetValue<long>() : 0;
+			long unlockTier = unlockTiers != null && unlockTiers.Count > 0 ? Defs.AsLong(unlockTiers[Math.Min(slot, unlockTiers.Count - 1)], 0) : 0;
 			if (p.data.tier < unlockTier || (item.stockLimited && item.stockRemaining <= 0) || !Pay(p.data, item.currencyType, item.cost))
 				return Fail("cannot buy");
 			if (item.stockLimited) item.stockRemaining--;
@@ -595,7 +613,7 @@ namespace StandInServer
 			JsonObject reward = rewards[Math.Min(ad.rewardIndex, rewards.Count - 1)];
 			int currency = (int)Defs.Int(reward, "currency", E.CurrencySoft);
 			var r = new RewardData();
-			_players.Grant(p.data, new RewardInst { rewardType = currency == E.CurrencyHard ? E.RewardHard : E.RewardSoft, amount = (int)Defs.Int(reward, "amount", 0) }, r);
+			_players.Grant(p.data, new RewardInst { rewardType = currency == E.CurrencyHard ? E.RewardHard : E.RewardSoft, amount = (int)(Defs.Int(reward, "amount", 0) + Defs.Int(reward, "growthPerTier", 0) * Math.Max(0, p.data.tier)) }, r);
 			ad.rewardIndex++;
 			ad.rewardsLeft--;
 			ad.nextDatetimeUNIX = _players.Now;
