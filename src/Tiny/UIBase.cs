@@ -158,24 +158,18 @@ public class UIBase : MonoBehaviour
 
 	#region Transition helpers
 
-	public IEnumerator FadeInCR(UIWidget widget, float to = 1f, float from = 0f, Action onFinished = null)
+	// A fade or move of a part the prefab lacks still takes its time, so the transition keeps its
+	// pace.
+
+	public IEnumerator FadeInCR(UIRect rect, float to = 1f, float from = 0f, Action onFinished = null)
 	{
-		return TinyCR.Fade(a => widget.alpha = a, from, to, windowTransSpeed, TinyUI.curves.transIn, 0f, onFinished);
+		return TinyCR.Fade(a => { if (rect != null) rect.alpha = a; }, from, to, windowTransSpeed, TinyUI.curves.transIn, 0f, onFinished);
 	}
 
-	public IEnumerator FadeInCR(UIPanel panel, float to = 1f, float from = 0f, Action onFinished = null)
+	public IEnumerator FadeOutCR(UIRect rect, float to = 0f, Action onFinished = null)
 	{
-		return TinyCR.Fade(a => panel.alpha = a, from, to, windowTransSpeed, TinyUI.curves.transIn, 0f, onFinished);
-	}
-
-	public IEnumerator FadeOutCR(UIWidget widget, float to = 0f, Action onFinished = null)
-	{
-		return TinyCR.Fade(a => widget.alpha = a, widget.alpha, to, windowTransSpeed, TinyUI.curves.transOut, 0f, onFinished);
-	}
-
-	public IEnumerator FadeOutCR(UIPanel panel, float to = 0f, Action onFinished = null)
-	{
-		return TinyCR.Fade(a => panel.alpha = a, panel.alpha, to, windowTransSpeed, TinyUI.curves.transOut, 0f, onFinished);
+		float from = rect != null ? rect.alpha : 1f;
+		return TinyCR.Fade(a => { if (rect != null) rect.alpha = a; }, from, to, windowTransSpeed, TinyUI.curves.transOut, 0f, onFinished);
 	}
 
 	/// <summary>
@@ -183,6 +177,10 @@ public class UIBase : MonoBehaviour
 	/// </summary>
 	public IEnumerator MoveInCR(Transform t)
 	{
+		if (t == null)
+		{
+			return TinyCR.Fade(a => { }, 0f, 1f, windowTransSpeed);
+		}
 		Vector3 home = MovedHome(t);
 		Vector3 hidden = home.AddY(-TinyUI.cachedSize.y);
 		return TinyCR.Move(t, hidden, home, windowTransSpeed, TinyUI.curves.transIn);
@@ -193,6 +191,10 @@ public class UIBase : MonoBehaviour
 	/// </summary>
 	public IEnumerator MoveOutCR(Transform t)
 	{
+		if (t == null)
+		{
+			return TinyCR.Fade(a => { }, 0f, 1f, windowTransSpeed);
+		}
 		Vector3 home = MovedHome(t);
 		Vector3 hidden = home.AddY(-TinyUI.cachedSize.y);
 		return TinyCR.Move(t, t.localPosition, hidden, windowTransSpeed, TinyUI.curves.transOut);
