@@ -12,8 +12,8 @@ public enum eAssetBundleType
 }
 
 /// <summary>
-/// Loads resources by path, once each. A component type is loaded as the prefab at the path and
-/// answered as that prefab's component. Bundled assets come from the asset bundles kept in the
+/// Loads resources by path, once each (a component type answers the component on the root of the
+/// prefab at the path). Bundled assets come from the asset bundles kept in the
 /// platform's bundle cache, once LoadInBundlesCR has loaded them.
 /// </summary>
 public static class TinyRes
@@ -35,16 +35,7 @@ public static class TinyRes
 		{
 			return cached as T;
 		}
-		T res;
-		if (typeof(Component).IsAssignableFrom(typeof(T)))
-		{
-			GameObject prefab = Resources.Load<GameObject>(path);
-			res = prefab != null ? prefab.GetComponent(typeof(T)) as T : null;
-		}
-		else
-		{
-			res = Resources.Load<T>(path);
-		}
+		T res = Resources.Load<T>(path);
 		if (res == null)
 		{
 			Debug.LogWarning("[TinyRes] Missing resource " + path + " (" + typeof(T).Name + ")");
@@ -61,11 +52,6 @@ public static class TinyRes
 		{
 			Debug.LogError("[TinyRes] Bundle " + bundleType + " is not loaded, cannot load " + name);
 			return null;
-		}
-		if (typeof(Component).IsAssignableFrom(typeof(T)))
-		{
-			GameObject prefab = bundle.LoadAsset<GameObject>(name);
-			return prefab != null ? prefab.GetComponent(typeof(T)) as T : null;
 		}
 		return bundle.LoadAsset<T>(name);
 	}
