@@ -237,7 +237,8 @@ namespace PRIDALIN.ArenaStars
     }
 
     /// <summary>
-    /// The shuffled loading tips left for the player's arena tier
+    /// The loading tips still to show, kept in the local settings; refilled when the player's
+    /// arena tier changes or they run out.
     /// </summary>
     [Serializable]
     public class TipData
