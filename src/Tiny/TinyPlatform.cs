@@ -68,11 +68,6 @@ public static class TinyPlatform
 		get { return Application.persistentDataPath + "/platform.dat"; }
 	}
 
-	public static string BundleCachePath
-	{
-		get { return Application.persistentDataPath + "/bundles"; }
-	}
-
 	/// <summary>
 	/// Picks the platform and reads the save file (null when this device has none yet).
 	/// </summary>
@@ -192,7 +187,7 @@ public static class TinyPlatform
 	/// </summary>
 	public static void InitBundleCache()
 	{
-		Directory.CreateDirectory(BundleCachePath);
+		Directory.CreateDirectory(TinyRes.BundleCachePath);
 	}
 }
 

@@ -21,6 +21,14 @@ public static class TinyRes
 	static readonly Dictionary<string, UnityEngine.Object> _cache = new Dictionary<string, UnityEngine.Object>();
 	static readonly Dictionary<eAssetBundleType, AssetBundle> _bundles = new Dictionary<eAssetBundleType, AssetBundle>();
 
+	/// <summary>
+	/// Where downloaded bundles are kept on the device.
+	/// </summary>
+	public static string BundleCachePath
+	{
+		get { return Application.persistentDataPath + "/bundles"; }
+	}
+
 	public static void Initialize()
 	{
 		_cache.Clear();
@@ -65,7 +73,7 @@ public static class TinyRes
 		{
 			if (!_bundles.ContainsKey(bundleType))
 			{
-				AssetBundleCreateRequest request = AssetBundle.LoadFromFileAsync(TinyPlatform.BundleCachePath + "/" + bundleType);
+				AssetBundleCreateRequest request = AssetBundle.LoadFromFileAsync(BundleCachePath + "/" + bundleType);
 				yield return request;
 				if (request.assetBundle == null)
 				{
