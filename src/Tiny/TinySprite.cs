@@ -62,20 +62,23 @@ public class TinySprite
 		return sprites;
 	}
 
-	public void Highlight(HighlightArgs args, Action onFinished = null, float startDelay = 0f)
+	/// <summary>
+	/// Starts the highlight (a new one replaces one running); the coroutine ends with it.
+	/// </summary>
+	public Coroutine Highlight(HighlightArgs args, Action onFinished = null, float startDelay = 0f)
 	{
 		if (args == null)
 		{
-			return;
+			return null;
 		}
-		Highlight(args.color, args.highlightMax, args.time, args.curve, onFinished, startDelay);
+		return Highlight(args.color, args.highlightMax, args.time, args.curve, onFinished, startDelay);
 	}
 
-	public void Highlight(Color color, float highlightMax, float time, AnimationCurve curve = null, Action onFinished = null, float startDelay = 0f)
+	public Coroutine Highlight(Color color, float highlightMax, float time, AnimationCurve curve = null, Action onFinished = null, float startDelay = 0f)
 	{
 		if (widget == null)
 		{
-			return;
+			return null;
 		}
 		if (_highlightCR != null)
 		{
@@ -86,6 +89,7 @@ public class TinySprite
 			_baseColor = widget.color;
 		}
 		_highlightCR = MonoBehaviorUtility.StartCR(HighlightCR(color, highlightMax, time, curve, onFinished, startDelay));
+		return _highlightCR;
 	}
 
 	IEnumerator HighlightCR(Color color, float highlightMax, float time, AnimationCurve curve, Action onFinished, float startDelay)

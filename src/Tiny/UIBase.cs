@@ -19,6 +19,14 @@ public class UIBase : MonoBehaviour
 		public const DisplayState Active = DisplayState.Focused;
 	}
 
+	public static class States
+	{
+		/// <summary>
+		/// Done opening and shown on top.
+		/// </summary>
+		public const DisplayState done = DisplayState.Focused;
+	}
+
 	[NonSerialized] public DisplayState state = DisplayState.Hidden;
 	[NonSerialized] public bool hasFocus;
 	[NonSerialized] public bool inServerRequest;
