@@ -3,18 +3,12 @@ using System;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public sealed class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000f;
-		public float depth;
-		public int cullingMask = -1;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+		public float nearClipPlane = 0.3f;
 
 		public int pixelWidth => Screen.width;
 		public int pixelHeight => Screen.height;
@@ -30,7 +24,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public static Camera[] allCameras => Array.ConvertAll(Object.FindObjectsOfType(typeof(Camera)), o => (Camera)o);
 
 		float HalfHeightAt(float z) => orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * z;
 
@@ -49,16 +42,11 @@ namespace UnityEngine
 			var local = new Vector3((v.x - 0.5f) * 2f * h * aspect, (v.y - 0.5f) * 2f * h, v.z);
 			return t.position + t.rotation * local;
 		}
-		public Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-		public Vector3 ScreenToViewportPoint(Vector3 s) => new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z);
-		public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
-		public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(ScreenToViewportPoint(s));
-
-		public Ray ViewportPointToRay(Vector3 v)
+		// From the near plane through the screen point.
+		public Ray ScreenPointToRay(Vector3 s)
 		{
-			var near = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
+			var near = ViewportToWorldPoint(new Vector3(s.x / pixelWidth, s.y / pixelHeight, nearClipPlane));
 			return orthographic ? new Ray(near, transform.forward) : new Ray(near, near - transform.position);
 		}
-		public Ray ScreenPointToRay(Vector3 s) => ViewportPointToRay(ScreenToViewportPoint(s));
 	}
 }

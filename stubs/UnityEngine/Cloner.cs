@@ -49,7 +49,7 @@ namespace UnityEngine
 
 		static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
 		{
-			var g = new GameObject(src.name) { tag = src.tag, layer = src.layer };
+			var g = new GameObject(src.name) { tag = src.tag };
 			if (!src.activeSelf) g.SetActive(false);
 			map[src] = g;
 			var st = src.transformRef;

@@ -8,7 +8,6 @@ namespace UnityEngine
 	public struct Keyframe
 	{
 		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
 		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
 
@@ -18,25 +17,13 @@ namespace UnityEngine
 		[SerializeField] List<Keyframe> m_Keys = new List<Keyframe>();
 
 		public AnimationCurve() { }
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-		public Keyframe[] keys
+		public AnimationCurve(params Keyframe[] keys)
 		{
-			get => m_Keys.ToArray();
-			set { m_Keys = new List<Keyframe>(value ?? new Keyframe[0]); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
+			m_Keys = new List<Keyframe>(keys);
+			m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
 		}
+
 		public int length => m_Keys.Count;
-		public Keyframe this[int index] => m_Keys[index];
-
-		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-		public int AddKey(Keyframe key)
-		{
-			if (m_Keys.Exists(k => k.time == key.time)) return -1;
-			int i = m_Keys.FindIndex(k => k.time > key.time);
-			if (i < 0) i = m_Keys.Count;
-			m_Keys.Insert(i, key);
-			return i;
-		}
 
 		// Cubic Hermite between neighbouring keys; clamped to the end keys outside their range.
 		public float Evaluate(float time)
@@ -80,22 +67,15 @@ namespace UnityEngine
 		public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
 	}
 
-	public enum GradientMode { Blend, Fixed }
-
 	[Serializable]
 	public class Gradient
 	{
 		[SerializeField] GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
 		[SerializeField] GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-		public GradientMode mode = GradientMode.Blend;
-
-		public GradientColorKey[] colorKeys { get => (GradientColorKey[])m_ColorKeys.Clone(); set => m_ColorKeys = Sorted(value, k => k.time); }
-		public GradientAlphaKey[] alphaKeys { get => (GradientAlphaKey[])m_AlphaKeys.Clone(); set => m_AlphaKeys = Sorted(value, k => k.time); }
-
 		public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
 		{
-			this.colorKeys = colorKeys;
-			this.alphaKeys = alphaKeys;
+			m_ColorKeys = Sorted(colorKeys, k => k.time);
+			m_AlphaKeys = Sorted(alphaKeys, k => k.time);
 		}
 
 		static T[] Sorted<T>(T[] keys, Func<T, float> time)
@@ -111,19 +91,16 @@ namespace UnityEngine
 			if (m_ColorKeys.Length > 0)
 			{
 				int i = Segment(m_ColorKeys.Length, k => m_ColorKeys[k].time, time, out float f);
-				c = i + 1 < m_ColorKeys.Length && mode == GradientMode.Blend ? Color.Lerp(m_ColorKeys[i].color, m_ColorKeys[i + 1].color, f) : m_ColorKeys[Pick(i, f, m_ColorKeys.Length)].color;
+				c = i + 1 < m_ColorKeys.Length ? Color.Lerp(m_ColorKeys[i].color, m_ColorKeys[i + 1].color, f) : m_ColorKeys[i].color;
 			}
 			float a = 1f;
 			if (m_AlphaKeys.Length > 0)
 			{
 				int i = Segment(m_AlphaKeys.Length, k => m_AlphaKeys[k].time, time, out float f);
-				a = i + 1 < m_AlphaKeys.Length && mode == GradientMode.Blend ? Mathf.Lerp(m_AlphaKeys[i].alpha, m_AlphaKeys[i + 1].alpha, f) : m_AlphaKeys[Pick(i, f, m_AlphaKeys.Length)].alpha;
+				a = i + 1 < m_AlphaKeys.Length ? Mathf.Lerp(m_AlphaKeys[i].alpha, m_AlphaKeys[i + 1].alpha, f) : m_AlphaKeys[i].alpha;
 			}
 			return new Color(c.r, c.g, c.b, a);
 		}
-
-		// Fixed mode takes the key at or after the time.
-		static int Pick(int i, float f, int n) => f > 0f && i + 1 < n ? i + 1 : i;
 
 		// Index of the key at or before the time, and how far toward the next key the time lies.
 		static int Segment(int n, Func<int, float> time, float t, out float f)

@@ -1,7 +1,6 @@
 // Part of the stand-in for Unity's engine: GameObject, its components and active state.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -15,7 +14,6 @@ namespace UnityEngine
 		// Prefabs and objects under construction: no messages, not in the scene.
 		internal bool isAsset;
 		public string tag = "Untagged";
-		public int layer;
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
@@ -40,7 +38,6 @@ namespace UnityEngine
 				return true;
 			}
 		}
-		public bool isStatic { get; set; }
 
 		public void SetActive(bool value)
 		{
@@ -63,8 +60,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (rt != null && GetComponent(rt) == null) AddComponent(rt);
+				if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
 			if (typeof(Transform).IsAssignableFrom(type))
 			{
 				if (type.IsInstanceOfType(transformRef)) return transformRef;
@@ -104,55 +100,18 @@ namespace UnityEngine
 			foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
 			return null;
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (var c in components) if (c.GetType().Name == type && !c.destroyed) return c;
-			return null;
-		}
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-		public T[] GetComponents<T>() { var l = new List<T>(); GetComponents(l); return l.ToArray(); }
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			foreach (var c in components) if (c is T t && !c.destroyed) results.Add(t);
-		}
-		public Component[] GetComponents(Type type)
-		{
-			var l = new List<Component>();
-			foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) l.Add(c);
-			return l.ToArray();
-		}
 
-		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-		public T GetComponentInChildren<T>(bool includeInactive)
+		public T GetComponentInChildren<T>()
 		{
 			var l = new List<T>();
-			Collect(transformRef, includeInactive, l, true);
+			Collect(transformRef, false, l, true);
 			return l.Count > 0 ? l[0] : default;
-		}
-		public Component GetComponentInChildren(Type type, bool includeInactive = false)
-		{
-			var l = new List<Component>();
-			CollectType(transformRef, type, includeInactive, l);
-			return l.Count > 0 ? l[0] : null;
 		}
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			var l = new List<T>();
 			Collect(transformRef, includeInactive, l, false);
-			return l.ToArray();
-		}
-		public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			Collect(transformRef, includeInactive, results, false);
-		}
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			var l = new List<Component>();
-			CollectType(transformRef, type, includeInactive, l);
 			return l.ToArray();
 		}
 
@@ -168,12 +127,6 @@ namespace UnityEngine
 				if (firstOnly && into.Count > 0) return;
 			}
 		}
-		static void CollectType(Transform t, Type type, bool includeInactive, List<Component> into)
-		{
-			if (!includeInactive && !t.gameObjectRef.activeInHierarchy) return;
-			foreach (var c in t.gameObjectRef.components) if (type.IsInstanceOfType(c) && !c.destroyed) into.Add(c);
-			foreach (var ch in t.children.ToArray()) CollectType(ch, type, includeInactive, into);
-		}
 
 		public T GetComponentInParent<T>()
 		{
@@ -184,14 +137,6 @@ namespace UnityEngine
 				if (c != null) return c;
 			}
 			return default;
-		}
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var l = new List<T>();
-			for (var t = transformRef; t != null; t = t.parentRef)
-				if (includeInactive || t.gameObjectRef.activeInHierarchy)
-					foreach (var c in t.gameObjectRef.components) if (c is T x && !c.destroyed) l.Add(x);
-			return l.ToArray();
 		}
 
 		public bool CompareTag(string t) => tag == t;
@@ -208,27 +153,5 @@ namespace UnityEngine
 				Debug.LogError($"SendMessage {methodName} has no receiver!");
 		}
 		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (var t in transformRef.AllBelow()) t.gameObjectRef.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (var t = transformRef; t != null; t = t.parentRef) t.gameObjectRef.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-
-		public static GameObject Find(string name)
-		{
-			foreach (var g in PlayerLoop.AllGameObjects)
-				if (g.activeInHierarchy && g.name == name) return g;
-			return null;
-		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (var g in PlayerLoop.AllGameObjects)
-				if (g.activeInHierarchy && g.tag == tag) return g;
-			return null;
-		}
 	}
 }

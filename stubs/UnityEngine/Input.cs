@@ -3,14 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum KeyCode
-	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-		Mouse0 = 323, Mouse1, Mouse2,
-	}
+	public enum KeyCode { None = 0, Escape = 27, Space = 32 }
 
 	public static class Input
 	{
@@ -23,14 +16,9 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) => button == 0 && held;
 		public static bool GetMouseButtonDown(int button) => button == 0 && down;
 		public static bool GetMouseButtonUp(int button) => button == 0 && up;
-		public static bool GetKey(KeyCode key) => keysHeld.Contains(key) || keysDown.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
 		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
-		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-		public static bool anyKeyDown => down || keysDown.Count > 0;
-		public static bool anyKey => held || keysHeld.Count > 0;
-		public static bool multiTouchEnabled { get; set; }
 
 		static readonly Queue<Vector2> touches = new Queue<Vector2>();
 		static readonly Queue<KeyCode> presses = new Queue<KeyCode>();

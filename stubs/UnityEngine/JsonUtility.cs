@@ -68,25 +68,13 @@ namespace UnityEngine
 			NullValueHandling = NullValueHandling.Include,
 		};
 
-		public static string ToJson(object obj) => ToJson(obj, false);
-		public static string ToJson(object obj, bool prettyPrint)
-		{
-			if (obj == null) return "";
-			return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
-		}
+		public static string ToJson(object obj) => obj == null ? "" : JsonConvert.SerializeObject(obj, Formatting.None, settings);
 
 		public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
 		public static object FromJson(string json, Type type)
 		{
 			if (string.IsNullOrWhiteSpace(json)) return null;
 			try { return JsonConvert.DeserializeObject(json, type, settings); }
-			catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
-		}
-
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			if (string.IsNullOrWhiteSpace(json) || objectToOverwrite == null) return;
-			try { JsonConvert.PopulateObject(json, objectToOverwrite, settings); }
 			catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
 		}
 	}

@@ -3,44 +3,34 @@ using System;
 
 namespace UnityEngine
 {
-	public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
-	public enum ParticleSystemGradientMode { Color, Gradient, TwoColors, TwoGradients, RandomColor }
-	public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
-
 	[Serializable]
 	public struct MinMaxCurve
 	{
-		public ParticleSystemCurveMode mode;
-		public float constantMin, constantMax;
-		public float constant { get => constantMax; set { constantMax = value; mode = ParticleSystemCurveMode.Constant; } }
-		public MinMaxCurve(float constant) { mode = ParticleSystemCurveMode.Constant; constantMin = 0f; constantMax = constant; }
-		public MinMaxCurve(float min, float max) { mode = ParticleSystemCurveMode.TwoConstants; constantMin = min; constantMax = max; }
+		public float constant;
+		public MinMaxCurve(float constant) { this.constant = constant; }
 		public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
 	}
 
 	[Serializable]
 	public struct MinMaxGradient
 	{
-		public ParticleSystemGradientMode mode;
 		public Color colorMin, colorMax;
-		public Gradient gradientMin, gradientMax;
-		public Color color { get => colorMax; set { colorMax = value; mode = ParticleSystemGradientMode.Color; } }
-		public Gradient gradient { get => gradientMax; set { gradientMax = value; mode = ParticleSystemGradientMode.Gradient; } }
-		public MinMaxGradient(Color color) : this() { mode = ParticleSystemGradientMode.Color; colorMin = colorMax = color; }
-		public MinMaxGradient(Color min, Color max) : this() { mode = ParticleSystemGradientMode.TwoColors; colorMin = min; colorMax = max; }
-		public MinMaxGradient(Gradient gradient) : this() { mode = ParticleSystemGradientMode.Gradient; gradientMax = gradient; }
+		public Gradient gradient;
+		public Color color { get => colorMax; set => colorMin = colorMax = value; }
+		public MinMaxGradient(Color color) : this() { colorMin = colorMax = color; }
+		public MinMaxGradient(Gradient gradient) : this() { this.gradient = gradient; }
 		public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
 		public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
 	}
 
 	public sealed class ParticleSystem : Component
 	{
-		// Module state, kept on the system; the module structs are views onto it like Unity's.
-		float duration = 5f, startLifetimeValue = 5f;
-		bool looping = true, playOnAwakeFlag = true, emissionOn = true, colorOverLifetimeOn;
+		// Module state, kept on the system; the module structs are views onto it, like Unity's.
+		float duration = 5f, startLifetime = 5f;
+		bool looping = true, playOnAwake = true, emissionOn = true;
 		MinMaxGradient startColorValue = new MinMaxGradient(Color.white);
 		MinMaxGradient colorOverLifetimeValue = new MinMaxGradient(new Gradient());
-		MinMaxCurve rateOverTimeValue = 10f, rateOverDistanceValue = 0f;
+		MinMaxCurve rateOverDistanceValue = 0f;
 
 		[NonSerialized] bool played, playing;
 		[NonSerialized] float startTime, stopTime = float.PositiveInfinity, emissionOffAt = float.PositiveInfinity, clearedAt = float.NegativeInfinity;
@@ -49,10 +39,7 @@ namespace UnityEngine
 		{
 			readonly ParticleSystem ps;
 			internal MainModule(ParticleSystem ps) { this.ps = ps; }
-			public float duration { get => ps.duration; set => ps.duration = value; }
 			public bool loop { get => ps.looping; set => ps.looping = value; }
-			public bool playOnAwake { get => ps.playOnAwakeFlag; set => ps.playOnAwakeFlag = value; }
-			public MinMaxCurve startLifetime { get => ps.startLifetimeValue; set => ps.startLifetimeValue = value.constantMax; }
 			public MinMaxGradient startColor { get => ps.startColorValue; set => ps.startColorValue = value; }
 		}
 
@@ -60,6 +47,7 @@ namespace UnityEngine
 		{
 			readonly ParticleSystem ps;
 			internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
+			// Switching emission off ends emission now; particles already out live on.
 			public bool enabled
 			{
 				get => ps.emissionOn;
@@ -70,7 +58,6 @@ namespace UnityEngine
 					ps.emissionOffAt = value ? float.PositiveInfinity : Time.time;
 				}
 			}
-			public MinMaxCurve rateOverTime { get => ps.rateOverTimeValue; set => ps.rateOverTimeValue = value; }
 			public MinMaxCurve rateOverDistance { get => ps.rateOverDistanceValue; set => ps.rateOverDistanceValue = value; }
 		}
 
@@ -78,7 +65,6 @@ namespace UnityEngine
 		{
 			readonly ParticleSystem ps;
 			internal ColorOverLifetimeModule(ParticleSystem ps) { this.ps = ps; }
-			public bool enabled { get => ps.colorOverLifetimeOn; set => ps.colorOverLifetimeOn = value; }
 			public MinMaxGradient color { get => ps.colorOverLifetimeValue; set => ps.colorOverLifetimeValue = value; }
 		}
 
@@ -86,8 +72,9 @@ namespace UnityEngine
 		public EmissionModule emission => new EmissionModule(this);
 		public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule(this);
 
-		internal override void EngineActivated() { if (playOnAwakeFlag) Play(false); }
-		internal override void EngineDeactivated() { Stop(false, ParticleSystemStopBehavior.StopEmittingAndClear); }
+		// Plays when its object turns on; turning off stops and clears it.
+		internal override void EngineActivated() { if (playOnAwake) Play(); }
+		internal override void EngineDeactivated() { Stop(); clearedAt = Time.time; }
 
 		// Emission ends at the first of: the end of a non-looping run, Stop, emission switched off.
 		float EmitEnd()
@@ -100,56 +87,36 @@ namespace UnityEngine
 			if (!played) return false;
 			float now = Time.time, end = EmitEnd();
 			if (now < end) return true;
-			return end > clearedAt && now < end + startLifetimeValue;
+			return end > clearedAt && now < end + startLifetime;
 		}
 
 		public bool isPlaying => playing && AliveSelf();
-		public bool isEmitting => playing && Time.time < EmitEnd();
-		public bool isStopped => !AliveSelf();
 
-		public bool IsAlive() => IsAlive(true);
-		public bool IsAlive(bool withChildren)
+		// Still emitting, or particles still alive, here or in a child system.
+		public bool IsAlive()
 		{
-			if (AliveSelf()) return true;
-			if (withChildren)
-				foreach (var ps in GetComponentsInChildren<ParticleSystem>())
-					if (ps != this && ps.AliveSelf()) return true;
+			foreach (var ps in GetComponentsInChildren<ParticleSystem>(true))
+				if (ps.AliveSelf()) return true;
 			return false;
 		}
 
-		public void Play() => Play(true);
-		public void Play(bool withChildren)
+		void Play()
 		{
-			if (!playing || Time.time >= EmitEnd())
+			if (playing && Time.time < EmitEnd()) return;
+			played = playing = true;
+			startTime = Time.time;
+			stopTime = float.PositiveInfinity;
+			if (emissionOn) emissionOffAt = float.PositiveInfinity;
+		}
+
+		// Stops emitting, here and in child systems; particles already out live on.
+		public void Stop()
+		{
+			foreach (var ps in GetComponentsInChildren<ParticleSystem>(true))
 			{
-				played = playing = true;
-				startTime = Time.time;
-				stopTime = float.PositiveInfinity;
-				if (emissionOn) emissionOffAt = float.PositiveInfinity;
+				if (ps.playing) ps.stopTime = Math.Min(Time.time, ps.EmitEnd());
+				ps.playing = false;
 			}
-			if (withChildren) foreach (var ps in Children()) ps.Play(false);
-		}
-
-		public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);
-		public void Stop(bool withChildren) => Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
-		public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
-		{
-			if (playing) stopTime = Math.Min(Time.time, EmitEnd());
-			playing = false;
-			if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) clearedAt = Time.time;
-			if (withChildren) foreach (var ps in Children()) ps.Stop(false, stopBehavior);
-		}
-
-		public void Clear() => Clear(true);
-		public void Clear(bool withChildren)
-		{
-			clearedAt = Time.time;
-			if (withChildren) foreach (var ps in Children()) ps.Clear(false);
-		}
-
-		System.Collections.Generic.IEnumerable<ParticleSystem> Children()
-		{
-			foreach (var ps in GetComponentsInChildren<ParticleSystem>(true)) if (ps != this) yield return ps;
 		}
 	}
 

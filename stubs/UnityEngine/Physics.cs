@@ -26,9 +26,6 @@ namespace UnityEngine
 		}
 		public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
 		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-		public void Expand(float amount) => extents += Vector3.one * (amount * 0.5f);
-		public void Expand(Vector3 amount) => extents += amount * 0.5f;
-		public Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
 
 		// Slab test; distance along the ray to where it enters the box.
 		public bool IntersectRay(Ray ray, out float distance)
@@ -49,7 +46,6 @@ namespace UnityEngine
 			distance = Math.Max(tmin, 0f);
 			return true;
 		}
-		public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
 		public override string ToString() => $"Center: {center}, Extents: {extents}";
 	}
 
@@ -65,16 +61,13 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Vector3 point;
-		public Vector3 normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform => collider != null ? collider.transform : null;
 	}
 
 	public abstract class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 		internal abstract Bounds LocalBounds { get; }
 		// World box around the collider's local box.
 		public Bounds bounds
@@ -91,24 +84,15 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class BoxCollider : Collider
-	{
-		public Vector3 center;
-		public Vector3 size = Vector3.one;
-		internal override Bounds LocalBounds => new Bounds(center, size);
-	}
-
 	public sealed class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex;
 		internal override Bounds LocalBounds => sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.zero);
 	}
 
 	public abstract class Collider2D : Behaviour
 	{
 		public Vector2 offset;
-		public bool isTrigger;
 		internal abstract Vector2 LocalSize { get; }
 		public Bounds bounds
 		{
@@ -118,40 +102,34 @@ namespace UnityEngine
 				return new Bounds(transform.TransformPoint(offset), new Vector3(Math.Abs(s.x), Math.Abs(s.y), 0));
 			}
 		}
-		public bool OverlapPoint(Vector2 point)
-		{
-			var b = bounds;
-			return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
-		}
 	}
 
 	public sealed class BoxCollider2D : Collider2D
 	{
-		public Vector2 size = Vector2.one;
+		public Vector2 size = new Vector2(1f, 1f);
 		internal override Vector2 LocalSize => size;
 	}
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = -5;
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		// The nearest enabled collider box on an active object that the ray meets within maxDistance.
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = default;
 			bool found = false;
 			foreach (var g in PlayerLoop.AllGameObjects)
 			{
-				if (!g.activeInHierarchy || (layerMask & (1 << g.layer)) == 0) continue;
-				foreach (var c in g.GetComponents<Collider>())
+				if (!g.activeInHierarchy) continue;
+				foreach (var c in g.components)
 				{
-					if (!c.enabled || !c.bounds.IntersectRay(ray, out float d) || d > maxDistance) continue;
+					if (!(c is Collider col) || c.destroyed || !col.enabled) continue;
+					if (!col.bounds.IntersectRay(ray, out float d) || d > maxDistance) continue;
 					if (found && d >= hitInfo.distance) continue;
 					found = true;
-					hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = c, normal = -ray.direction };
+					hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = col };
 				}
 			}
 			return found;
 		}
-		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(ray, out _, maxDistance, layerMask);
 	}
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
 		public static int width { get; private set; } = 720;
 		public static int height { get; private set; } = 1280;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static float dpi => 320f;
 		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 	}
 
@@ -28,16 +27,10 @@ namespace UnityEngine
 		Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-
 	public static class Application
 	{
 		public static bool isEditor => false;
 		public static bool isPlaying => true;
-		public static bool isMobilePlatform => true;
-		public static RuntimePlatform platform => RuntimePlatform.Android;
-		public static int targetFrameRate { get; set; } = -1;
-		public static string version => "1.0";
 
 		// The language of this machine's user interface culture; English when it has none.
 		public static SystemLanguage systemLanguage

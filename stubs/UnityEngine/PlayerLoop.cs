@@ -10,15 +10,13 @@ namespace UnityEngine
 	public static class PlayerLoop
 	{
 		public static float fixedStep = 1f / 30f;
-		// When set, each frame lasts at least fixedStep of real time (for a run against real servers);
-		// otherwise frames run back to back, waiting only while a WWW request is in flight.
-		public static bool paced;
 		static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 		static double lastFrameAt;
 		// Exceptions thrown by messages and coroutines; logged and kept, as Unity logs and goes on.
 		public static readonly List<Exception> Errors = new List<Exception>();
-		public static bool quitRequested { get; private set; }
-		public static event Action OnReset;
+		// Set by Quit (Application.Quit) or by the start program; Run and RunUntil stop.
+		public static bool quitting;
+		static bool quitSent;
 
 		internal static int buildingAssets;
 		internal static float levelLoadTime;
@@ -26,24 +24,21 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
+		static readonly List<Object> destroyQueue = new List<Object>();
 		static readonly List<Invocation> invokes = new List<Invocation>();
 		static int pendingNet;
 		static readonly SemaphoreSlim netSignal = new SemaphoreSlim(0);
 
-		class Invocation { public MonoBehaviour target; public string method; public float at, repeat; }
+		class Invocation { public MonoBehaviour target; public string method; public float at; }
 
 		// ---- frames ----
 
 		public static void Frame()
 		{
-			if (paced)
-			{
-				double wait = lastFrameAt + fixedStep - clock.Elapsed.TotalSeconds;
-				if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
-				lastFrameAt = Math.Max(lastFrameAt + fixedStep, clock.Elapsed.TotalSeconds - fixedStep);
-			}
-			else if (Volatile.Read(ref pendingNet) > 0) netSignal.Wait(TimeSpan.FromSeconds(fixedStep));
+			// While a WWW request is in flight, a frame lasts up to fixedStep of real time, so game time keeps pace with the network.
+			double wait = lastFrameAt + fixedStep - clock.Elapsed.TotalSeconds;
+			if (wait > 0 && Volatile.Read(ref pendingNet) > 0) netSignal.Wait(TimeSpan.FromSeconds(wait));
+			lastFrameAt = clock.Elapsed.TotalSeconds;
 			while (netSignal.CurrentCount > 0) netSignal.Wait(0);
 			Time.frameCount++;
 			Time.unscaledDeltaTime = fixedStep;
@@ -71,7 +66,7 @@ namespace UnityEngine
 		public static void Run(float seconds)
 		{
 			float end = Time.unscaledTime + seconds - fixedStep * 0.5f;
-			while (!quitRequested && Time.unscaledTime < end) Frame();
+			while (!quitting && Time.unscaledTime < end) Frame();
 		}
 
 		public static bool RunUntil(Func<bool> done, float maxSeconds)
@@ -79,7 +74,7 @@ namespace UnityEngine
 			float end = Time.unscaledTime + maxSeconds;
 			while (!done())
 			{
-				if (quitRequested || Time.unscaledTime >= end) return false;
+				if (quitting || Time.unscaledTime >= end) return false;
 				Frame();
 			}
 			return true;
@@ -87,9 +82,10 @@ namespace UnityEngine
 
 		public static void Quit()
 		{
-			if (quitRequested) return;
+			quitting = true;
+			if (quitSent) return;
+			quitSent = true;
 			foreach (var b in behaviours.ToArray()) if (!b.destroyed) Call(b, Messages.Of(b).OnApplicationQuit);
-			quitRequested = true;
 		}
 
 		public static void Pause(bool paused)
@@ -107,7 +103,7 @@ namespace UnityEngine
 			foreach (var g in roots.ToArray()) if (!g.destroyed) DestroyNow(g);
 			roots.Clear(); behaviours.Clear(); startQueue.Clear(); coroutines.Clear(); destroyQueue.Clear(); invokes.Clear();
 			Errors.Clear();
-			quitRequested = false;
+			quitting = quitSent = false;
 			Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
@@ -115,7 +111,6 @@ namespace UnityEngine
 			Input.ResetAll();
 			Screen.SetResolution(720, 1280, true);
 			Device.OpenedUrls.Clear();
-			OnReset?.Invoke();
 		}
 
 		// Live objects: each root, then its children in order, depth first.
@@ -143,7 +138,6 @@ namespace UnityEngine
 
 		internal static void AddRoot(GameObject g) { if (!roots.Contains(g)) roots.Add(g); }
 		internal static void RemoveRoot(GameObject g) => roots.Remove(g);
-		internal static int RootIndex(GameObject g) => roots.IndexOf(g);
 		internal static void SetRootIndex(GameObject g, int i)
 		{
 			if (!roots.Remove(g)) return;
@@ -240,21 +234,21 @@ namespace UnityEngine
 
 		// ---- destruction ----
 
-		internal static void QueueDestroy(Object o, float at)
+		internal static void QueueDestroy(Object o)
 		{
-			if (o.destroyQueued && at < 0) return;
-			if (at < 0) o.destroyQueued = true;
-			destroyQueue.Add((o, at));
+			if (o.destroyQueued) return;
+			o.destroyQueued = true;
+			destroyQueue.Add(o);
 		}
 
+		// OnDestroy may destroy more; those go too.
 		static void ProcessDestroys()
 		{
-			for (int guard = 0; guard < 100; guard++)
+			while (destroyQueue.Count > 0)
 			{
-				var due = destroyQueue.FindAll(d => d.at <= Time.time);
-				if (due.Count == 0) return;
-				destroyQueue.RemoveAll(d => d.at <= Time.time);
-				foreach (var d in due) if (!d.obj.destroyed) DestroyNow(d.obj);
+				var due = destroyQueue.ToArray();
+				destroyQueue.Clear();
+				foreach (var o in due) if (!o.destroyed) DestroyNow(o);
 			}
 		}
 
@@ -328,7 +322,6 @@ namespace UnityEngine
 				if (!endOfFrame && c.lastFrame == Time.frameCount) continue;
 				if (c.resumeAt >= 0 && Time.time < c.resumeAt - 1e-4f) continue;
 				if (c.waitFor != null && !c.waitFor.done) continue;
-				if (c.waitOp != null && !c.waitOp.isDone) continue;
 				c.lastFrame = Time.frameCount;
 				Step(c);
 			}
@@ -336,7 +329,7 @@ namespace UnityEngine
 
 		static void Step(Coroutine c)
 		{
-			c.resumeAt = -1f; c.waitFor = null; c.waitOp = null; c.endOfFrame = false;
+			c.resumeAt = -1f; c.waitFor = null; c.endOfFrame = false;
 			while (!c.done)
 			{
 				if (c.stack.Count == 0) { Stop(c); return; }
@@ -352,7 +345,6 @@ namespace UnityEngine
 					case WaitForSeconds w: c.resumeAt = Time.time + w.seconds; return;
 					case WaitForEndOfFrame _: c.endOfFrame = true; return;
 					case Coroutine other: if (!other.done) c.waitFor = other; return;
-					case AsyncOperation op: if (!op.isDone) c.waitOp = op; return;
 					case IEnumerator nested: c.stack.Push(nested); continue;
 					default: return;
 				}
@@ -361,19 +353,15 @@ namespace UnityEngine
 
 		// ---- Invoke ----
 
-		internal static void AddInvoke(MonoBehaviour mb, string method, float time, float repeat) =>
-			invokes.Add(new Invocation { target = mb, method = method, at = Time.time + time, repeat = repeat });
-		internal static void CancelInvoke(MonoBehaviour mb, string method) =>
-			invokes.RemoveAll(i => i.target == mb && (method == null || i.method == method));
-		internal static bool IsInvoking(MonoBehaviour mb, string method) =>
-			invokes.Exists(i => i.target == mb && (method == null || i.method == method));
+		internal static void AddInvoke(MonoBehaviour mb, string method, float time) =>
+			invokes.Add(new Invocation { target = mb, method = method, at = Time.time + time });
 
 		static void RunInvokes()
 		{
 			foreach (var i in invokes.ToArray())
 			{
 				if (i.at > Time.time || !invokes.Contains(i)) continue;
-				if (i.repeat > 0) i.at += i.repeat; else invokes.Remove(i);
+				invokes.Remove(i);
 				if (i.target.destroyed || !i.target.gameObjectRef.activeInHierarchy) continue;
 				var m = FindMethod(i.target.GetType(), i.method, 0);
 				if (m == null) Debug.LogError($"Trying to Invoke method: {i.target.GetType().Name}.{i.method} couldn't be called.");

@@ -1,4 +1,4 @@
-// Part of the stand-in for Unity's engine: Resources and AssetBundle, answering placeholder prefabs built from the game's classes.
+// Part of the stand-in for Unity's engine: Resources, answering placeholder prefabs built from the game's classes and text files under Assets/Resources.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,17 +10,8 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly byte[] data;
-		public TextAsset(string text) { data = new UTF8Encoding(false).GetBytes(text ?? ""); }
 		internal TextAsset(byte[] data) { this.data = data; }
 		public string text => new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF');
-		public byte[] bytes => data;
-		public override string ToString() => text;
-	}
-
-	public class ResourceRequest : AsyncOperation
-	{
-		internal Object loaded;
-		public Object asset => loaded;
 	}
 
 	public static class Resources
@@ -28,105 +19,35 @@ namespace UnityEngine
 		static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
 		static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
-		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-		public static Object Load(string path) => Load(path, typeof(Object));
-		public static Object Load(string path, Type systemTypeInstance)
+		public static T Load<T>(string path) where T : Object
 		{
 			lock (cache)
 			{
-				if (!cache.TryGetValue((path, systemTypeInstance), out var o))
+				if (!cache.TryGetValue((path, typeof(T)), out var o))
 				{
-					o = Placeholders.Make(path, systemTypeInstance, true, prefabs);
-					cache[(path, systemTypeInstance)] = o;
+					o = Placeholders.Make(path, typeof(T), prefabs);
+					cache[(path, typeof(T))] = o;
 				}
-				return o;
+				return (T)o;
 			}
-		}
-
-		public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-		public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest { loaded = Load(path, type) };
-
-		// Text files under Assets/Resources/<path>; the stand-in holds no other assets to list.
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			var list = new List<T>();
-			if (typeof(T).IsAssignableFrom(typeof(TextAsset)))
-			{
-				var dir = Path.Combine(Application.dataPath, "Resources", path);
-				if (Directory.Exists(dir))
-					foreach (var f in Directory.GetFiles(dir))
-						if (!f.EndsWith(".meta")) list.Add((T)(Object)new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) });
-			}
-			return list.ToArray();
-		}
-
-		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
-	}
-
-	public class AssetBundleRequest : AsyncOperation
-	{
-		internal Object loaded;
-		public Object asset => loaded;
-	}
-
-	public class AssetBundleCreateRequest : AsyncOperation
-	{
-		internal AssetBundle bundle;
-		public AssetBundle assetBundle => bundle;
-	}
-
-	// A bundle answers every name with a placeholder, like Resources; its file need not exist.
-	public sealed class AssetBundle : Object
-	{
-		readonly Dictionary<(string, Type), Object> assets = new Dictionary<(string, Type), Object>();
-		readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
-
-		public static AssetBundle LoadFromFile(string path) => new AssetBundle { name = Path.GetFileName(path) };
-		public static AssetBundleCreateRequest LoadFromFileAsync(string path) => new AssetBundleCreateRequest { bundle = LoadFromFile(path) };
-		public static AssetBundle LoadFromMemory(byte[] binary) => new AssetBundle { name = "memory" };
-		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) => new AssetBundleCreateRequest { bundle = LoadFromMemory(binary) };
-
-		public bool Contains(string name) => !destroyed;
-		public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
-		public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
-		public Object LoadAsset(string name, Type type)
-		{
-			if (destroyed) return null;
-			if (!assets.TryGetValue((name, type), out var o))
-			{
-				o = Placeholders.Make(name, type, false, prefabs);
-				assets[(name, type)] = o;
-			}
-			return o;
-		}
-		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => LoadAssetAsync(name, typeof(T));
-		public AssetBundleRequest LoadAssetAsync(string name, Type type) => new AssetBundleRequest { loaded = LoadAsset(name, type) };
-		public string[] GetAllAssetNames() => new string[0];
-		public void Unload(bool unloadAllLoadedObjects)
-		{
-			if (unloadAllLoadedObjects) foreach (var g in prefabs.Values) PlayerLoop.DestroyNow(g);
-			assets.Clear();
-			prefabs.Clear();
-			destroyed = true;
 		}
 	}
 
 	static class Placeholders
 	{
 		// One prefab per path, whichever type it is asked for as.
-		internal static Object Make(string path, Type type, bool fromResources, Dictionary<string, GameObject> prefabs)
+		internal static Object Make(string path, Type type, Dictionary<string, GameObject> prefabs)
 		{
 			string name = Path.GetFileNameWithoutExtension(path.Replace('\\', '/').TrimEnd('/'));
-			if (type == typeof(TextAsset) || (fromResources && type == typeof(Object) && TextFile(path) != null))
+			if (type == typeof(TextAsset))
 			{
 				var file = TextFile(path);
 				return file != null ? new TextAsset(File.ReadAllBytes(file)) { name = name } : null;
 			}
-			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
 				if (!prefabs.TryGetValue(path, out var prefab)) prefabs[path] = prefab = Prefab(name);
-				if (type == typeof(Object) || type == typeof(GameObject)) return prefab;
+				if (type == typeof(GameObject)) return prefab;
 				// Asked for a component the class does not hold: the prefab holds one on its root.
 				if (prefab.GetComponent(type) == null && !type.IsAbstract)
 				{
@@ -135,12 +56,8 @@ namespace UnityEngine
 				}
 				return prefab.GetComponent(type);
 			}
-			if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(8, 8) { name = name };
-			if (type == typeof(Sprite)) return Sprite.Create(new Texture2D(8, 8) { name = name }, new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
+			if (type == typeof(Sprite)) return new Sprite(new Texture2D(8, 8) { name = name }) { name = name };
 			if (type == typeof(Material)) return new Material((Shader)null) { name = name };
-			if (type == typeof(AudioClip)) return AudioClip.Create(name, 44100, 1, 44100, false);
-			if (type == typeof(Mesh)) return new Mesh { name = name };
-			if (type == typeof(Shader)) return Shader.Find(name);
 			if (!type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
 			{
 				var o = (Object)Activator.CreateInstance(type);

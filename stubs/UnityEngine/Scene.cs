@@ -1,23 +1,10 @@
-// Part of the stand-in for Unity's engine: scene management and the UI event system (names the game's usings need).
+// Part of the stand-in for Unity's engine: namespaces the game's usings name (no members are called).
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene
-	{
-		public string name => "Main";
-		public bool isLoaded => true;
-		public int buildIndex => 0;
-	}
-
-	public static class SceneManager
-	{
-		public static Scene GetActiveScene() => new Scene();
-	}
+	public static class SceneManager { }
 }
 
 namespace UnityEngine.EventSystems
 {
-	public class EventSystem : Behaviour
-	{
-		public static EventSystem current { get; set; }
-	}
+	public class EventSystem : Behaviour { }
 }

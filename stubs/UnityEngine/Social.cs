@@ -1,38 +1,12 @@
-// Part of the stand-in for Unity's engine: Social and its platform interfaces; the stand-in phone is signed out.
+// Part of the stand-in for Unity's engine: Social; the stand-in phone is signed out.
 using System;
 
 namespace UnityEngine.SocialPlatforms
 {
-	public interface IUserProfile
-	{
-		string userName { get; }
-		string id { get; }
-	}
-
-	public interface ILocalUser : IUserProfile
+	public interface ILocalUser
 	{
 		bool authenticated { get; }
-		void Authenticate(Action<bool> callback);
-	}
-
-	public interface ISocialPlatform
-	{
-		ILocalUser localUser { get; }
-		void ReportProgress(string achievementID, double progress, Action<bool> callback);
-	}
-
-	// The platform when no sign-in service has been activated: nobody signs in, nothing is reported.
-	sealed class SignedOutPlatform : ISocialPlatform
-	{
-		sealed class User : ILocalUser
-		{
-			public string userName => "";
-			public string id => "";
-			public bool authenticated => false;
-			public void Authenticate(Action<bool> callback) => callback?.Invoke(false);
-		}
-		public ILocalUser localUser { get; } = new User();
-		public void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback?.Invoke(false);
+		string id { get; }
 	}
 }
 
@@ -42,9 +16,15 @@ namespace UnityEngine
 
 	public static class Social
 	{
-		static ISocialPlatform active;
-		public static ISocialPlatform Active { get => active ??= new SignedOutPlatform(); set => active = value; }
-		public static ILocalUser localUser => Active.localUser;
-		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => Active.ReportProgress(achievementID, progress, callback);
+		sealed class SignedOutUser : ILocalUser
+		{
+			public bool authenticated => false;
+			public string id => "";
+		}
+
+		public static ILocalUser localUser { get; } = new SignedOutUser();
+
+		// Nobody is signed in: nothing is reported.
+		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback?.Invoke(false);
 	}
 }

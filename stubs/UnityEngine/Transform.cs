@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		[NonSerialized] internal Transform parentRef;
@@ -23,7 +21,6 @@ namespace UnityEngine
 		public Transform root { get { var t = this; while (t.parentRef != null) t = t.parentRef; return t; } }
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
-		public bool hasChanged { get; set; }
 
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -54,7 +51,6 @@ namespace UnityEngine
 		}
 		static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
-		public int GetSiblingIndex() => parentRef != null ? parentRef.children.IndexOf(this) : PlayerLoop.RootIndex(gameObjectRef);
 		public void SetSiblingIndex(int index)
 		{
 			if (parentRef == null) { PlayerLoop.SetRootIndex(gameObjectRef, index); return; }
@@ -62,15 +58,7 @@ namespace UnityEngine
 			list.Remove(this);
 			list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
 		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-		public bool IsChildOf(Transform p)
-		{
-			for (var t = this; t != null; t = t.parentRef) if (t == p) return true;
-			return false;
-		}
-		public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
-
 		// Finds a child by name, or by a path of names separated by '/'.
 		public Transform Find(string n)
 		{
@@ -84,7 +72,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string n) => Find(n);
 
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
@@ -115,58 +102,26 @@ namespace UnityEngine
 
 		public Vector3 right => rotation * Vector3.right;
 		public Vector3 up => rotation * Vector3.up;
-		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value, Vector3.up); }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			var local = localPos + localRot * Vector3.Scale(localScl, p);
 			return parentRef != null ? parentRef.TransformPoint(local) : local;
 		}
-		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 		public Vector3 InverseTransformPoint(Vector3 w)
 		{
 			var p = parentRef != null ? parentRef.InverseTransformPoint(w) : w;
 			p = Quaternion.Inverse(localRot) * (p - localPos);
 			return new Vector3(Div(p.x, localScl.x), Div(p.y, localScl.y), Div(p.z, localScl.z));
 		}
-		public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-		public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-		public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
-
-		public void Translate(Vector3 t, Space relativeTo = Space.Self)
-		{
-			if (relativeTo == Space.World) position += t; else position += TransformDirection(t);
-		}
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
-
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-		{
-			var q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = localRot * q;
-			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
-		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-		{
-			if (relativeTo == Space.Self) localRotation = localRot * Quaternion.AngleAxis(angle, axis);
-			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			var q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
-		public void LookAt(Transform target) { if (target != null) LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { if (target != null) LookAt(target.position, worldUp); }
-		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		// About the transform's own axes.
+		public void Rotate(Vector3 eulers) => localRotation = localRot * Quaternion.Euler(eulers);
+		public void Rotate(Vector3 axis, float angle) => localRotation = localRot * Quaternion.AngleAxis(angle, axis);
+		public void LookAt(Vector3 worldPosition)
 		{
 			var d = worldPosition - position;
-			if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d, worldUp);
+			if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d, Vector3.up);
 		}
 	}
 }

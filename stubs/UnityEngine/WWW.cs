@@ -18,15 +18,12 @@ namespace UnityEngine
 
 		public string url { get; }
 		public bool isDone => done;
-		public float progress => done ? 1f : 0f;
 		public string error => done ? errorText : null;
 		public byte[] bytes => done ? body ?? new byte[0] : new byte[0];
 		public string text => done && body != null ? new UTF8Encoding(false).GetString(body).TrimStart('\uFEFF') : "";
-		public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
 		public override bool keepWaiting => !done;
 
 		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -50,8 +47,6 @@ namespace UnityEngine
 				using (var response = await client.SendAsync(request, cancel.Token))
 				{
 					body = await response.Content.ReadAsByteArrayAsync();
-					lock (responseHeaders)
-						foreach (var h in response.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
 					if (!response.IsSuccessStatusCode) errorText = $"{(int)response.StatusCode} {response.ReasonPhrase}";
 				}
 			}
@@ -92,9 +87,6 @@ namespace UnityEngine
 			}
 		}
 		public void LoadImageIntoTexture(Texture2D tex) => tex.LoadImage(bytes);
-
-		public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
-		public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s ?? "");
 
 		public void Dispose()
 		{
