@@ -109,6 +109,7 @@ namespace UnityEngine
 			var local = localPos + localRot * Vector3.Scale(localScl, p);
 			return parentRef != null ? parentRef.TransformPoint(local) : local;
 		}
+		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 		public Vector3 InverseTransformPoint(Vector3 w)
 		{
 			var p = parentRef != null ? parentRef.InverseTransformPoint(w) : w;
