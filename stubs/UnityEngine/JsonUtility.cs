@@ -68,7 +68,9 @@ namespace UnityEngine
 			NullValueHandling = NullValueHandling.Include,
 		};
 
-		public static string ToJson(object obj) => obj == null ? "" : JsonConvert.SerializeObject(obj, Formatting.None, settings);
+		public static string ToJson(object obj) => ToJson(obj, false);
+		public static string ToJson(object obj, bool prettyPrint) =>
+			obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
 
 		public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
 		public static object FromJson(string json, Type type)

@@ -345,6 +345,7 @@ namespace UnityEngine
 					case WaitForSeconds w: c.resumeAt = Time.time + w.seconds; return;
 					case WaitForEndOfFrame _: c.endOfFrame = true; return;
 					case Coroutine other: if (!other.done) c.waitFor = other; return;
+					case AsyncOperation _: return;
 					case IEnumerator nested: c.stack.Push(nested); continue;
 					default: return;
 				}

@@ -81,6 +81,7 @@ namespace UnityEngine
 	{
 		internal readonly ShaderProperties props = new ShaderProperties();
 		public void SetColor(int id, Color value) => props.colors[id] = value;
+		public void SetColor(string name, Color value) => props.colors[Shader.PropertyToID(name)] = value;
 		public Color GetColor(int id) => props.colors.TryGetValue(id, out var c) ? c : default;
 	}
 

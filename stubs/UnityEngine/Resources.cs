@@ -1,4 +1,4 @@
-// Part of the stand-in for Unity's engine: Resources, answering placeholder prefabs built from the game's classes and text files under Assets/Resources.
+// Part of the stand-in for Unity's engine: Resources and AssetBundle, answering placeholder prefabs built from the game's classes, and text files under Assets/Resources.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,6 +30,38 @@ namespace UnityEngine
 				}
 				return (T)o;
 			}
+		}
+	}
+
+	// A load the stand-in finishes at once.
+	public class AsyncOperation : YieldInstruction
+	{
+		public bool isDone => true;
+	}
+
+	public sealed class AssetBundleCreateRequest : AsyncOperation
+	{
+		internal AssetBundle bundle;
+		public AssetBundle assetBundle => bundle;
+	}
+
+	// A bundle answers every name with a placeholder, like Resources; its file need not exist.
+	public sealed class AssetBundle : Object
+	{
+		readonly Dictionary<(string, Type), Object> assets = new Dictionary<(string, Type), Object>();
+		readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
+		public static AssetBundleCreateRequest LoadFromFileAsync(string path) =>
+			new AssetBundleCreateRequest { bundle = new AssetBundle { name = Path.GetFileName(path) } };
+
+		public T LoadAsset<T>(string name) where T : Object
+		{
+			if (!assets.TryGetValue((name, typeof(T)), out var o))
+			{
+				o = Placeholders.Make(name, typeof(T), prefabs);
+				assets[(name, typeof(T))] = o;
+			}
+			return (T)o;
 		}
 	}
 
