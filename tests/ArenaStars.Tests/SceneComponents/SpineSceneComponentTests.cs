@@ -7,7 +7,7 @@ using Xunit;
 namespace ArenaStars.Tests.SceneComponents {
     [Collection("PlayerLoop")]
     public class SpineSceneComponentTests {
-        static Material Mat(string name) => new Material(Shader.Find("Spine/Skeleton")) { name = name };
+        static Material Mat(string name) => new Material((Shader)null) { name = name };
 
         // A skeleton object as a scene holds one: a renderer, and an asset whose atlas has these materials.
         static SkeletonAnimation Skeleton(params Material[] atlasMaterials) {
