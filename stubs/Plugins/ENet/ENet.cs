@@ -33,8 +33,6 @@ public struct ENetEvent
 {
 	public ENetEventType type;
 	public ENetPeer peer;
-	public byte channelID;
-	public uint data;
 	public byte[] packet;
 }
 
@@ -42,10 +40,8 @@ public struct ENetEvent
 public sealed class ENetPeer
 {
 	// Offsets in ENetPeer (enet.h 1.3.17) on LP64 targets: the same on x86_64 and arm64.
-	private const int STATE_OFFSET = 56;
 	private const int PACKET_LOSS_OFFSET = 132;
 	private const int ROUND_TRIP_TIME_OFFSET = 200;
-	private const int ENET_PEER_STATE_CONNECTED = 5;
 
 	public readonly IntPtr native;
 
@@ -59,8 +55,6 @@ public sealed class ENetPeer
 
 	/// <summary>Mean packet loss of reliable packets, scaled so 65536 means all of them.</summary>
 	public uint packetLoss { get { return (uint)Marshal.ReadInt32(native, PACKET_LOSS_OFFSET); } }
-
-	public bool connected { get { return Marshal.ReadInt32(native, STATE_OFFSET) == ENET_PEER_STATE_CONNECTED; } }
 
 	/// <summary>Queues a copy of data on the channel; false when the peer cannot take it.</summary>
 	public bool Send(byte channel, byte[] data, ENetPacketFlags flags)
@@ -84,11 +78,6 @@ public sealed class ENetPeer
 	public void Reset()
 	{
 		ENet.enet_peer_reset(native);
-	}
-
-	public void Timeout(uint limit, uint minimumMs, uint maximumMs)
-	{
-		ENet.enet_peer_timeout(native, limit, minimumMs, maximumMs);
 	}
 }
 
@@ -136,8 +125,6 @@ public sealed class ENetHost : IDisposable
 		return new ENetHost(host);
 	}
 
-	public bool disposed { get { return _native == IntPtr.Zero; } }
-
 	/// <summary>Starts connecting; a CONNECT (or, on failure, DISCONNECT) event follows.</summary>
 	public ENetPeer Connect(string address, ushort port, int channelCount, uint data = 0)
 	{
@@ -162,8 +149,6 @@ public sealed class ENetHost : IDisposable
 
 		e.type = (ENetEventType)native.type;
 		e.peer = native.peer == IntPtr.Zero ? null : new ENetPeer(native.peer);
-		e.channelID = native.channelID;
-		e.data = native.data;
 		if (native.packet != IntPtr.Zero)
 		{
 			ENet.NativePacket packet = Marshal.PtrToStructure<ENet.NativePacket>(native.packet);
@@ -261,5 +246,4 @@ public static class ENet
 	[DllImport(LIB)] internal static extern int enet_peer_send(IntPtr peer, byte channelID, IntPtr packet);
 	[DllImport(LIB)] internal static extern void enet_peer_disconnect(IntPtr peer, uint data);
 	[DllImport(LIB)] internal static extern void enet_peer_reset(IntPtr peer);
-	[DllImport(LIB)] internal static extern void enet_peer_timeout(IntPtr peer, uint timeoutLimit, uint timeoutMinimum, uint timeoutMaximum);
 }
