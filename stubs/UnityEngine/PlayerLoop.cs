@@ -10,6 +10,11 @@ namespace UnityEngine
 	public static class PlayerLoop
 	{
 		public static float fixedStep = 1f / 30f;
+		// When set, each frame lasts at least fixedStep of real time (for a run against real servers);
+		// otherwise frames run back to back, waiting only while a WWW request is in flight.
+		public static bool paced;
+		static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		static double lastFrameAt;
 		// Exceptions thrown by messages and coroutines; logged and kept, as Unity logs and goes on.
 		public static readonly List<Exception> Errors = new List<Exception>();
 		public static bool quitRequested { get; private set; }
@@ -32,7 +37,13 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
-			if (Volatile.Read(ref pendingNet) > 0) netSignal.Wait(TimeSpan.FromSeconds(fixedStep));
+			if (paced)
+			{
+				double wait = lastFrameAt + fixedStep - clock.Elapsed.TotalSeconds;
+				if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
+				lastFrameAt = Math.Max(lastFrameAt + fixedStep, clock.Elapsed.TotalSeconds - fixedStep);
+			}
+			else if (Volatile.Read(ref pendingNet) > 0) netSignal.Wait(TimeSpan.FromSeconds(fixedStep));
 			while (netSignal.CurrentCount > 0) netSignal.Wait(0);
 			Time.frameCount++;
 			Time.unscaledDeltaTime = fixedStep;
@@ -49,6 +60,9 @@ namespace UnityEngine
 			RunStarts();
 			foreach (var b in behaviours.ToArray())
 				if (b.started && b.isActiveAndEnabled) Call(b, Messages.Of(b).LateUpdate);
+			// Cameras would draw here.
+			foreach (var b in behaviours.ToArray())
+				if (b.started && b.isActiveAndEnabled) Call(b, Messages.Of(b).OnRenderObject);
 			StepCoroutines(true);
 			ProcessDestroys();
 			Input.EndFrame();
@@ -99,6 +113,8 @@ namespace UnityEngine
 			Time.timeScale = 1f;
 			levelLoadTime = 0f;
 			Input.ResetAll();
+			Screen.SetResolution(720, 1280, true);
+			Device.OpenedUrls.Clear();
 			OnReset?.Invoke();
 		}
 
@@ -149,6 +165,7 @@ namespace UnityEngine
 		internal static void ComponentAdded(Component c)
 		{
 			if (c is MonoBehaviour mb) { Register(mb); Wake(mb); }
+			else c.EngineActivated();
 		}
 
 		static void Register(MonoBehaviour mb) { if (!behaviours.Contains(mb)) behaviours.Add(mb); }
@@ -183,6 +200,7 @@ namespace UnityEngine
 		{
 			foreach (var c in g.components.ToArray())
 				if (c is MonoBehaviour mb && !mb.destroyed && g.activeInHierarchy) { Register(mb); Wake(mb); }
+				else if (!(c is MonoBehaviour) && !c.destroyed && g.activeInHierarchy) c.EngineActivated();
 			foreach (var ch in g.transformRef.children.ToArray())
 				if (ch.gameObjectRef.activeSelf && g.activeInHierarchy) Activate(ch.gameObjectRef);
 		}
@@ -191,6 +209,7 @@ namespace UnityEngine
 		{
 			foreach (var c in g.components.ToArray())
 				if (c is MonoBehaviour mb && !mb.destroyed) Sleep(mb, true);
+				else if (!(c is MonoBehaviour) && !c.destroyed) c.EngineDeactivated();
 			foreach (var ch in g.transformRef.children.ToArray())
 				if (ch.gameObjectRef.activeSelf) Deactivate(ch.gameObjectRef);
 		}
@@ -401,7 +420,7 @@ namespace UnityEngine
 		sealed class Messages
 		{
 			static readonly Dictionary<Type, Messages> cache = new Dictionary<Type, Messages>();
-			public MethodInfo Awake, Start, Update, LateUpdate, OnEnable, OnDisable, OnDestroy, OnApplicationQuit, OnApplicationPause, OnApplicationFocus;
+			public MethodInfo Awake, Start, Update, LateUpdate, OnRenderObject, OnEnable, OnDisable, OnDestroy, OnApplicationQuit, OnApplicationPause, OnApplicationFocus;
 			public static Messages Of(MonoBehaviour mb)
 			{
 				var t = mb.GetType();
@@ -412,7 +431,7 @@ namespace UnityEngine
 						m = new Messages
 						{
 							Awake = FindMethod(t, "Awake", 0), Start = FindMethod(t, "Start", 0), Update = FindMethod(t, "Update", 0),
-							LateUpdate = FindMethod(t, "LateUpdate", 0), OnEnable = FindMethod(t, "OnEnable", 0), OnDisable = FindMethod(t, "OnDisable", 0),
+							LateUpdate = FindMethod(t, "LateUpdate", 0), OnRenderObject = FindMethod(t, "OnRenderObject", 0), OnEnable = FindMethod(t, "OnEnable", 0), OnDisable = FindMethod(t, "OnDisable", 0),
 							OnDestroy = FindMethod(t, "OnDestroy", 0), OnApplicationQuit = FindMethod(t, "OnApplicationQuit", 0),
 							OnApplicationPause = FindMethod(t, "OnApplicationPause", 1), OnApplicationFocus = FindMethod(t, "OnApplicationFocus", 1),
 						};
