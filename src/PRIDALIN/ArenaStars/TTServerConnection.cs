@@ -43,7 +43,7 @@ namespace PRIDALIN.ArenaStars
         public byte[] clientWriteKey = new byte[MBedCrypto.CHACHA20POLY1305_KEYSIZE];
         public byte[] serverWriteKey = new byte[MBedCrypto.CHACHA20POLY1305_KEYSIZE];
         /// <summary>
-        /// Messages sent since the last connection request.
+        /// Messages sent since the last connection request; each is sealed under its number.
         /// </summary>
         public uint messageSequence;
 
@@ -177,17 +177,18 @@ namespace PRIDALIN.ArenaStars
         }
 
         /// <summary>
-        /// Sends a finished NetMessage to the current peer on a channel. While the peer is still
-        /// connecting it is held (and then sent reliably); with no peer it is dropped.
+        /// Seals a finished NetMessage under the client write key and sends it to the current peer
+        /// on a channel. While the peer is still connecting it is held (and then sent reliably);
+        /// with no peer it is dropped.
         /// </summary>
-        public void Send(byte[] data, int channel, bool reliable)
+        public void Send(byte[] message, int channel, bool reliable)
         {
             if (clientPeer == null)
             {
                 return;
             }
 
-            messageSequence++;
+            byte[] data = MBedCrypto.Seal(clientWriteKey, messageSequence++, message);
             if (!_peerConnected)
             {
                 _pendingSends.Add(new KeyValuePair<int, byte[]>(channel, data));
@@ -213,13 +214,20 @@ namespace PRIDALIN.ArenaStars
         }
 
         /// <summary>
-        /// Reads a received NetMessage and hands each of its tables on: an error to the state's
-        /// OnFailedToConnect, a game update's frame packet to the state's OnNetPacket, and any
-        /// other type to the handler the state registered for it (unregistered types are dropped).
+        /// Opens a received packet under the server write key and hands each table of its
+        /// NetMessage on: an error to the state's OnFailedToConnect, a game update's frame packet
+        /// to the state's OnNetPacket, and any other type to the handler the state registered for
+        /// it. Unregistered types, and packets not sealed under the key, are dropped.
         /// </summary>
         public void HandleNetMesage(byte[] packet)
         {
-            NetMessage message = NetMessage.GetRootAsNetMessage(new ByteBuffer(packet));
+            byte[] opened = MBedCrypto.Open(serverWriteKey, packet);
+            if (opened == null)
+            {
+                return;
+            }
+
+            NetMessage message = NetMessage.GetRootAsNetMessage(new ByteBuffer(opened));
             for (int i = 0, iEnd = message.MessageLength; i < iEnd; i++)
             {
                 NetMessageTable? table = message.Message(i);
@@ -248,7 +256,8 @@ namespace PRIDALIN.ArenaStars
         }
 
         /// <summary>
-        /// Drops a packet that arrives while tearing a connection down.
+        /// Drops a packet that arrives while tearing a connection down (it may be sealed under
+        /// keys this side has already let go of).
         /// </summary>
         public void IgnoreNetMessage(byte[] packet)
         {

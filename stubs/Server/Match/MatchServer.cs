@@ -1,8 +1,10 @@
 // Part of the stand-in game server: the match side, over ENet with the game's fb messages (ping, match-making against an opponent it plays itself, rooms).
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Threading;
 using Google.FlatBuffers;
 using PRIDALIN.ArenaStars.fb;
@@ -12,7 +14,10 @@ namespace StandInServer.Match
 	/// <summary>
 	/// One ENet host on 127.0.0.1 plays both servers the client knows: the match-making server
 	/// (pings, the challenge, the search) and the battle server the reserved room is on (join,
-	/// rejoin, inputs, frames). All of it runs on one background thread.
+	/// rejoin, inputs, frames). All of it runs on one background thread. Messages are sealed as
+	/// the client's MBedCrypto seals them: under the default (zero) keys until the player is
+	/// known (from the challenge answer, or from the room a join names), then under the
+	/// player's own write keys.
 	/// </summary>
 	public class MatchServer
 	{
@@ -28,6 +33,7 @@ namespace StandInServer.Match
 		const float NUM_SEARCHING_INTERVAL = 1f;
 		const int MAX_PEERS = 64;
 		const int CHANNELS = 2;
+		const int KEY_SIZE = 32, TAG_SIZE = 16, SEQUENCE_SIZE = 8;
 
 		readonly ENetHost _host;
 		readonly ushort _port;
@@ -40,6 +46,9 @@ namespace StandInServer.Match
 		class Conn
 		{
 			public ENetPeer peer;
+			public byte[] clientKey = new byte[KEY_SIZE];
+			public byte[] serverKey = new byte[KEY_SIZE];
+			public ulong sequence;
 			public uint playerId;
 			public bool searching;
 			public float searchTime;
@@ -110,9 +119,10 @@ namespace StandInServer.Match
 					}
 					break;
 				case ENetEventType.RECEIVE:
-					if (_conns.TryGetValue(e.peer.native, out conn))
+					byte[] opened;
+					if (_conns.TryGetValue(e.peer.native, out conn) && (opened = Open(conn.clientKey, e.packet)) != null)
 					{
-						OnMessage(conn, NetMessage.GetRootAsNetMessage(new ByteBuffer(e.packet)));
+						OnMessage(conn, NetMessage.GetRootAsNetMessage(new ByteBuffer(opened)));
 					}
 					break;
 			}
@@ -122,14 +132,14 @@ namespace StandInServer.Match
 		{
 			if (msg.Version != MESSAGE_VERSION)
 			{
-				SendError(conn.peer, NMatchError.VersionMismatch);
+				SendError(conn, NMatchError.VersionMismatch);
 				return;
 			}
 
 			// The connection request is a message with no tables: answer it with the challenge.
 			if (msg.MessageLength == 0)
 			{
-				Send(conn.peer, NetMessageType.NetMatchChallengeRequest, b => { NetMatchChallengeRequest.StartNetMatchChallengeRequest(b); return NetMatchChallengeRequest.EndNetMatchChallengeRequest(b).Value; });
+				Send(conn, NetMessageType.NetMatchChallengeRequest, b => { NetMatchChallengeRequest.StartNetMatchChallengeRequest(b); return NetMatchChallengeRequest.EndNetMatchChallengeRequest(b).Value; });
 				return;
 			}
 
@@ -152,7 +162,7 @@ namespace StandInServer.Match
 						var ping = table.Message<NetMatchPingRequest>().Value;
 						bool ok = ping.Version == PING_VERSION;
 						ulong stamp = ping.Timestamp;
-						Send(conn.peer, NetMessageType.NetMatchPingResponse, b => NetMatchPingResponse.CreateNetMatchPingResponse(b, ok, stamp).Value);
+						Send(conn, NetMessageType.NetMatchPingResponse, b => NetMatchPingResponse.CreateNetMatchPingResponse(b, ok, stamp).Value);
 						break;
 					}
 				case NetMessageType.NetMatchChallengeResponse:
@@ -161,11 +171,15 @@ namespace StandInServer.Match
 						// Player 0 is a battle-server connection: the join request names the room.
 						if (answer.PlayerId != 0 && !KnownPlayer(answer.PlayerId, answer.AuthToken))
 						{
-							SendError(conn.peer, NMatchError.Handshake);
+							SendError(conn, NMatchError.Handshake);
 							return;
 						}
 						conn.playerId = answer.PlayerId;
-						Send(conn.peer, NetMessageType.NetMatchConnectionAccepted, b => { NetMatchConnectionAccepted.StartNetMatchConnectionAccepted(b); return NetMatchConnectionAccepted.EndNetMatchConnectionAccepted(b).Value; });
+						if (conn.playerId != 0)
+						{
+							UsePlayerKeys(conn, conn.playerId);
+						}
+						Send(conn, NetMessageType.NetMatchConnectionAccepted, b => { NetMatchConnectionAccepted.StartNetMatchConnectionAccepted(b); return NetMatchConnectionAccepted.EndNetMatchConnectionAccepted(b).Value; });
 						break;
 					}
 				case NetMessageType.NetMatchMatchMakingCriteria:
@@ -200,7 +214,7 @@ namespace StandInServer.Match
 					{
 						bool wasSearching = conn.searching;
 						conn.searching = false;
-						Send(conn.peer, NetMessageType.NetMatchLeaveMatchMakingResponse, b => NetMatchLeaveMatchMakingResponse.CreateNetMatchLeaveMatchMakingResponse(b, wasSearching).Value);
+						Send(conn, NetMessageType.NetMatchLeaveMatchMakingResponse, b => NetMatchLeaveMatchMakingResponse.CreateNetMatchLeaveMatchMakingResponse(b, wasSearching).Value);
 						SendNumSearching();
 						break;
 					}
@@ -210,12 +224,15 @@ namespace StandInServer.Match
 						Room room = FindRoom(join.MatchingId, join.RoomId, join.HandoffId);
 						if (room == null)
 						{
-							SendError(conn.peer, NMatchError.Join);
+							SendError(conn, NMatchError.Join);
 							return;
 						}
 						conn.room = room;
 						room.Join(conn.peer);
-						Send(conn.peer, NetMessageType.NetMultiJoinRoomResponse, b => room.CreateJoinRoomResponse(b, TICK_RATE));
+						// The client takes its own keys once the join request is out; a rejoin stays on
+						// the default ones.
+						UsePlayerKeys(conn, room.playerId);
+						Send(conn, NetMessageType.NetMultiJoinRoomResponse, b => room.CreateJoinRoomResponse(b, TICK_RATE));
 						break;
 					}
 				case NetMessageType.NetMultiRejoinRoomRequest:
@@ -224,12 +241,12 @@ namespace StandInServer.Match
 						Room room = FindRoom(rejoin.MatchingId, rejoin.RoomId, rejoin.HandoffId);
 						if (room == null)
 						{
-							SendError(conn.peer, NMatchError.Join);
+							SendError(conn, NMatchError.Join);
 							return;
 						}
 						conn.room = room;
 						room.Join(conn.peer);
-						Send(conn.peer, NetMessageType.NetMultiRejoinRoomResponse, b => { NetMultiRejoinRoomResponse.StartNetMultiRejoinRoomResponse(b); return NetMultiRejoinRoomResponse.EndNetMultiRejoinRoomResponse(b).Value; });
+						Send(conn, NetMessageType.NetMultiRejoinRoomResponse, b => { NetMultiRejoinRoomResponse.StartNetMultiRejoinRoomResponse(b); return NetMultiRejoinRoomResponse.EndNetMultiRejoinRoomResponse(b).Value; });
 						break;
 					}
 				case NetMessageType.ClientReadyRequest:
@@ -245,10 +262,28 @@ namespace StandInServer.Match
 						int summoned = conn.room.Input(conn.peer, input);
 						if (summoned >= 0)
 						{
-							Send(conn.peer, NetMessageType.SummonTeamFighterResponse, b => SummonTeamFighterResponse.CreateSummonTeamFighterResponse(b, summoned, true).Value);
+							Send(conn, NetMessageType.SummonTeamFighterResponse, b => SummonTeamFighterResponse.CreateSummonTeamFighterResponse(b, summoned, true).Value);
 						}
 					}
 					break;
+			}
+		}
+
+		static void UsePlayerKeys(Conn conn, uint playerId)
+		{
+			Players players = Players.current;
+			if (players == null)
+			{
+				return;
+			}
+			lock (players.sync)
+			{
+				Player p = players.ById(playerId);
+				if (p != null)
+				{
+					conn.clientKey = Convert.FromBase64String(p.data.clientWriteKeyEncoded);
+					conn.serverKey = Convert.FromBase64String(p.data.serverWriteKeyEncoded);
+				}
 			}
 		}
 
@@ -280,7 +315,7 @@ namespace StandInServer.Match
 			conn.searching = false;
 			var room = new Room(_nextId++, _nextId++, (ulong)_random.Next(1, int.MaxValue), mode, conn.playerId, deck);
 			_rooms.Add(room);
-			Send(conn.peer, NetMessageType.NetMatchJoinReservedRoomRequest, b =>
+			Send(conn, NetMessageType.NetMatchJoinReservedRoomRequest, b =>
 			{
 				StringOffset address = b.CreateString(ADDRESS);
 				return NetMatchJoinReservedRoomRequest.CreateNetMatchJoinReservedRoomRequest(b, room.matchingId, room.roomId, address, _port, room.handoffId).Value;
@@ -294,7 +329,7 @@ namespace StandInServer.Match
 			foreach (Conn c in searching)
 			{
 				c.numSearchingTimer = 0f;
-				Send(c.peer, NetMessageType.NetMatchNumSearchingUpdate, b => NetMatchNumSearchingUpdate.CreateNetMatchNumSearchingUpdate(b, searching.Count).Value);
+				Send(c, NetMessageType.NetMatchNumSearchingUpdate, b => NetMatchNumSearchingUpdate.CreateNetMatchNumSearchingUpdate(b, searching.Count).Value);
 			}
 		}
 
@@ -320,9 +355,9 @@ namespace StandInServer.Match
 				byte[] frame = room.Tick(dt);
 				if (frame != null)
 				{
-					foreach (ENetPeer peer in room.Peers)
+					foreach (Conn c in _conns.Values.Where(c => c.room == room && room.Peers.Any(p => p.native == c.peer.native)))
 					{
-						Send(peer, NetMessageType.GameUpdate, b => GameUpdate.CreateGameUpdate(b, GameUpdate.CreatePacketVector(b, frame)).Value);
+						Send(c, NetMessageType.GameUpdate, b => GameUpdate.CreateGameUpdate(b, GameUpdate.CreatePacketVector(b, frame)).Value);
 					}
 				}
 				if (room.Closed)
@@ -337,13 +372,13 @@ namespace StandInServer.Match
 			_host.Flush();
 		}
 
-		void SendError(ENetPeer peer, NMatchError code)
+		void SendError(Conn conn, NMatchError code)
 		{
-			Send(peer, NetMessageType.NetMatchErrorResponse, b => NetMatchErrorResponse.CreateNetMatchErrorResponse(b, code).Value);
+			Send(conn, NetMessageType.NetMatchErrorResponse, b => NetMatchErrorResponse.CreateNetMatchErrorResponse(b, code).Value);
 		}
 
-		/// <summary>Sends one table, built by build (which answers its offset), in a NetMessage.</summary>
-		static void Send(ENetPeer peer, NetMessageType type, Func<FlatBufferBuilder, int> build)
+		/// <summary>Sends one table, built by build (which answers its offset), in a sealed NetMessage.</summary>
+		static void Send(Conn conn, NetMessageType type, Func<FlatBufferBuilder, int> build)
 		{
 			var b = new FlatBufferBuilder(256);
 			int offset = build(b);
@@ -351,7 +386,49 @@ namespace StandInServer.Match
 			var vector = NetMessage.CreateMessageVector(b, new[] { table });
 			var msg = NetMessage.CreateNetMessage(b, (ulong)Environment.TickCount64, MESSAGE_VERSION, vector);
 			b.Finish(msg.Value);
-			peer.Send(0, b.SizedByteArray(), ENetPacketFlags.Reliable);
+			conn.peer.Send(0, Seal(conn.serverKey, conn.sequence++, b.SizedByteArray()), ENetPacketFlags.Reliable);
+		}
+
+		/// <summary>ChaCha20-Poly1305: sequence (8 bytes, little-endian, the nonce's start), ciphertext, tag.</summary>
+		static byte[] Seal(byte[] key, ulong sequence, byte[] message)
+		{
+			byte[] packet = new byte[SEQUENCE_SIZE + message.Length + TAG_SIZE];
+			BinaryPrimitives.WriteUInt64LittleEndian(packet, sequence);
+			using (var cipher = new ChaCha20Poly1305(key))
+			{
+				cipher.Encrypt(Nonce(packet), message, new Span<byte>(packet, SEQUENCE_SIZE, message.Length), new Span<byte>(packet, SEQUENCE_SIZE + message.Length, TAG_SIZE));
+			}
+			return packet;
+		}
+
+		/// <summary>The message of a sealed packet, or null when it was not sealed under this key.</summary>
+		static byte[] Open(byte[] key, byte[] packet)
+		{
+			int length = packet.Length - SEQUENCE_SIZE - TAG_SIZE;
+			if (length < 0)
+			{
+				return null;
+			}
+			byte[] message = new byte[length];
+			try
+			{
+				using (var cipher = new ChaCha20Poly1305(key))
+				{
+					cipher.Decrypt(Nonce(packet), new ReadOnlySpan<byte>(packet, SEQUENCE_SIZE, length), new ReadOnlySpan<byte>(packet, SEQUENCE_SIZE + length, TAG_SIZE), message);
+				}
+			}
+			catch (CryptographicException)
+			{
+				return null;
+			}
+			return message;
+		}
+
+		static byte[] Nonce(byte[] packet)
+		{
+			byte[] nonce = new byte[12];
+			Array.Copy(packet, nonce, SEQUENCE_SIZE);
+			return nonce;
 		}
 	}
 }

@@ -227,6 +227,12 @@ namespace StandInServer.Match
 			return deck;
 		}
 
+		/// <summary>The player the room was reserved for.</summary>
+		public uint playerId
+		{
+			get { return _seats[0].playerId; }
+		}
+
 		public IEnumerable<ENetPeer> Peers
 		{
 			get { return _seats.Where(s => s.peer != null).Select(s => s.peer); }

@@ -14,14 +14,14 @@ namespace ArenaStars.Tests.Net {
             return list;
         }
 
-        // A ping reply as a server sends it: the request's timestamp echoed back.
-        static byte[] PingReply(ulong echoedTimestamp) {
+        // A ping reply as a server sends it: the request's timestamp echoed back, sealed under the connection's key.
+        static byte[] PingReply(TTServerConnection conn, ulong echoedTimestamp) {
             var b = new FlatBufferBuilder(64);
             var reply = NetMatchPingResponse.CreateNetMatchPingResponse(b, true, echoedTimestamp);
             var table = NetMessageTable.CreateNetMessageTable(b, NetMessageType.NetMatchPingResponse, reply.Value);
             var msg = NetMessage.CreateNetMessage(b, 0, TTServerConnection.MESSAGE_VERSION, NetMessage.CreateMessageVector(b, new[] { table }));
             b.Finish(msg.Value);
-            return b.SizedByteArray();
+            return MBedCrypto.Seal(conn.serverWriteKey, 0, b.SizedByteArray());
         }
 
         // Servers are pinged in turn (each for up to 10 s); the lowest round trip wins, not the first.
@@ -31,9 +31,9 @@ namespace ArenaStars.Tests.Net {
             conn.FindBestServerFromPing(Servers("127.0.0.1", "127.0.0.1"));
             Assert.True(conn.pingInProgress);
 
-            conn.HandleNetMesage(PingReply(conn.GetTimeStampInMS() - 300));
+            conn.HandleNetMesage(PingReply(conn, conn.GetTimeStampInMS() - 300));
             conn.Tick(11f);
-            conn.HandleNetMesage(PingReply(conn.GetTimeStampInMS() - 30));
+            conn.HandleNetMesage(PingReply(conn, conn.GetTimeStampInMS() - 30));
             conn.Tick(11f);
 
             Assert.Equal(1, conn.bestServerIndex);
@@ -41,7 +41,7 @@ namespace ArenaStars.Tests.Net {
             Assert.IsType<NullServerState>(conn.state);
         }
 
-        // The ping PingServersState builds (sent once the peer connects), as a server reads it.
+        // The ping PingServersState builds (sent once the peer connects), as a server opens and reads it.
         [Fact]
         public void PingRequestReachesTheServerWithVersionAndTimestamp() {
             using (var server = ENetHost.CreateServer("127.0.0.1", 47210, 4, 2)) {
@@ -59,7 +59,7 @@ namespace ArenaStars.Tests.Net {
                     }
                 }
 
-                var msg = NetMessage.GetRootAsNetMessage(new ByteBuffer(packet));
+                var msg = NetMessage.GetRootAsNetMessage(new ByteBuffer(MBedCrypto.Open(conn.clientWriteKey, packet)));
                 Assert.Equal(TTServerConnection.MESSAGE_VERSION, msg.Version);
                 Assert.Equal(NetMessageType.NetMatchPingRequest, msg.Message(0).Value.MessageType);
                 var ping = msg.Message(0).Value.Message<NetMatchPingRequest>().Value;
