@@ -123,12 +123,13 @@ namespace PRIDALIN.ArenaStars
 
     /// <summary>
     /// A status effect a unit can carry: the tint it flashes and the spine effects (each a JSON
-    /// SpineEffectControlDef) run when it ends.
+    /// SpineEffectControlDef) run when it starts and when it ends.
     /// </summary>
     [Serializable]
     public class StatusEffectDef : TinyDefinition
     {
         public NamedColor effectColor;
+        public string[] createEffectJSON = new string[0];
         public string[] destroyEffectJSON = new string[0];
     }
 
@@ -272,9 +273,13 @@ namespace PRIDALIN.ArenaStars
         public RewardInst reward;
     }
 
+    /// <summary>
+    /// A quest: each rise of the player's goalType stat advances it through its reward steps.
+    /// </summary>
     [Serializable]
     public partial class QuestDef : TinyDefinition
     {
+        public ePlayerStatType goalType = ePlayerStatType.Wins;
         public string nameToken;
         public string descToken;
         public string iconName;
@@ -500,7 +505,7 @@ namespace PRIDALIN.ArenaStars
     [Serializable]
     public class AIDef : TinyDefinition
     {
-        public eAIPlayStyleType playStyle;
+        public fb.eAIPlayStyleType playStyle;
     }
 
     [Serializable]
@@ -511,30 +516,18 @@ namespace PRIDALIN.ArenaStars
     }
 
     /// <summary>
-    /// An event keyed into a spine animation
+    /// The length of one animation of a unit's skeleton
     /// </summary>
-    [Serializable]
-    public class ProcessedSpineEventData
-    {
-        public string animationName;
-        public string eventName;
-        public float time;
-        public int intValue;
-        public float floatValue;
-        public string stringValue;
-    }
-
     [Serializable]
     public class ProcessedSpineAnimation
     {
-        public string animationDef;
+        public string skeletonDataAsset;
         public string animationName;
         public float length;
-        public ProcessedSpineEventData[] events = new ProcessedSpineEventData[0];
     }
 
     /// <summary>
-    /// Animation lengths and events read out of each unit skeleton, by animation def name.
+    /// Animation lengths read out of each unit skeleton, by skeleton name.
     /// </summary>
     [Serializable]
     [TinyDefFile("spineAnimations")]
