@@ -12,14 +12,22 @@ public enum eAssetBundleType
 }
 
 /// <summary>
-/// Loads resources by path, once each. A component type is loaded as the prefab at the path and
-/// answered as that prefab's component. Bundled assets come from the asset bundles kept in the
+/// Loads resources by path, once each (a component type answers the component on the root of the
+/// prefab at the path). Bundled assets come from the asset bundles kept in the
 /// platform's bundle cache, once LoadInBundlesCR has loaded them.
 /// </summary>
 public static class TinyRes
 {
 	static readonly Dictionary<string, UnityEngine.Object> _cache = new Dictionary<string, UnityEngine.Object>();
 	static readonly Dictionary<eAssetBundleType, AssetBundle> _bundles = new Dictionary<eAssetBundleType, AssetBundle>();
+
+	/// <summary>
+	/// Where downloaded bundles are kept on the device.
+	/// </summary>
+	public static string BundleCachePath
+	{
+		get { return Application.persistentDataPath + "/bundles"; }
+	}
 
 	public static void Initialize()
 	{
@@ -35,16 +43,7 @@ public static class TinyRes
 		{
 			return cached as T;
 		}
-		T res;
-		if (typeof(Component).IsAssignableFrom(typeof(T)))
-		{
-			GameObject prefab = Resources.Load<GameObject>(path);
-			res = prefab != null ? prefab.GetComponent(typeof(T)) as T : null;
-		}
-		else
-		{
-			res = Resources.Load<T>(path);
-		}
+		T res = Resources.Load<T>(path);
 		if (res == null)
 		{
 			Debug.LogWarning("[TinyRes] Missing resource " + path + " (" + typeof(T).Name + ")");
@@ -62,11 +61,6 @@ public static class TinyRes
 			Debug.LogError("[TinyRes] Bundle " + bundleType + " is not loaded, cannot load " + name);
 			return null;
 		}
-		if (typeof(Component).IsAssignableFrom(typeof(T)))
-		{
-			GameObject prefab = bundle.LoadAsset<GameObject>(name);
-			return prefab != null ? prefab.GetComponent(typeof(T)) as T : null;
-		}
 		return bundle.LoadAsset<T>(name);
 	}
 
@@ -79,7 +73,7 @@ public static class TinyRes
 		{
 			if (!_bundles.ContainsKey(bundleType))
 			{
-				AssetBundleCreateRequest request = AssetBundle.LoadFromFileAsync(TinyPlatform.BundleCachePath + "/" + bundleType);
+				AssetBundleCreateRequest request = AssetBundle.LoadFromFileAsync(BundleCachePath + "/" + bundleType);
 				yield return request;
 				if (request.assetBundle == null)
 				{
