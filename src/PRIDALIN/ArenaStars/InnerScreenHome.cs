@@ -391,7 +391,7 @@ namespace PRIDALIN.ArenaStars {
 						InnerScreenHome.curChestServerAction = InnerScreenHome.eChestServerAction.None;
 						this.SpeedUpSpinnerContainer_Transform.SetActive(false);
 						this.SpeedUpButton_Transform.SetActive(true);
-						ArenaStars.ChestsUpdated();
+						ArenaStars.ChestsUpdated(new ChestInst[0]);
 						// Takes the balance from the server instead of subtracting
 						// _openAllChestCost locally, so a cost that changed since the popup cannot
 						// leave the client out of step.

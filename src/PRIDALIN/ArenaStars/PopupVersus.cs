@@ -1190,7 +1190,7 @@ namespace PRIDALIN.ArenaStars
 
             // Escape only cancels once the popup has finished opening, has focus, and escape is
             // allowed; canEscape turns false once a match is found.
-            if (state == States.done && Input.GetKeyUp(KeyCode.Escape) && canEscape && hasFocus)
+            if (state == DisplayState.Focused && Input.GetKeyUp(KeyCode.Escape) && canEscape && hasFocus)
             {
                 if (!_leavingMatchMaking)
                 {

@@ -245,6 +245,15 @@ namespace PRIDALIN.ArenaStars
 		StarCollect,
 		EmoteBubble,
 		PlayerLevelTick,
+		CardProgressFill,
+		ChestItemSlide1,
+		ChestItemSlide2,
+		ChestItemSlide3,
+		ChestItemSlide4,
+		ChestItemSlide5,
+		ChestItemSlide6,
+		ChestItemSlide7,
+		ChestItemSlide8,
 		#endregion
 
 
