@@ -85,22 +85,26 @@ namespace PRIDALIN.ArenaStars
 			_leftPips = new Transform[] { LeftKOPip1_Transform, LeftKOPip2_Transform, LeftKOPip3_Transform };
 			_rightPips = new Transform[] { RightKOPip1_Transform, RightKOPip2_Transform, RightKOPip3_Transform };
 
+			// Each element lists every object of its part of the HUD, so hiding the element hides
+			// its labels, bars and icons too.
 			_elements = new Dictionary<OverlayElementType, Transform[]>
 			{
-				{ OverlayElementType.currencies, new Transform[] { softCurIcon_Transform, softCurVal_Transform, hardCurIcon_Transform, hardCurVal_Transform } },
-				{ OverlayElementType.playerProfileTab, new Transform[] { ProfileTab_Transform, ProfileName_Transform, ProfileLevel_Transform, OptionsButton_Transform, NewsButton_Transform } },
-				{ OverlayElementType.arenaContainer, new Transform[] { ArenaContainer_Transform, ArenaTierLabel_Transform, ArenaLabel_Transform, ArenaBarFill_Transform, trophyCurIcon_Transform, trophyCurVal_Transform } },
-				{ OverlayElementType.bountiesContainer, new Transform[] { BountiesContainer_Transform, BountiesLabel_Transform } },
-				{ OverlayElementType.testDeckContainer, new Transform[] { TestDeckButton_Transform } },
-				{ OverlayElementType.BackButton, new Transform[] { backBG_Transform, backLabel_Transform } },
-				{ OverlayElementType.leftInfo, new Transform[] { LeftEngineInfo_Transform, LeftPrincessInfo_Transform } },
-				{ OverlayElementType.rightInfo, new Transform[] { RightEngineInfo_Transform, RightPrincessInfo_Transform } },
-				{ OverlayElementType.timer, new Transform[] { TimerLabel_Transform, TimerBacker_UISprite.transform, TimerStar_UISprite.transform } },
-				{ OverlayElementType.abilities, new Transform[] { AbilityAnchor_Transform, Abilities_UIGrid.transform } },
-				{ OverlayElementType.teamFighters, new Transform[] { TeamFighterAnchor_Transform, TeamFighters_UIGrid.transform, ManaChunks_Transform, ManaLabel_Transform, ManaIcon_UISprite.transform,
-					ManaBarBg_UISprite.transform, ManaBarFill_UISprite.transform, ManaBarBehindFill_UISprite.transform, NextTeamFighterContainer_Transform } },
-				{ OverlayElementType.KOContainers, new Transform[] { LeftKOContainer_Transform, RightKOContainer_Transform, LeftKOPip1_Transform, LeftKOPip2_Transform, LeftKOPip3_Transform,
-					RightKOPip1_Transform, RightKOPip2_Transform, RightKOPip3_Transform } },
+				{ OverlayElementType.currencies, Parts(softCurIcon_Transform, softCurVal_Transform, hardCurIcon_Transform, hardCurVal_Transform) },
+				{ OverlayElementType.playerProfileTab, Parts(ProfileTab_Transform, ProfileName_Transform, ProfileLevel_Transform, OptionsButton_Transform, NewsButton_Transform) },
+				{ OverlayElementType.arenaContainer, Parts(ArenaContainer_Transform, ArenaTierLabel_Transform, ArenaLabel_Transform, ArenaBarFill_Transform, trophyCurIcon_Transform, trophyCurVal_Transform) },
+				{ OverlayElementType.bountiesContainer, Parts(BountiesContainer_Transform, BountiesLabel_Transform) },
+				{ OverlayElementType.testDeckContainer, Parts(TestDeckButton_Transform) },
+				{ OverlayElementType.BackButton, Parts(backBG_Transform, backLabel_Transform) },
+				{ OverlayElementType.leftInfo, Parts(LeftEngineInfo_Transform, LeftPrincessInfo_Transform, LeftEngineHealthBg_UISprite, LeftEngineHealthFill_UISprite, LeftEngineHealthBehindFill_UISprite,
+					LeftEngineLabel_UILabel, LeftPrincessHealthBg_UISprite, LeftPrincessHealthFill_UISprite, LeftPrincessHealthBehindFill_UISprite, LeftPrincessLabel_UILabel, LeftPrincessSprite_UISprite, LeftRankLvVal_UILabel) },
+				{ OverlayElementType.rightInfo, Parts(RightEngineInfo_Transform, RightPrincessInfo_Transform, RightEngineHealthBg_UISprite, RightEngineHealthFill_UISprite, RightEngineHealthBehindFill_UISprite,
+					RightEngineLabel_UILabel, RightPrincessHealthBg_UISprite, RightPrincessHealthFill_UISprite, RightPrincessHealthBehindFill_UISprite, RightPrincessLabel_UILabel, RightPrincessSprite_UISprite, RightRankLvVal_UILabel) },
+				{ OverlayElementType.timer, Parts(TimerLabel_Transform, TimerBacker_UISprite, TimerStar_UISprite) },
+				{ OverlayElementType.abilities, Parts(AbilityAnchor_Transform, Abilities_UIGrid) },
+				{ OverlayElementType.teamFighters, Parts(TeamFighterAnchor_Transform, TeamFighters_UIGrid, ManaChunks_Transform, ManaLabel_Transform, ManaIcon_UISprite,
+					ManaBarBg_UISprite, ManaBarFill_UISprite, ManaBarBehindFill_UISprite, NextTeamFighterContainer_Transform, NextTeamFighterSprite_UISprite, NextTeamFighterLabel_Transform) },
+				{ OverlayElementType.KOContainers, Parts(LeftKOContainer_Transform, RightKOContainer_Transform, LeftKOPip1_Transform, LeftKOPip2_Transform, LeftKOPip3_Transform,
+					RightKOPip1_Transform, RightKOPip2_Transform, RightKOPip3_Transform) },
 			};
 
 			softCurIcon_TinyButton.clickCallback = () => GoToStore();
@@ -116,6 +120,8 @@ namespace PRIDALIN.ArenaStars
 			TutorialClickShield_Transform.SetActive(false);
 			TutorialTapArea_Transform.SetActive(false);
 			ReconnectContainer_Transform.SetActive(false);
+			PingVal_Transform.SetActive(false);
+			LossVal_Transform.SetActive(false);
 			EmoteMenu_Transform.SetActive(false);
 			LeftMuteIcon_Transform.SetActive(false);
 			RightMuteIcon_Transform.SetActive(false);
@@ -125,9 +131,19 @@ namespace PRIDALIN.ArenaStars
 			NewIconUnlocked_Transform.SetActive(false);
 			FadeOverlay_UISprite.alpha = 0f;
 			FadeOverlay_UISprite.transform.SetActive(false);
-			DamageOverlay_UISprite.alpha = 0f;
+			SetDamageOverlayAmount(0f);
 
 			ShowElements(OverlayElementType.None);
+		}
+
+		static Transform[] Parts(params Component[] parts)
+		{
+			Transform[] transforms = new Transform[parts.Length];
+			for(int i = 0; i < parts.Length; i++)
+			{
+				transforms[i] = parts[i] != null ? parts[i].transform : null;
+			}
+			return transforms;
 		}
 
 		static TinySprite MakeTinySprite(UIWidget widget)
@@ -345,7 +361,9 @@ namespace PRIDALIN.ArenaStars
 			if(instance == null)
 				return;
 
-			instance.DamageOverlay_UISprite.alpha = Mathf.Clamp01(amount);
+			float alpha = Mathf.Clamp01(amount);
+			instance.DamageOverlay_UISprite.alpha = alpha;
+			instance.DamageOverlay_UISprite.transform.SetActive(alpha > 0f);
 		}
 
 		#endregion
