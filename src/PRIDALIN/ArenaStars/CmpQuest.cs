@@ -566,7 +566,7 @@ namespace PRIDALIN.ArenaStars
 					}
 					else
 					{
-						PlayerManager.ProcessRewardData(rewardData);
+						PlayerManager.ProcessRewardData(new RewardData[] { rewardData });
 						Transform spriteParent = transform;
 						ArenaStars.SpawnVisualRewards(rewardData, spriteParent);
 
