@@ -161,6 +161,19 @@ public static class TinyStringExtensions
 /// </summary>
 public static class TinyCollectionExtensions
 {
+	/// <summary>True when some element answers the match.</summary>
+	public static bool Contains<T>(this IEnumerable<T> items, Func<T, bool> match)
+	{
+		foreach (T item in items)
+		{
+			if (match(item))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
 	/// <summary>
 	/// Runs the function on each element (nulls skipped), stopping once stopWhen answers true.
 	/// </summary>

@@ -79,6 +79,21 @@ public class UIWidget : UIRect
 		height = h;
 	}
 
+	bool mVisibleByAlpha = true;
+	bool mVisibleByPanel = true;
+
+	/// <summary>Whether its panel shows it and it is not faded out, as last worked out.</summary>
+	public bool isVisible => mVisibleByAlpha && mVisibleByPanel;
+
+	/// <summary>Records the widget's visibility; answers whether it changed.</summary>
+	public bool UpdateVisibility(bool visibleByAlpha, bool visibleByPanel)
+	{
+		bool changed = mVisibleByAlpha != visibleByAlpha || mVisibleByPanel != visibleByPanel;
+		mVisibleByAlpha = visibleByAlpha;
+		mVisibleByPanel = visibleByPanel;
+		return changed;
+	}
+
 	internal override void GetLocalEdges(out float left, out float right)
 	{
 		float half = mWidth * 0.5f * transform.localScale.x;
