@@ -17,6 +17,7 @@ namespace ArenaStarsStart {
         }
 
         public static ArenaStars Build() {
+            Assets.Register();
             new GameObject("Main Camera").AddComponent<Camera>();
             Camera battleCamera = new GameObject("Battle Camera").AddComponent<Camera>();
 
@@ -30,7 +31,7 @@ namespace ArenaStarsStart {
             game.battleCamera = battleCamera;
             game.diorama = diorama;
             game.dioramaAnimator = dioramaAnimator;
-            game.gameDef = main.AddComponent<GameDef>();
+            game.gameDef = BuildGameDef(main);
             game.unitPrefab = Resources.Load<UnitAvatar>("UnitAvatar");
             game.enginePrefab = Resources.Load<EngineAvatar>("EngineAvatar");
             game.projectilePrefab = Resources.Load<ProjectileAvatar>("ProjectileAvatar");
@@ -39,6 +40,22 @@ namespace ArenaStarsStart {
             game.tutorialUnitPrefab = Resources.Load<TutorialUnit>("TutorialUnit");
             main.SetActive(true);
             return game;
+        }
+
+        /// <summary>The settings asset's references to prefabs and atlases; its values are its own defaults.</summary>
+        static GameDef BuildGameDef(GameObject holder) {
+            GameDef gameDef = holder.AddComponent<GameDef>();
+            foreach (ePrefabEffectType type in Enum.GetValues(typeof(ePrefabEffectType))) {
+                gameDef.prefabEffects.Add(new PrefabEffects {
+                    type = type,
+                    prefab = Resources.Load<PrefabEffect>("Effects/" + type),
+                    lifeTime = 1f
+                });
+            }
+            gameDef.tracerPrefab = Resources.Load<TracerEffect>("Effects/Tracer");
+            gameDef.uiAtlas = Resources.Load<UIAtlas>("UI/UIAtlas");
+            gameDef.chestAtlas = Resources.Load<UIAtlas>("UI/ChestAtlas");
+            return gameDef;
         }
     }
 }

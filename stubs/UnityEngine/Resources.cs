@@ -19,6 +19,11 @@ namespace UnityEngine
 		static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
 		static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
+		// Stand-in only: the host's asset data, parts a named prefab holds beyond its finder fields.
+		public static readonly Dictionary<string, Action<GameObject>> prefabParts = new Dictionary<string, Action<GameObject>>();
+		// Stand-in only: the component class a prefab holds where its name is not that class's.
+		public static readonly Dictionary<string, Type> prefabClasses = new Dictionary<string, Type>();
+
 		public static T Load<T>(string path) where T : Object
 		{
 			lock (cache)
@@ -117,7 +122,8 @@ namespace UnityEngine
 			try
 			{
 				var root = new GameObject(name);
-				var type = FindClass(name);
+				if (Resources.prefabParts.TryGetValue(name, out var parts)) parts(root);
+				var type = Resources.prefabClasses.TryGetValue(name, out var named) ? named : FindClass(name);
 				if (type == null) return root;
 				root.AddComponent(type);
 				var children = new Dictionary<string, GameObject>();
@@ -131,7 +137,7 @@ namespace UnityEngine
 						if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
 						string part = f.Name.Substring(0, f.Name.Length - ft.Name.Length - 1);
 						GameObject target;
-						if (part == type.Name) target = root;
+						if (part == type.Name || part == name) target = root;
 						else if (!children.TryGetValue(part, out target))
 						{
 							target = new GameObject(part);

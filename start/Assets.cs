@@ -1,0 +1,28 @@
+// The host's asset data: the parts of prefabs that the game finds by name and that no finder
+// field tells of (the engine stand-in builds the rest of each placeholder prefab).
+using PRIDALIN.ArenaStars;
+using UnityEngine;
+
+namespace ArenaStarsStart {
+    public static class Assets {
+        public static void Register() {
+            Resources.prefabClasses["Team"] = typeof(InnerScreenTeam);
+            Resources.prefabClasses["Home"] = typeof(InnerScreenHome);
+            Resources.prefabClasses["Store"] = typeof(InnerScreenStore);
+            Resources.prefabParts["ManagementArena"] = root => {
+                Child(root, "ArenaContainer");
+                Child(root, "CycleGrid").AddComponent<TinyCmpCycleGrid>();
+                Child(root, "OldManagementArena");
+                GameObject camera = Child(root, "ManagementArenaCamera");
+                camera.AddComponent<Camera>();
+                camera.AddComponent<CamBoundsFocus>();
+            };
+        }
+
+        static GameObject Child(GameObject parent, string name) {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+    }
+}
