@@ -9,6 +9,8 @@ namespace ArenaStarsStart {
             Resources.prefabClasses["Team"] = typeof(InnerScreenTeam);
             Resources.prefabClasses["Home"] = typeof(InnerScreenHome);
             Resources.prefabClasses["Store"] = typeof(InnerScreenStore);
+            // The inner screens' grid scrolls inside the main screen's scroll view.
+            Resources.prefabParts["ScreenMain"] = root => Nest(root, "InnerScreenGrid", "InnerScreens");
             Resources.prefabParts["ManagementArena"] = root => {
                 Child(root, "ArenaContainer");
                 Child(root, "CycleGrid").AddComponent<TinyCmpCycleGrid>();
@@ -17,6 +19,10 @@ namespace ArenaStarsStart {
                 camera.AddComponent<Camera>();
                 camera.AddComponent<CamBoundsFocus>();
             };
+        }
+
+        static void Nest(GameObject root, string child, string parent) {
+            root.transform.Find(child).SetParent(root.transform.Find(parent), false);
         }
 
         static GameObject Child(GameObject parent, string name) {

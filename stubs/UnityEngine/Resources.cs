@@ -19,7 +19,7 @@ namespace UnityEngine
 		static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
 		static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
-		// Stand-in only: the host's asset data, parts a named prefab holds beyond its finder fields.
+		// Stand-in only: the host's asset data, parts a named prefab holds beyond its finder fields (or their nesting).
 		public static readonly Dictionary<string, Action<GameObject>> prefabParts = new Dictionary<string, Action<GameObject>>();
 		// Stand-in only: the component class a prefab holds where its name is not that class's.
 		public static readonly Dictionary<string, Type> prefabClasses = new Dictionary<string, Type>();
@@ -122,9 +122,8 @@ namespace UnityEngine
 			try
 			{
 				var root = new GameObject(name);
-				if (Resources.prefabParts.TryGetValue(name, out var parts)) parts(root);
 				var type = Resources.prefabClasses.TryGetValue(name, out var named) ? named : FindClass(name);
-				if (type == null) return root;
+				if (type == null) return Parts(root);
 				root.AddComponent(type);
 				var children = new Dictionary<string, GameObject>();
 				var chain = new List<Type>();
@@ -147,9 +146,15 @@ namespace UnityEngine
 						if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && target.GetComponent(ft) == null)
 							target.AddComponent(ft);
 					}
-				return root;
+				return Parts(root);
 			}
 			finally { PlayerLoop.buildingAssets--; }
+		}
+
+		static GameObject Parts(GameObject root)
+		{
+			if (Resources.prefabParts.TryGetValue(root.name, out var parts)) parts(root);
+			return root;
 		}
 
 		static readonly Dictionary<string, Type> classes = new Dictionary<string, Type>();
