@@ -11,6 +11,16 @@ namespace ArenaStarsStart {
             Resources.prefabClasses["Store"] = typeof(InnerScreenStore);
             // The inner screens' grid scrolls inside the main screen's scroll view.
             Resources.prefabParts["ScreenMain"] = root => Nest(root, "InnerScreenGrid", "InnerScreens");
+            // A daily deal shows one reward container, and its price only while it is for sale.
+            Resources.prefabParts["CmpIAPDailyItem"] = root => {
+                foreach (string part in new[] { "Cost", "BGPrice", "CurrencyIcon" }) Nest(root, part, "CostContainer");
+                Nest(root, "Icon", "CurrencyContainer");
+                Nest(root, "ChestIcon", "ChestContainer");
+                Nest(root, "TeamFighterSprite", "CardContainer");
+                Nest(root, "TeamFighterBorder", "CardContainer");
+                Nest(root, "LockIcon", "LockedContainer");
+                Nest(root, "LockedLabel", "LockedContainer");
+            };
             Resources.prefabParts["ManagementArena"] = root => {
                 Child(root, "ArenaContainer");
                 Child(root, "CycleGrid").AddComponent<TinyCmpCycleGrid>();
