@@ -19,6 +19,14 @@ namespace ArenaStarsStart {
                 camera.AddComponent<Camera>();
                 camera.AddComponent<CamBoundsFocus>();
             };
+            // Each view of the quest card holds the parts named after it.
+            Resources.prefabParts["CmpQuest"] = root => {
+                foreach (string view in new[] { "NoReward", "InProgress", "QuestPrize", "PrizeCollected" }) {
+                    foreach (Transform part in root.transform) {
+                        if (part.name.StartsWith(view) && part.name != view + "Container") Nest(root, part.name, view + "Container");
+                    }
+                }
+            };
         }
 
         static void Nest(GameObject root, string child, string parent) {
