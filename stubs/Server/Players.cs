@@ -384,9 +384,8 @@ namespace StandInServer
 				if (Defs.Int(defs.Find("quests", "quests", q.questDefId), "goalType", E.StatWins) != statType || amount <= 0) continue;
 				var levels = QuestLevels(q);
 				q.progress += amount;
-				// Progress counts toward the next step only: a reached goal is taken off it.
-				for (long goal; q.level < levels.Count && q.progress >= (goal = Defs.Int(levels[q.level], "goal", long.MaxValue)); q.level++)
-					q.progress -= (int)goal;
+				while (q.level < levels.Count && q.progress >= Defs.Int(levels[q.level], "goal", long.MaxValue))
+					q.level++;
 				moved.Add(q);
 			}
 			return moved;
