@@ -1,0 +1,24 @@
+using Xunit;
+
+namespace ArenaStars.Tests.Jobs {
+    [Collection("jobs")]
+    public class OptionsJobTests {
+        readonly StandInServerFixture _server;
+        public OptionsJobTests(StandInServerFixture server) { _server = server; }
+
+        [Fact]
+        public void MusicTurnedOffInOptionsIsSavedOnTheServerAndStaysOffOnTheNextStart() {
+            var run = new GameRun(_server);
+            var player = run.ExistingPlayer();
+            run.Play("wait 5", "tap OptionsButton", "wait 2", "tap MusicButtonInnerDark", "wait 7");
+            lock (_server.Players.sync) {
+                Assert.False((bool)player.data.settings["musicEnabled"]);
+                Assert.True((bool)player.data.settings["soundEnabled"]);
+            }
+            string output = run.Play("wait 5", "tap OptionsButton", "wait 2", "screen");
+            Assert.Contains("OptionsTitleLabel \"Options\"", output);
+            Assert.Contains("MusicButtonInnerDim []", output);
+            Assert.DoesNotContain("SoundButtonInnerDim", output);
+        }
+    }
+}
