@@ -532,6 +532,7 @@ namespace PRIDALIN.ArenaStars
         public static void UpdateSettingInst(SettingsInst setting)
         {
             settings.AddInst(setting, true);
+            playerData.settingInsts = settings.GetList().ToArray();
         }
 
         public static void CreateUpdateTeamInstance(TeamInst team)

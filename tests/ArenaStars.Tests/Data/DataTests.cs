@@ -128,6 +128,14 @@ namespace ArenaStars.Tests.Data {
         }
 
         [Fact]
+        public void AGameplaySettingNewToThePlayerIsReadBackOnceTheServerAnswers() {
+            PlayerManager.playerData = new PlayerClientData { settingInsts = new SettingsInst[0] };
+            PlayerManager.settings = new InstWrapper<int, SettingsInst>(PlayerManager.playerData.settingInsts, s => s.settingId, SettingsInst.OverwriteInst);
+            PlayerManager.UpdateSettingInst(new SettingsInst { settingId = (int)eSettingType.SpawnLeft, selectedIndex = 1 });
+            Assert.True(PlayerManager.PreferLeftSide());
+        }
+
+        [Fact]
         public void RewardValidationNamesUnknownChestsAndRarities() {
             LoadDefs();
             var messages = new List<TinyDataMessage>();
