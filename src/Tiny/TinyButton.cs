@@ -72,7 +72,7 @@ public class TinyButton : MonoBehaviour
 			return false;
 		}
 		UIBase owner = GetComponentInParent<UIBase>();
-		if (owner != null && !TinyUI.IsOverlay(owner) && !owner.hasFocus)
+		if (owner != null && !TinyUI.IsOverlay(owner) && !owner.hasFocus && TinyUI.IsShowingPopup())
 		{
 			return false;
 		}

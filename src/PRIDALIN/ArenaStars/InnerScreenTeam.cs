@@ -123,7 +123,7 @@ namespace PRIDALIN.ArenaStars
 
 				CmpUnitRosterSlot slot = CmpUnitRosterSlot.Spawn(Selections_Transform);
 				slot.SetContent(i, cardInst, prop.gameObject, OnSlotClicked, ScreenMain.managementCamera.cam, prop);
-				slot.SetUpgradeButton(CenterOnEntire);
+				slot.SetUpgradeButton(OnLevelUp);
 				displayUnitsUI.Add(slot);
 			}
 
@@ -163,6 +163,18 @@ namespace PRIDALIN.ArenaStars
 			centeredState = TeamEditCenteredState.Fighters;
 			displayUnitsUI.RunFuncOnAll(x => x.SetSelected(x.rosterId == rosterId));
 			ScreenMain.managementCamera.CenterOnBounds(ScreenMain.displayUnitsBounds);
+		}
+
+		/// <summary>
+		/// After a level-up from a slot, the roster comes back with fresh card data if it was up.
+		/// </summary>
+		void OnLevelUp()
+		{
+			if(TinyUI.IsShowingUI<ScreenTeamEdit>())
+			{
+				ScreenTeamEdit.instance.Show();
+			}
+			CenterOnEntire();
 		}
 
 		void OpenPrincessScreen()

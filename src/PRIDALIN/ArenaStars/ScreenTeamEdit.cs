@@ -131,10 +131,6 @@ namespace PRIDALIN.ArenaStars
 		void OnUseClicked(int cardDefId)
 		{
 			pendingCardDefId = cardDefId;
-			if(selectedSlot >= 0)
-			{
-				TryPlaceInSlot(selectedSlot);
-			}
 		}
 
 		/// <summary>

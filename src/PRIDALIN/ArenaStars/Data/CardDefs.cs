@@ -120,7 +120,8 @@ namespace PRIDALIN.ArenaStars
                     isMax = true;
                     return null;
                 }
-                return index >= 0 ? prog.levels[index] : null;
+                // An unowned card (level 0) shows the first upgrade, as a level 1 card.
+                return prog.levels[Math.Max(0, index)];
             }
             // A rarity without progression cannot be upgraded at all.
             isMax = true;
