@@ -1,0 +1,30 @@
+extern alias server;
+using Xunit;
+using CardInst = server::StandInServer.CardInst;
+
+namespace ArenaStars.Tests.Jobs {
+    [Collection("jobs")]
+    public class TeamJobTests {
+        readonly StandInServerFixture _server;
+        public TeamJobTests(StandInServerFixture server) { _server = server; }
+
+        [Fact]
+        public void AKnightUpgradedFromItsSlotAndTheMageSwappedIntoItAreSaved() {
+            var run = new GameRun(_server);
+            var player = run.ExistingPlayer(p => {
+                p.data.cards.Find(c => c.cardDefId == 11).progress = 5;
+                p.data.cards.Add(new CardInst { cardDefId = 15 });
+                p.data.teams.ForEach(t => t.equippedCardsDefIds = new[] { 11, 12, 13, 15 });
+            });
+            string output = run.Play("wait 5", "tap teamButton", "wait 2", "tap upgradeButton", "wait 2", "tap Button", "wait 6", "tap Dim", "wait 2",
+                "tap TeamFighterSprite", "wait 1", "tap UseButton", "wait 1", "tap selector", "wait 3", "screen");
+            Assert.Contains("SpellIcon [Portrait_Mage]", output);
+            Assert.Contains("progressText \"3/4\"", output);
+            Assert.Contains("softCurVal \"995\"", output);
+            lock (_server.Players.sync) {
+                Assert.Equal(new[] { 14, 12, 13, 15 }, player.data.teams[player.data.teamId].equippedCardsDefIds);
+                Assert.Equal(2, player.data.cards.Find(c => c.cardDefId == 11).level);
+            }
+        }
+    }
+}
