@@ -103,6 +103,7 @@ namespace PRIDALIN.ArenaStars
 				CardDef cardDef = cardDefs[i];
 				CmpUnitRosterPortrait portrait = CmpUnitRosterPortrait.Spawn(rosterGrid_Transform);
 				portrait.SetContent(cardDef, PlayerManager.cards.GetInst(cardDef.id), OnPortraitClicked, OnUseClicked, CanUse, false, () => hasFocus);
+				portrait.SetUpgradeButton(Show);
 				portraits.Add(portrait);
 			}
 			rosterScroll_UIScrollView.AfterPopulate(rosterGrid_UIGrid, scrollCollider_UIWidget, scrollCollider_BoxCollider2D);
