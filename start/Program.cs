@@ -86,13 +86,27 @@ namespace ArenaStarsStart {
             }
         }
 
-        public static GameObject FindActive(string name) {
+        /// <summary>
+        /// The first active object of that name; a name may be led by names of its ancestors
+        /// (Parent/Name) to tell apart objects that share one.
+        /// </summary>
+        public static GameObject FindActive(string path) {
+            string[] names = path.Split('/');
             foreach (GameObject go in PlayerLoop.AllGameObjects) {
-                if (go.activeInHierarchy && go.name == name) {
+                if (go.activeInHierarchy && go.name == names[names.Length - 1] && HasAncestors(go.transform.parent, names, names.Length - 2)) {
                     return go;
                 }
             }
             return null;
+        }
+
+        static bool HasAncestors(Transform t, string[] names, int i) {
+            for (; i >= 0 && t != null; t = t.parent) {
+                if (t.name == names[i]) {
+                    i--;
+                }
+            }
+            return i < 0;
         }
 
         /// <summary>Each active object with a label's text or a sprite's name, indented by depth.</summary>
