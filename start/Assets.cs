@@ -11,6 +11,11 @@ namespace ArenaStarsStart {
             Resources.prefabClasses["Store"] = typeof(InnerScreenStore);
             // The inner screens' grid scrolls inside the main screen's scroll view.
             Resources.prefabParts["ScreenMain"] = root => Nest(root, "InnerScreenGrid", "InnerScreens");
+            // A chest slot's chest parts hide with their containers.
+            Resources.prefabParts["CmpChestSlot"] = root => {
+                Nest(root, "CostLabel", "CostContainer");
+                foreach (string part in new[] { "ChestIcon", "TimeLabel", "CostContainer" }) Nest(root, part, "ChestContainer");
+            };
             Resources.prefabParts["ManagementArena"] = root => {
                 Child(root, "ArenaContainer");
                 Child(root, "CycleGrid").AddComponent<TinyCmpCycleGrid>();

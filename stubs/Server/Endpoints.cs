@@ -380,7 +380,7 @@ namespace StandInServer
 
 		/// <summary>
 		/// Opens a chest whose timer has run out for free; with purchasedOpen (or a rush) a chest
-		/// still locked or unlocking opens for its gem cost. A rush needs a running timer.
+		/// still locked or unlocking opens for its gem cost. A rush needs a chest not yet unlocked.
 		/// </summary>
 		JsonObject OpenChest(Player p, long chestId, bool purchasedOpen, bool rush)
 		{
@@ -389,8 +389,8 @@ namespace StandInServer
 				return Fail("no such chest");
 			int now = _players.Now;
 			bool ready = chest.openedAfterUnixTime != 0 && chest.openedAfterUnixTime <= now;
-			if (rush && (chest.openedAfterUnixTime == 0 || ready))
-				return Fail("chest is not unlocking");
+			if (rush && ready)
+				return Fail("chest is already unlocked");
 			int cost = ready ? 0 : _players.OpenNowGemCost(chest);
 			if (!ready && !purchasedOpen)
 				return Fail("chest is still locked");

@@ -6,7 +6,8 @@ namespace PRIDALIN.ArenaStars
 {
 	/// <summary>
 	/// One of the home screen's chest slots. It shows the chest in it and what a tap does next:
-	/// start unlocking it, show its contents while another chest unlocks, offer to rush the
+	/// show its contents with a button that starts unlocking it (or, while another chest unlocks,
+	/// opens it for gems), offer to rush the
 	/// unlock for gems, or open it once the unlock time has run out. An empty slot does nothing.
 	/// </summary>
 	public class CmpChestSlot : TinyCmp
@@ -140,7 +141,7 @@ namespace PRIDALIN.ArenaStars
 		/// </summary>
 		private bool IsReady()
 		{
-			return chest.CurrentState == ChestState.Unlocking && chest.CurrentUnlockTimespan.TotalSeconds <= 0;
+			return chest.CurrentState == ChestState.Unlocked;
 		}
 
 		private void Clicked()
@@ -157,8 +158,15 @@ namespace PRIDALIN.ArenaStars
 			}
 			else if (chest.CurrentState == ChestState.CanStart)
 			{
-				Game.PlaySound(eSoundFXType.UI_ButtonPositive);
-				PlayerDataMediator.UnlockChest(chest);
+				// The info popup's button starts the unlock timer.
+				ChestInst toUnlock = chest;
+				PopupChestInfo popup = null;
+				popup = TinyUI.Queue<PopupChestInfo>(true, new ChestInfoContent { inst = toUnlock, onPurchaseClick = delegate
+				{
+					popup.Close();
+					Game.PlaySound(eSoundFXType.UI_ButtonPositive);
+					PlayerDataMediator.UnlockChest(toUnlock);
+				} });
 			}
 			else if (chest.CurrentState == ChestState.Unlocking)
 			{

@@ -102,7 +102,7 @@ namespace PRIDALIN.ArenaStars
 
         /// <summary>
         /// The upgrade out of level for a card of this rarity. At the max level (no further row)
-        /// isMax is true and the answer is null.
+        /// isMax is true and the answer is null; an unowned card (level 0) gets the first row.
         /// </summary>
         public UnitLevelRarityProgression GetProgressionForLevelAndRarity(int level, eRarityType rarity, out bool isMax)
         {
@@ -120,7 +120,7 @@ namespace PRIDALIN.ArenaStars
                     isMax = true;
                     return null;
                 }
-                return index >= 0 ? prog.levels[index] : null;
+                return prog.levels[Math.Max(index, 0)];
             }
             // A rarity without progression cannot be upgraded at all.
             isMax = true;
