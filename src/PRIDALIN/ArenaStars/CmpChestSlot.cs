@@ -7,8 +7,8 @@ namespace PRIDALIN.ArenaStars
 	/// <summary>
 	/// One of the home screen's chest slots. It shows the chest in it and what a tap does next:
 	/// show its contents with a button that starts unlocking it (or, while another chest unlocks,
-	/// opens it for gems), offer to rush the
-	/// unlock for gems, or open it once the unlock time has run out. An empty slot does nothing.
+	/// opens it for gems), offer to rush the unlock for gems, or open it once the unlock time has
+	/// run out. An empty slot does nothing.
 	/// </summary>
 	public class CmpChestSlot : TinyCmp
 	{
