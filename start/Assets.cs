@@ -11,6 +11,11 @@ namespace ArenaStarsStart {
             Resources.prefabClasses["Store"] = typeof(InnerScreenStore);
             // The inner screens' grid scrolls inside the main screen's scroll view.
             Resources.prefabParts["ScreenMain"] = root => Nest(root, "InnerScreenGrid", "InnerScreens");
+            // Home's open-all button and cost show with its bar.
+            Resources.prefabParts["Home"] = root => {
+                foreach (string part in new[] { "SpeedButton", "SpeedCostLabel" }) Nest(root, part, "SpeedUpButton");
+                foreach (string part in new[] { "SpeedUpButton", "SpeedDescriptionLabel" }) Nest(root, part, "SpeedUpContainer");
+            };
             // A chest slot's chest parts hide with their containers.
             Resources.prefabParts["CmpChestSlot"] = root => {
                 Nest(root, "CostLabel", "CostContainer");
