@@ -66,6 +66,8 @@ namespace ArenaStars.Tests.Data {
             var common = TinyDefinition.GetDefs<CardDef>().Find(c => c.rarity == eRarityType.Common && c.cardType == eCardType.Troop);
             bool isMax;
             UnitLevelRarityProgression row = DefManager.unitProgressionFile.GetProgressionForLevelAndRarity(1, eRarityType.Common, out isMax);
+            // An unowned card (level 0), as the arena ladder shows, reads the first row.
+            Assert.Same(row, DefManager.unitProgressionFile.GetProgressionForLevelAndRarity(0, eRarityType.Common, out isMax));
 
             var card = new CardInst(common.id) { progress = row.amount + 1 };
             int left;

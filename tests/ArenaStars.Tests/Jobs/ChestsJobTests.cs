@@ -16,15 +16,17 @@ namespace ArenaStars.Tests.Jobs {
                 p.data.hardCurrency = 100;
                 p.data.chests.Clear();
                 p.data.chests.Add(new ChestInst { id = _server.Players.NewChestId(), chestDefId = 2, tier = 1 });
+                p.data.chests.Add(new ChestInst { id = _server.Players.NewChestId(), chestDefId = 1, tier = 1, openedAfterUnixTime = _server.Players.Now - 5 });
             });
             string output = run.Play("wait 5", "tap CmpChestSlot(Clone)", "wait 2", "screen", "tap BuyButton", "wait 2", "screen",
                 "tap CmpChestSlot(Clone)", "wait 2", "tap BuyButton", "wait 8", "screen", "tap OffscreenAutomatedTestButton", "wait 2", "screen");
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("TimeLabel \"Unlocks in 3h 0m\"", output);
             Assert.Contains("StateLabel \"Chest unlocking\"", output);
+            Assert.Contains("StateLabel \"Open\"", output);
             Assert.Contains("nameLabel \"Silver Chest\"", output);
             lock (_server.Players.sync) {
-                Assert.Empty(player.data.chests);
+                Assert.Equal(1, Assert.Single(player.data.chests).chestDefId);
                 Assert.Equal(82, player.data.hardCurrency);
                 Assert.True(player.data.softCurrency > 1000);
                 Assert.Contains($"softCurVal \"{player.data.softCurrency:N0}\"", output);
