@@ -21,6 +21,16 @@ namespace ArenaStarsStart {
                 Nest(root, "LockIcon", "LockedContainer");
                 Nest(root, "LockedLabel", "LockedContainer");
             };
+            // Home's open-all button and cost show with its bar.
+            Resources.prefabParts["Home"] = root => {
+                foreach (string part in new[] { "SpeedButton", "SpeedCostLabel" }) Nest(root, part, "SpeedUpButton");
+                foreach (string part in new[] { "SpeedUpButton", "SpeedDescriptionLabel" }) Nest(root, part, "SpeedUpContainer");
+            };
+            // A chest slot's chest parts hide with their containers.
+            Resources.prefabParts["CmpChestSlot"] = root => {
+                Nest(root, "CostLabel", "CostContainer");
+                foreach (string part in new[] { "ChestIcon", "TimeLabel", "CostContainer" }) Nest(root, part, "ChestContainer");
+            };
             Resources.prefabParts["ManagementArena"] = root => {
                 Child(root, "ArenaContainer");
                 Child(root, "CycleGrid").AddComponent<TinyCmpCycleGrid>();

@@ -102,7 +102,7 @@ namespace PRIDALIN.ArenaStars
 
         /// <summary>
         /// The upgrade out of level for a card of this rarity. At the max level (no further row)
-        /// isMax is true and the answer is null.
+        /// isMax is true and the answer is null; an unowned card (level 0) gets the first row.
         /// </summary>
         public UnitLevelRarityProgression GetProgressionForLevelAndRarity(int level, eRarityType rarity, out bool isMax)
         {
