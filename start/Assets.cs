@@ -1,6 +1,7 @@
 // The host's asset data: the parts of prefabs that the game finds by name and that no finder
 // field tells of (the engine stand-in builds the rest of each placeholder prefab).
 using PRIDALIN.ArenaStars;
+using Spine.Unity;
 using UnityEngine;
 
 namespace ArenaStarsStart {
@@ -19,6 +20,15 @@ namespace ArenaStarsStart {
                 camera.AddComponent<Camera>();
                 camera.AddComponent<CamBoundsFocus>();
             };
+            // A unit's skeleton is its Visual part's; its shadow is its Shadow part.
+            Resources.prefabParts["UnitAvatar"] = Resources.prefabParts["EngineAvatar"] = root => {
+                UnitAvatar unit = root.GetComponent<UnitAvatar>();
+                unit.spineSkeleton = root.transform.Find("Visual").GetComponent<SkeletonAnimation>();
+                unit.shadow = root.transform.Find("Shadow").gameObject;
+            };
+            // The ground that touches on the arena land on.
+            Resources.prefabParts["Arena"] = root => Child(root, "Ground").AddComponent<MeshCollider>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, new Vector3(24f, 0f, 12f)) };
+            Resources.prefabParts["SparklesParticles_Sys"] = root => root.AddComponent<ParticleSystemRenderer>().gameObject.AddComponent<ParticleSystem>();
         }
 
         static void Nest(GameObject root, string child, string parent) {

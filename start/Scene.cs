@@ -20,6 +20,8 @@ namespace ArenaStarsStart {
             Assets.Register();
             new GameObject("Main Camera").AddComponent<Camera>();
             Camera battleCamera = new GameObject("Battle Camera").AddComponent<Camera>();
+            battleCamera.transform.position = new Vector3(0f, 12f, -12f);
+            battleCamera.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
 
             GameObject diorama = new GameObject("Diorama");
             diorama.AddComponent<Renderers>();

@@ -81,15 +81,23 @@ namespace PRIDALIN.ArenaStars
 			_index = index;
 			_armed = false;
 			_wasReady = false;
-			_cardDef = TinyDefinition.LookupDefinition<CardDef>(buttonData.cardDefId);
+			ShowCard();
 
 			Sprite_TinyButton.clickCallback = Clicked;
 			Sprite_BoxCollider2D.enabled = true;
-			Sprite_UISprite.spriteName = _cardDef != null ? _cardDef.IconName : string.Empty;
-			ManaCost_UILabel.text = _cardDef != null ? _cardDef.manaCost.ToString() : string.Empty;
 			Selected_Transform.SetActive(false);
 			ReadyAnim_MeshRenderer.enabled = false;
 			SpriteDim_UISprite.fillAmount = 1f;
+		}
+
+		/// <summary>
+		/// Shows the card the slot holds now; a played card is replaced by the next one.
+		/// </summary>
+		private void ShowCard()
+		{
+			_cardDef = TinyDefinition.LookupDefinition<CardDef>(_buttonData.cardDefId);
+			Sprite_UISprite.spriteName = _cardDef != null ? _cardDef.IconName : string.Empty;
+			ManaCost_UILabel.text = _cardDef != null ? _cardDef.manaCost.ToString() : string.Empty;
 		}
 
 		public void Tick(float dt)
@@ -99,6 +107,11 @@ namespace PRIDALIN.ArenaStars
 			if (_buttonData == null || !Sprite_BoxCollider2D.enabled)
 			{
 				return;
+			}
+
+			if (_cardDef == null || _cardDef.id != _buttonData.cardDefId)
+			{
+				ShowCard();
 			}
 
 			float dim = DimAmount();

@@ -141,7 +141,7 @@ namespace PRIDALIN.ArenaStars
 			long trophyChange = response.newTrophyAmount - trophiesBefore;
 			trophiesLabel_UILabel.text = ( trophyChange > 0 ? "+" : string.Empty ) + trophyChange.ToCommaString();
 			goldLabel_UILabel.text = "+" + response.softCurrency.ToCommaString();
-			chestLabel_Transform.SetActive( response.newChestId != 0 );
+			chestLabel_Transform.SetActive( response.newChestId != -1 );
 			chestLabel_UILabel.localizer = () => TinyLoc.GetText( "ui_match_result_new_chest" );
 
 			rewardsContainer_Transform.SetActive( true );

@@ -1,0 +1,50 @@
+extern alias server;
+using System;
+using System.Text.RegularExpressions;
+using Xunit;
+using CardInst = server::StandInServer.CardInst;
+
+namespace ArenaStars.Tests.Jobs {
+    [Collection("jobs")]
+    public class MatchJobTests {
+        readonly StandInServerFixture _server;
+        public MatchJobTests(StandInServerFixture server) { _server = server; }
+
+        // Play, the versus, a fireball cast by a touch on the arena and a knight summoned (each
+        // played card makes way for the next), the result, and home with what the server counted.
+        [Fact]
+        public void APlayerPlaysAMatchFromPlayToTheResults() {
+            Environment.SetEnvironmentVariable("ARENA_MATCH_SECONDS", "20");
+            var run = new GameRun(_server);
+            var player = run.ExistingPlayer(p => {
+                p.data.tier = p.data.highestTier = 1;
+                p.data.trophies = 100;
+                p.data.cards.Add(new CardInst { cardDefId = 20 });
+                p.data.teams.ForEach(t => t.equippedCardsDefIds = new[] { 20, 12, 13, 11 });
+            });
+            string output = run.Play("wait 5", "tap PlayButton", "wait 4", "screen", "wait 10",
+                "tap Sprite", "touch 360 640", "wait 1", "screen", "tap Sprite", "wait 1", "screen",
+                "wait 25", "screen", "tap continueButton", "wait 4", "screen");
+            Environment.SetEnvironmentVariable("ARENA_MATCH_SECONDS", null);
+
+            int versus = output.IndexOf("RightPlayerName \"Tester\"");
+            int cast = output.IndexOf("Sprite [Portrait_Knight]");
+            Assert.True(versus >= 0 && output.Contains("LeftPlayerName \"Rival\""));
+            Assert.True(cast > versus, "the fireball was not cast");
+            Assert.True(output.IndexOf("Sprite [Spell_Fireball]", cast) > cast, "the knight was not summoned");
+            Assert.DoesNotContain("Exception", output);
+
+            var players = _server.Players;
+            lock (players.sync) {
+                var d = player.data;
+                Assert.Equal(1, d.wins + d.losses + d.draws);
+                Assert.Contains("resultLabel \"" + (d.wins == 1 ? "Victory" : d.losses == 1 ? "Defeat" : "Draw") + "\"", output);
+                Assert.Contains("trophiesLabel \"" + (d.trophies > 100 ? "+" : "") + (d.trophies - 100) + "\"", output);
+                string home = output.Substring(output.LastIndexOf("trophyCurIcon"));
+                Assert.Contains("trophyCurVal \"" + d.trophies + "\"", home);
+                Assert.Contains("activeScreenLabel \"Home\"", home);
+                Assert.Equal(d.chests.Count, Regex.Matches(home, @"ChestIcon \[Chest_").Count);
+            }
+        }
+    }
+}
