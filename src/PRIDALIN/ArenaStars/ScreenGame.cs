@@ -357,7 +357,7 @@ namespace PRIDALIN.ArenaStars
             Game.PlaySound(eSoundFXType.UI_Ready);
             yield return ShowBannerCR(TinyLoc.GetText("ui_screen_game_ready"));
             Game.PlaySound(eSoundFXType.UI_Fight);
-            yield return ShowStarCR(TinyLoc.GetText(TinyLoc.GetText("ui_screen_game_fight")));
+            yield return ShowStarCR(TinyLoc.GetText("ui_screen_game_fight"));
 
             // Zero is the marker that the guard in Tick uses to accept the first real countdown
             // value, even when that value is higher.

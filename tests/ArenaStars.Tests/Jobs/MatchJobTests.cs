@@ -32,6 +32,7 @@ namespace ArenaStars.Tests.Jobs {
             Assert.True(versus >= 0 && output.Contains("LeftPlayerName \"Rival\""));
             Assert.True(cast > versus, "the fireball was not cast");
             Assert.True(output.IndexOf("Sprite [Spell_Fireball]", cast) > cast, "the knight was not summoned");
+            Assert.Contains("StatusLabel \"Fight!\"", output);
             Assert.DoesNotContain("Exception", output);
 
             var players = _server.Players;
@@ -40,6 +41,7 @@ namespace ArenaStars.Tests.Jobs {
                 Assert.Equal(1, d.wins + d.losses + d.draws);
                 Assert.Contains("resultLabel \"" + (d.wins == 1 ? "Victory" : d.losses == 1 ? "Defeat" : "Draw") + "\"", output);
                 Assert.Contains("trophiesLabel \"" + (d.trophies > 100 ? "+" : "") + (d.trophies - 100) + "\"", output);
+                Assert.Equal(d.wins == 1, output.Contains("chestLabel"));
                 string home = output.Substring(output.LastIndexOf("trophyCurIcon"));
                 Assert.Contains("trophyCurVal \"" + d.trophies + "\"", home);
                 Assert.Contains("activeScreenLabel \"Home\"", home);
