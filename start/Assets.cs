@@ -12,6 +12,11 @@ namespace ArenaStarsStart {
             Resources.prefabClasses["Store"] = typeof(InnerScreenStore);
             // The inner screens' grid scrolls inside the main screen's scroll view.
             Resources.prefabParts["ScreenMain"] = root => Nest(root, "InnerScreenGrid", "InnerScreens");
+            // The play button and its label sit in the play container the search hides.
+            Resources.prefabParts["Home"] = root => {
+                Nest(root, "PlayButton", "PlayContainer");
+                Nest(root, "PlayButtonLabel", "PlayContainer");
+            };
             Resources.prefabParts["ManagementArena"] = root => {
                 Child(root, "ArenaContainer");
                 Child(root, "CycleGrid").AddComponent<TinyCmpCycleGrid>();
