@@ -39,7 +39,7 @@ namespace ArenaStars.Tests.Jobs {
             lock (players.sync) {
                 var d = player.data;
                 Assert.Equal(1, d.wins + d.losses + d.draws);
-                Assert.Contains("resultLabel \"" + (d.wins == 1 ? "Victory" : d.losses == 1 ? "Defeat" : "Draw") + "\"", output);
+                Assert.Contains("resultLabel \"" + (d.wins == 1 ? "Victory!" : d.losses == 1 ? "Defeat" : "Draw") + "\"", output);
                 Assert.Contains("trophiesLabel \"" + (d.trophies > 100 ? "+" : "") + (d.trophies - 100) + "\"", output);
                 Assert.Equal(d.wins == 1, output.Contains("chestLabel"));
                 string home = output.Substring(output.LastIndexOf("trophyCurIcon"));
