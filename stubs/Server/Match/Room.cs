@@ -23,6 +23,7 @@ namespace StandInServer.Match
 		const int CARD_TROOP = 0, CARD_SPELL = 1, CARD_HERO = 2, CARD_ENGINE = 3;
 		const byte PACKET_GAME_UPDATE = 1;
 
+		// Long enough for the client's intro (engines, princesses, Ready, Fight!) before cards can be played.
 		const float PRE_MATCH_SECONDS = 6f;
 		const float POST_MATCH_SECONDS = 3f;
 		const float CLOSE_AFTER_END_SECONDS = 30f;
