@@ -168,6 +168,7 @@ namespace PRIDALIN.ArenaStars
 						_step = eStep.WaitForBattle;
 						UpdateScriptedBattleStep("Searching for the scripted battle");
 						Game.nextMatchIsPracticeMatch = true;
+						Game.nextMatchDeckIndex = -1;
 						InnerScreenHome.instance.StartSearching();
 					}
 					break;
