@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -18,18 +19,23 @@ namespace ArenaStars.Tests.Jobs {
         }
 
         // A phone with no save file: the tutorial greets the player, makes their account under the
-        // phone's new guid and goes looking for the scripted battle from home.
+        // phone's new guid and plays the scripted battle from home as a regular match of their own
+        // team, whose result the server counts and the results popup shows.
         [Fact]
-        public void ANewPlayerIsGreetedGetsAnAccountAndIsSentToTheScriptedBattle() {
+        public void ANewPlayerIsGreetedGetsAnAccountAndPlaysTheScriptedBattle() {
+            Environment.SetEnvironmentVariable("ARENA_MATCH_SECONDS", "10");
             var run = new GameRun(_server);
-            string output = run.Play("wait 5", "screen", "tap okButton", "wait 1", "tap okButton", "wait 4");
+            string output = run.Play("wait 5", "screen", "tap okButton", "wait 1", "tap okButton", "wait 35", "screen");
+            Environment.SetEnvironmentVariable("ARENA_MATCH_SECONDS", null);
 
             Assert.Contains("messageLabel \"Welcome to the arena, Princess!\"", output);
-            Assert.Contains("] Searching for the scripted battle", output);
+            Assert.Contains("] Scripted battle in progress", output);
+            Assert.Contains("resultLabel \"", output);
             var save = TinyUtils.LoadDataFile<TinyPlatformSaveData>(Path.Combine(run.persistentPath, "platform.dat"));
             var players = _server.Players;
             lock (players.sync) {
-                Assert.NotNull(players.ByGuid(save.guid));
+                var d = players.ByGuid(save.guid).data;
+                Assert.Equal(1, d.wins + d.losses + d.draws);
             }
         }
     }
