@@ -174,7 +174,10 @@ namespace PRIDALIN.ArenaStars
 			{
 				ScreenTeamEdit.instance.Show();
 			}
-			CenterOnEntire();
+			else
+			{
+				CenterOnEntire();
+			}
 		}
 
 		void OpenPrincessScreen()
@@ -192,10 +195,12 @@ namespace PRIDALIN.ArenaStars
 		}
 
 		/// <summary>
-		/// Frames the whole team (princess and fighters) and shows the slot widgets again.
+		/// Frames the whole team (princess and fighters) and shows the slot widgets and the
+		/// navigation buttons again.
 		/// </summary>
 		public void CenterOnEntire()
 		{
+			ScreenMain.ShowNavButtons(true);
 			centeredState = TeamEditCenteredState.Entire;
 			RefreshTeam();
 			displayUnitsUI.RunFuncOnAll(x => x.SetSelected(false));
@@ -207,7 +212,6 @@ namespace PRIDALIN.ArenaStars
 		public override void OnCentered()
 		{
 			base.OnCentered();
-			ScreenMain.ShowNavButtons(true);
 			CenterOnEntire();
 		}
 

@@ -17,10 +17,13 @@ namespace ArenaStars.Tests.Jobs {
                 p.data.teams.ForEach(t => t.equippedCardsDefIds = new[] { 11, 12, 13, 15 });
             });
             string output = run.Play("wait 5", "tap teamButton", "wait 2", "tap upgradeButton", "wait 2", "tap Button", "wait 6", "tap Dim", "wait 2",
-                "tap TeamFighterSprite", "wait 1", "tap UseButton", "wait 1", "tap selector", "wait 3", "screen");
+                "tap TeamFighterSprite", "wait 1", "tap UseButton", "wait 1", "tap selector", "wait 3", "screen",
+                "tap backBG", "wait 2", "tap PrincessButton", "wait 2", "tap backBG", "wait 2", "tap homeButton", "wait 2", "screen");
             Assert.Contains("SpellIcon [Portrait_Mage]", output);
             Assert.Contains("progressText \"3/4\"", output);
             Assert.Contains("softCurVal \"995\"", output);
+            // Back from the roster and the princess, the navigation buttons take the player home.
+            Assert.Contains("activeScreenLabel \"Home\"", output.Substring(output.LastIndexOf("activeScreenLabel")));
             lock (_server.Players.sync) {
                 Assert.Equal(new[] { 14, 12, 13, 15 }, player.data.teams[player.data.teamId].equippedCardsDefIds);
                 Assert.Equal(2, player.data.cards.Find(c => c.cardDefId == 11).level);
