@@ -81,7 +81,17 @@ namespace StandInServer
 			using (var web = new WebServer(webPort, matchPort, defs))
 			{
 				Console.WriteLine("stand-in server: web http://127.0.0.1:" + webPort + ", match 127.0.0.1:" + matchPort + ", defs " + defs);
-				Match.MatchServer.Start(matchPort);
+				Match.MatchServer match = Match.MatchServer.Start(matchPort);
+				// The line "stop match" on the console stops the match side alone, as if its server went down.
+				Task.Run(() =>
+				{
+					string line;
+					while ((line = Console.ReadLine()) != null)
+					{
+						if (line.Trim() == "stop match")
+							match.Stop();
+					}
+				});
 				var quit = new ManualResetEventSlim();
 				Console.CancelKeyPress += (s, e) => { e.Cancel = true; quit.Set(); };
 				AppDomain.CurrentDomain.ProcessExit += (s, e) => quit.Set();

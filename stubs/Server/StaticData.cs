@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Formats.Tar;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -16,7 +17,6 @@ namespace StandInServer
 	public class Defs
 	{
 		public readonly string root;
-		public readonly byte[] dataTarGz;
 		readonly Dictionary<string, JsonNode> _files = new Dictionary<string, JsonNode>();
 
 		public Defs(string root)
@@ -31,7 +31,28 @@ namespace StandInServer
 					catch (Exception e) { Console.Error.WriteLine("[defs] " + name + ": " + e.Message); }
 				}
 			}
-			dataTarGz = Pack();
+		}
+
+		/// <summary>The archive the game downloads, packed as the defs stand now (see Battle).</summary>
+		public byte[] dataTarGz
+		{
+			get { return Pack(); }
+		}
+
+		/// <summary>
+		/// battle.json as the match side plays it: with ARENA_MATCH_SECONDS set, a match of that
+		/// many seconds and an overtime shortened in the same proportion.
+		/// </summary>
+		public JsonNode Battle()
+		{
+			JsonNode battle = File("battle")?.DeepClone();
+			double seconds;
+			if (battle is JsonObject && double.TryParse(Environment.GetEnvironmentVariable("ARENA_MATCH_SECONDS"), NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) && seconds > 0)
+			{
+				battle["overtimeLength"] = Num(battle, "overtimeLength", 60) * seconds / Num(battle, "matchLength", 180);
+				battle["matchLength"] = seconds;
+			}
+			return battle;
 		}
 
 		string Rel(string path)
@@ -41,7 +62,8 @@ namespace StandInServer
 
 		/// <summary>
 		/// A gzipped tar of every file under the defs folder, entry names relative to it
-		/// (e.g. units/minion.json), as the game's ReadDataFromTarGzFile reads it.
+		/// (e.g. units/minion.json), as the game's ReadDataFromTarGzFile reads it; battle.json
+		/// as Battle() answers it.
 		/// </summary>
 		byte[] Pack()
 		{
@@ -53,7 +75,12 @@ namespace StandInServer
 					if (root != null && Directory.Exists(root))
 					{
 						foreach (string path in Directory.GetFiles(root, "*", SearchOption.AllDirectories).OrderBy(p => p, StringComparer.Ordinal))
-							tar.WriteEntry(path, Rel(path));
+						{
+							if (Rel(path) == "battle.json" && Battle() != null)
+								tar.WriteEntry(new UstarTarEntry(TarEntryType.RegularFile, "battle.json") { DataStream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(Battle().ToJsonString())) });
+							else
+								tar.WriteEntry(path, Rel(path));
+						}
 					}
 				}
 				return mem.ToArray();

@@ -187,12 +187,10 @@ namespace PRIDALIN.ArenaStars {
         }
 
         private void OnTTServerEvent(eServerConnectionEvent e, ConnectionState state) {
-            if (OnServerEvent != null) {
-                OnServerEvent(e, state);
-            }
-
             // Any connection loss or leaving match-making unhooks the listeners and returns the
-            // state to the main screen. The connection object itself is kept for reuse.
+            // state to the main screen. The connection object itself is kept for reuse. This runs
+            // before the listeners hear of it, so one that connects again (the game's rejoin)
+            // hooks them up for the new attempt.
             switch (e) {
             case eServerConnectionEvent.Disconnect:
             case eServerConnectionEvent.ConnectTimeout:
@@ -201,6 +199,10 @@ namespace PRIDALIN.ArenaStars {
                 CleanupServerConnection();
                 _state = ApplicationState.MainScreen;
                 break;
+            }
+
+            if (OnServerEvent != null) {
+                OnServerEvent(e, state);
             }
         }
 

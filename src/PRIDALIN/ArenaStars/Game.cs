@@ -189,6 +189,10 @@ namespace PRIDALIN.ArenaStars
 				_attemptingReconnect = true;
 				ArenaStars.instance.ReconnectToMultiServer();
 			}
+			else if (_attemptingReconnect && (e == eServerConnectionEvent.ConnectTimeout || e == eServerConnectionEvent.FailedToConnect || e == eServerConnectionEvent.Disconnect))
+			{
+				OnGamePlayLostConnection();
+			}
 		}
 
 		// Have to do it this way, the client peer is impossible to access otherwise??

@@ -41,6 +41,7 @@ namespace StandInServer.Match
 		readonly List<Room> _rooms = new List<Room>();
 		readonly Random _random = new Random();
 		ulong _nextId = 1;
+		volatile bool _stopped;
 
 		/// <summary>A connected client.</summary>
 		class Conn
@@ -58,13 +59,20 @@ namespace StandInServer.Match
 
 		/// <summary>
 		/// Binds 127.0.0.1:port now (so a port in use fails here) and serves it on a background
-		/// thread for the life of the process.
+		/// thread for the life of the process, or until Stop.
 		/// </summary>
-		public static void Start(int port)
+		public static MatchServer Start(int port)
 		{
 			var server = new MatchServer(port);
 			var thread = new Thread(server.Run) { IsBackground = true, Name = "match server" };
 			thread.Start();
+			return server;
+		}
+
+		/// <summary>The match side goes as a stopped server goes: its host closes without a word to its peers.</summary>
+		public void Stop()
+		{
+			_stopped = true;
 		}
 
 		MatchServer(int port)
@@ -77,7 +85,7 @@ namespace StandInServer.Match
 		{
 			var clock = Stopwatch.StartNew();
 			double nextTick = 0;
-			while (true)
+			while (!_stopped)
 			{
 				ENetEvent e;
 				while (_host.Service(5, out e))
@@ -98,6 +106,7 @@ namespace StandInServer.Match
 					nextTick += TICK_SECONDS;
 				}
 			}
+			_host.Dispose();
 		}
 
 		void OnEvent(ENetEvent e)

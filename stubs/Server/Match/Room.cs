@@ -12,8 +12,11 @@ namespace StandInServer.Match
 	/// <summary>
 	/// Two seats (the player on team 0, the server's own opponent on team 1), their princesses
 	/// and engines, and the fighters they summon. Plain rules: fighters and princesses walk to
-	/// the nearest enemy and hit it; a princess knocked out loses a life and comes back; the
-	/// match ends when a team has no lives left or the time is up. Each tick makes one frame.
+	/// the nearest enemy and hit it (a fighter whose def names a projectile shoots one, which
+	/// hits when it reaches its target); a princess knocked out loses a life and comes back; the
+	/// match ends when a team has no lives left or the time is up, or with the teams level at
+	/// time, on the next KO of an overtime or as a draw at its end. The props of the defs stand
+	/// on the field's centre. Each tick makes one frame.
 	/// </summary>
 	public class Room
 	{
@@ -31,6 +34,7 @@ namespace StandInServer.Match
 		const float SPELL_RADIUS = 2.5f;
 		const float SPELL_DAMAGE = 300f;
 		const float ABILITY_POWER_FACTOR = 2f;
+		const float PROJECTILE_SPEED = 10f;
 		const float ARENA_HALF_WIDTH = 12f, ARENA_HALF_DEPTH = 6f;
 		const int HAND_SIZE = 3;
 
@@ -45,13 +49,16 @@ namespace StandInServer.Match
 		readonly List<uint[]> _traces = new List<uint[]>();
 		readonly List<uint[]> _emotes = new List<uint[]>();
 		readonly List<KeyValuePair<uint, int>> _dead = new List<KeyValuePair<uint, int>>();
+		readonly List<Projectile> _projectiles = new List<Projectile>();
+		readonly List<Projectile> _projectileDeaths = new List<Projectile>();
+		readonly List<int> _propDefIds;
 		readonly Random _random = new Random();
 		readonly int _arenaId;
 		readonly float[] _spawnX = new float[2];
 		readonly float[] _spawnZ = new float[2];
-		readonly float _matchLength, _respawnSeconds, _maxMana, _manaPerSecond;
+		readonly float _matchLength, _overtimeLength, _respawnSeconds, _maxMana, _manaPerSecond;
 		readonly List<KeyValuePair<float, float>> _rounds = new List<KeyValuePair<float, float>>();
-		uint _nextUnitId = 1;
+		uint _nextUnitId = 1, _nextProjectileId = 1;
 		eGameState _state = eGameState.LoadingMatch;
 		float _stateTime;
 		ushort _packetId;
@@ -141,6 +148,12 @@ namespace StandInServer.Match
 		}
 		#endregion
 
+		/// <summary>The match is on (in its time or its overtime): cards, abilities and fighters act.</summary>
+		bool Playing
+		{
+			get { return _state == eGameState.Match || _state == eGameState.Overtime; }
+		}
+
 		public Room(ulong roomId, ulong matchingId, ulong handoffId, eGameMode mode, uint playerId, Deck deck)
 		{
 			this.roomId = roomId;
@@ -151,15 +164,11 @@ namespace StandInServer.Match
 			Defs defs = Players.current?.defs;
 			lock (Players.current != null ? Players.current.sync : new object())
 			{
-				JsonNode battle = defs?.File("battle");
+				JsonNode battle = defs?.Battle();
 				JsonNode playerDef = Defs.Get(battle, "playerDef");
 				_matchLength = (float)Defs.Num(battle, "matchLength", 180);
-				string shortMatch = Environment.GetEnvironmentVariable("ARENA_MATCH_SECONDS");
-				float seconds;
-				if (float.TryParse(shortMatch, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds) && seconds > 0)
-				{
-					_matchLength = seconds;
-				}
+				_overtimeLength = (float)Defs.Num(battle, "overtimeLength", 60);
+				_propDefIds = defs?.List("props", "props").Select(p => (int)Defs.Int(p, "id", 0)).ToList() ?? new List<int>();
 				_respawnSeconds = (float)Defs.Num(battle, "princessRespawn", 5);
 				_maxMana = (float)Defs.Num(playerDef, "maxMana", 10);
 				_manaPerSecond = (float)Defs.Num(playerDef, "manaPerSecond", 0.5);
@@ -343,7 +352,7 @@ namespace StandInServer.Match
 					_emotes.Add(new uint[] { (uint)seat.team, (uint)input.EmoteId });
 					return -1;
 				case eGameInputType.LeaveTestDeck:
-					if (mode == eGameMode.TestDeck && _state == eGameState.Match)
+					if (mode == eGameMode.TestDeck && Playing)
 					{
 						EndMatch(-1, false);
 					}
@@ -359,7 +368,7 @@ namespace StandInServer.Match
 		bool PlayCard(Seat seat, int slot, float? x, float z)
 		{
 			// Cards cannot be played once the team's engine is down.
-			if (_state != eGameState.Match || slot < 0 || slot >= HAND_SIZE || seat.hand[slot] < 0 || (seat.engine != null && !seat.engine.Alive))
+			if (!Playing || slot < 0 || slot >= HAND_SIZE || seat.hand[slot] < 0 || (seat.engine != null && !seat.engine.Alive))
 			{
 				return false;
 			}
@@ -401,7 +410,7 @@ namespace StandInServer.Match
 
 		void UseAbility(Seat seat, int index)
 		{
-			if (_state != eGameState.Match || index < 0 || index >= seat.abilityIds.Length || seat.abilityCooldowns[index] > 0 || seat.princess == null || !seat.princess.Alive)
+			if (!Playing || index < 0 || index >= seat.abilityIds.Length || seat.abilityCooldowns[index] > 0 || seat.princess == null || !seat.princess.Alive)
 			{
 				return;
 			}
@@ -440,8 +449,19 @@ namespace StandInServer.Match
 			public bool hitFrame;
 			public bool hasDest;
 			public float destX, destZ;
+			public int projectileDefId = -1;
 
 			public bool Alive { get { return deathTime <= 0; } }
+		}
+
+		/// <summary>A shot on its way from its attacker to its target.</summary>
+		class Projectile
+		{
+			public uint id;
+			public int defId;
+			public Unit attacker, target;
+			public float x, z;
+			public bool created = true;
 		}
 
 		/// <summary>The def of a card's unit (princess, engine or fighter) and the unit type it makes.</summary>
@@ -507,7 +527,8 @@ namespace StandInServer.Match
 				range = unitType == UNIT_ENGINE ? 4f : range,
 				anim = ANIM_IDLE,
 				animStart = _stateTime,
-				facingLeft = seat.team == 1
+				facingLeft = seat.team == 1,
+				projectileDefId = (int)Defs.Int(def, "projectileDefId", -1)
 			};
 			unit.health = unit.maxHealth;
 			_units.Add(unit);
@@ -565,7 +586,7 @@ namespace StandInServer.Match
 				owner.princess = null;
 				owner.heroLives--;
 				_seats[1 - owner.team].kos++;
-				if (owner.heroLives <= 0)
+				if (owner.heroLives <= 0 || _state == eGameState.Overtime)
 				{
 					EndMatch(1 - owner.team, true);
 				}
@@ -637,11 +658,39 @@ namespace StandInServer.Match
 				unit.attackTimer = 1f / unit.attackRate;
 				unit.animStart = _stateTime;
 				unit.anim = ANIM_ATTACK;
+				if (unit.projectileDefId >= 0)
+				{
+					_projectiles.Add(new Projectile { id = _nextProjectileId++, defId = unit.projectileDefId, attacker = unit, target = target, x = unit.x, z = unit.z });
+					return;
+				}
 				if (unit.range > 2f)
 				{
 					_traces.Add(new uint[] { unit.id, target.id });
 				}
 				Hit(unit, target, unit.power);
+			}
+		}
+
+		/// <summary>
+		/// Flies a projectile towards its target; where it reaches it, it hits (a target still
+		/// alive) and is gone.
+		/// </summary>
+		void Fly(Projectile p, float dt)
+		{
+			float d = Dist(p.target, p.x, p.z);
+			if (d > PROJECTILE_SPEED * dt)
+			{
+				p.x += (p.target.x - p.x) / d * PROJECTILE_SPEED * dt;
+				p.z += (p.target.z - p.z) / d * PROJECTILE_SPEED * dt;
+				return;
+			}
+			p.x = p.target.x;
+			p.z = p.target.z;
+			_projectiles.Remove(p);
+			_projectileDeaths.Add(p);
+			if (p.target.Alive)
+			{
+				Hit(p.attacker, p.target, p.attacker.power);
 			}
 		}
 		#endregion
@@ -674,6 +723,7 @@ namespace StandInServer.Match
 					}
 					break;
 				case eGameState.Match:
+				case eGameState.Overtime:
 					TickMatch(dt);
 					break;
 				case eGameState.PostMatch:
@@ -708,6 +758,11 @@ namespace StandInServer.Match
 				unit.lastHealth = unit.health;
 				unit.lastMaxHealth = unit.maxHealth;
 			}
+			foreach (Projectile p in _projectiles)
+			{
+				p.created = false;
+			}
+			_projectileDeaths.Clear();
 			_traces.Clear();
 			_emotes.Clear();
 			_dead.Clear();
@@ -723,7 +778,8 @@ namespace StandInServer.Match
 		void TickMatch(float dt)
 		{
 			float multiplier = 1f;
-			foreach (var round in _rounds.Where(r => _stateTime >= r.Key))
+			float played = _state == eGameState.Overtime ? _matchLength + _stateTime : _stateTime;
+			foreach (var round in _rounds.Where(r => played >= r.Key))
 			{
 				multiplier = round.Value;
 			}
@@ -758,9 +814,17 @@ namespace StandInServer.Match
 				}
 			}
 
+			foreach (Projectile p in _projectiles.ToList())
+			{
+				if (Playing)
+				{
+					Fly(p, dt);
+				}
+			}
+
 			foreach (Unit unit in _units.Where(u => u.Alive).ToList())
 			{
-				if (_state == eGameState.Match && unit.Alive)
+				if (Playing && unit.Alive)
 				{
 					Act(unit, dt);
 				}
@@ -768,8 +832,18 @@ namespace StandInServer.Match
 
 			if (_state == eGameState.Match && _stateTime >= _matchLength)
 			{
-				int winner = _seats[0].heroLives == _seats[1].heroLives ? -1 : (_seats[0].heroLives > _seats[1].heroLives ? 0 : 1);
-				EndMatch(winner, false);
+				if (_seats[0].heroLives == _seats[1].heroLives)
+				{
+					ChangeState(eGameState.Overtime);
+				}
+				else
+				{
+					EndMatch(_seats[0].heroLives > _seats[1].heroLives ? 0 : 1, false);
+				}
+			}
+			else if (_state == eGameState.Overtime && _stateTime >= _overtimeLength)
+			{
+				EndMatch(-1, false);
 			}
 		}
 
@@ -854,9 +928,34 @@ namespace StandInServer.Match
 				w.Write((byte)0);
 			}
 
-			w.Write((ushort)0);
-			w.Write((ushort)0);
-			w.Write((ushort)0);
+			w.Write((ushort)_projectiles.Count);
+			foreach (Projectile p in _projectiles)
+			{
+				w.Write(p.id);
+				w.Write(p.defId);
+				w.Write((sbyte)p.attacker.team);
+				WriteVector(w, p.x, p.z);
+				w.Write(p.created);
+			}
+
+			w.Write((ushort)_projectileDeaths.Count);
+			foreach (Projectile p in _projectileDeaths)
+			{
+				w.Write(p.id);
+				WriteVector(w, p.x, p.z);
+			}
+
+			// The props stand on the field's centre for no team, from when the princesses come out.
+			int props = _state == eGameState.LoadingMatch ? 0 : _propDefIds.Count;
+			w.Write((ushort)props);
+			for (int i = 0; i < props; i++)
+			{
+				w.Write((uint)(i + 1));
+				w.Write(_propDefIds[i]);
+				w.Write((sbyte)-1);
+				WriteVector(w, 0f, 0f);
+				w.Write(false);
+			}
 
 			w.Write((byte)_traces.Count);
 			foreach (uint[] trace in _traces)
@@ -875,7 +974,7 @@ namespace StandInServer.Match
 			w.Write((byte)_seats.Length);
 			foreach (Seat seat in _seats)
 			{
-				bool playing = _state == eGameState.Match;
+				bool playing = Playing;
 				bool engineUp = seat.engine == null || seat.engine.Alive;
 				w.Write(seat.playerId);
 				w.Write((sbyte)seat.team);
