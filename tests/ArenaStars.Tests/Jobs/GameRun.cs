@@ -16,13 +16,14 @@ namespace ArenaStars.Tests.Jobs {
     /// <summary>The stand-in game server on free ports of 127.0.0.1, for every job test of the run.</summary>
     public sealed class StandInServerFixture : IDisposable {
         public readonly int webPort, matchPort;
+        public readonly MatchServer match;
         readonly WebServer _web;
 
         public StandInServerFixture() {
             webPort = FreePort(ProtocolType.Tcp);
             matchPort = FreePort(ProtocolType.Udp);
             _web = new WebServer(webPort, matchPort, Defs.FindDefsFolder(AppContext.BaseDirectory));
-            MatchServer.Start(matchPort);
+            match = MatchServer.Start(matchPort);
         }
 
         /// <summary>The server's accounts; the match side reports results to the last one made.</summary>
@@ -36,7 +37,10 @@ namespace ArenaStars.Tests.Jobs {
             return ((IPEndPoint)socket.LocalEndPoint).Port;
         }
 
-        public void Dispose() => _web.Dispose();
+        public void Dispose() {
+            _web.Dispose();
+            match.Stop();
+        }
     }
 
     [CollectionDefinition("jobs", DisableParallelization = true)]

@@ -1,6 +1,8 @@
 extern alias server;
 using System;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 using CardInst = server::StandInServer.CardInst;
 
@@ -47,6 +49,27 @@ namespace ArenaStars.Tests.Jobs {
                 Assert.Contains("activeScreenLabel \"Home\"", home);
                 Assert.Equal(d.chests.Count, Regex.Matches(home, @"ChestIcon \[Chest_").Count);
             }
+        }
+
+        // The match side goes down mid-match (a server of the test's own): the game's one rejoin
+        // fails, and the player is back home with the connection-lost popup.
+        [Fact]
+        public void AMatchWhoseServerGoesDownEndsAtHomeWithTheConnectionLostPopup() {
+            using var server = new StandInServerFixture();
+            var run = new GameRun(server);
+            run.ExistingPlayer(p => p.data.tier = p.data.highestTier = 1);
+            Task<string> play = Task.Run(() => run.Play("wait 5", "tap PlayButton", "wait 20", "screen", "wait 40", "screen"));
+            Thread.Sleep(25000);
+            server.match.Stop();
+
+            string output = play.Result;
+            int fight = output.IndexOf("StatusLabel \"Fight!\"");
+            Assert.True(fight >= 0, "the match had not started");
+            string home = output.Substring(fight);
+            Assert.Contains("activeScreenLabel \"Home\"", home);
+            Assert.Contains("titleLabel \"Connection lost\"", home);
+            Assert.Contains("messageLabel \"The connection to the match was lost.\"", home);
+            Assert.DoesNotContain("Exception", output);
         }
     }
 }
