@@ -16,7 +16,7 @@ namespace StandInServer.Match
 	/// hits when it reaches its target); a princess knocked out loses a life and comes back; the
 	/// match ends when a team has no lives left or the time is up, or with the teams level at
 	/// time, on the next KO of an overtime or as a draw at its end. The props of the defs stand
-	/// on the field's centre. Each tick makes one frame.
+	/// on the field's centre while the match is on. Each tick makes one frame.
 	/// </summary>
 	public class Room
 	{
@@ -945,8 +945,9 @@ namespace StandInServer.Match
 				WriteVector(w, p.x, p.z);
 			}
 
-			// The props stand on the field's centre for no team, from when the princesses come out.
-			int props = _state == eGameState.LoadingMatch ? 0 : _propDefIds.Count;
+			// The props stand on the field's centre for no team, from when the princesses come out
+			// until the match is over.
+			int props = _state == eGameState.PreMatch || Playing ? _propDefIds.Count : 0;
 			w.Write((ushort)props);
 			for (int i = 0; i < props; i++)
 			{

@@ -60,7 +60,7 @@ namespace ArenaStars.Tests.Server {
         }
 
         // Level at time: an overtime of battle.json's length, ended by the next KO (won by the
-        // team that made it) or, with none, a draw at its end.
+        // team that made it) or, with none, a draw at its end; the field's props are gone with the match.
         [Fact]
         public void ALevelMatchGoesToOvertimeWhichTheNextKOWinsOrEndsInADraw() {
             List<MatchUpdate> drawn = Play(NewRoom(b => { b["matchLength"] = 1; b["overtimeLength"] = 2; }), 2000);
@@ -69,6 +69,7 @@ namespace ArenaStars.Tests.Server {
             MatchUpdate.MatchEndData draw = drawn[^1].matchEndData;
             Assert.Equal(-1, draw.winningTeam);
             Assert.False(draw.finalKO);
+            Assert.Empty(drawn[^1].props);
 
             List<MatchUpdate> won = Play(NewRoom(b => { b["matchLength"] = 1; b["overtimeLength"] = 600; }), 8000);
             Assert.Equal(new[] { eGameState.PreMatch, eGameState.Match, eGameState.Overtime, eGameState.PostMatch }, won.Select(f => f.gameState).Distinct());
