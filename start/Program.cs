@@ -1,6 +1,6 @@
 // The start: does Unity's part. It builds the scene, points the game's web address at the
 // stand-in server, and runs the engine stand-in's player loop, reading the device's lines
-// (tap NAME, touch X Y, wait SECONDS, screen, quit) from standard input between frames.
+// (tap NAME, touch X Y, wait SECONDS, back, pause, resume, screen, quit) from standard input between frames.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -74,6 +74,13 @@ namespace ArenaStarsStart {
                 return 1;
             case "wait":
                 return Math.Max(1, (int)Math.Round(double.Parse(arg, CultureInfo.InvariantCulture) / PlayerLoop.fixedStep));
+            case "back":
+                UnityEngine.Device.PressKey(KeyCode.Escape);
+                return 2;
+            case "pause":
+            case "resume":
+                PlayerLoop.Pause(parts[0] == "pause");
+                return 1;
             case "screen":
                 Console.Write(Screen());
                 return 0;
@@ -87,13 +94,19 @@ namespace ArenaStarsStart {
         }
 
         /// <summary>
-        /// The first active object of that name; a name may be led by names of its ancestors
-        /// (Parent/Name) to tell apart objects that share one.
+        /// The first active object of that name, or the Nth (Name#N) in the order the screen
+        /// shows them; a name may be led by names of its ancestors (Parent/Name) to tell apart
+        /// objects that share one.
         /// </summary>
         public static GameObject FindActive(string path) {
+            int n = 1, hash = path.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out int nth)) {
+                n = nth;
+                path = path.Substring(0, hash);
+            }
             string[] names = path.Split('/');
             foreach (GameObject go in PlayerLoop.AllGameObjects) {
-                if (go.activeInHierarchy && go.name == names[names.Length - 1] && HasAncestors(go.transform.parent, names, names.Length - 2)) {
+                if (go.activeInHierarchy && go.name == names[names.Length - 1] && HasAncestors(go.transform.parent, names, names.Length - 2) && --n == 0) {
                     return go;
                 }
             }

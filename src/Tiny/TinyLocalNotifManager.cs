@@ -44,10 +44,12 @@ public static class TinyLocalNotifManager
 		_handler = handler;
 		_defaultMax = defaultMaxActive;
 		_pending.Clear();
+		NotificationTray.CancelAll();
 	}
 
 	/// <summary>
-	/// Replaces what is scheduled with what the game schedules for its time in the background.
+	/// Replaces what is scheduled with what the game schedules for its time in the background,
+	/// and hands that to the phone's notification tray.
 	/// </summary>
 	public static void SetClosingNotifications()
 	{
@@ -55,6 +57,10 @@ public static class TinyLocalNotifManager
 		if (_handler != null)
 		{
 			_handler.SetClosingNotifications();
+		}
+		foreach (LocalNotif notif in _pending)
+		{
+			NotificationTray.Schedule(notif.id, notif.fireTime, notif.title, notif.body);
 		}
 	}
 
