@@ -129,8 +129,11 @@ public static class TinyPlatform
 	/// </summary>
 	public static void SocialLogin(Action onDone)
 	{
-		platform.SocialAuthDone();
-		onDone.SafeInvoke();
+		Social.localUser.Authenticate(success =>
+		{
+			platform.SocialAuthDone();
+			onDone.SafeInvoke();
+		});
 	}
 
 	public static void CheckForAccount(Action<PlayerClientData, string> callback)
@@ -140,7 +143,7 @@ public static class TinyPlatform
 
 	/// <summary>
 	/// Creates the player's account on the server; once it exists the device's save file holds
-	/// its guid.
+	/// its guid, linked when the account was made for a signed-in platform id.
 	/// </summary>
 	public static void CreatePlayer(CreatePlayerData data, Action<PlayerClientData, string, string> callback)
 	{
@@ -148,7 +151,7 @@ public static class TinyPlatform
 		{
 			if (playerData != null)
 			{
-				CreateNewSaveFile(string.IsNullOrEmpty(guid) ? GetGuid() : guid, false);
+				CreateNewSaveFile(string.IsNullOrEmpty(guid) ? GetGuid() : guid, !string.IsNullOrEmpty(GetPlatformId()));
 			}
 			callback.SafeInvoke(playerData, guid, nameErrorToken);
 		});
@@ -192,47 +195,21 @@ public static class TinyPlatform
 }
 
 /// <summary>
-/// The platform off Android: no social sign-in (the player is known by the device guid alone),
-/// purchases verified as Google Play receipts, ads through the ad network.
+/// The editor's platform, off an Android build: the player is known by the device guid alone
+/// (editor/* requests) and Play Games is not started, so nobody signs in; the rest is Android's.
 /// </summary>
-public class TinyEditorPlatform : ITinyPlatform
+public class TinyEditorPlatform : TinyAndroidPlatform, ITinyPlatform
 {
-	public MobileAds ADS = null;
-
-	Action<PlayerClientData> _loginCallback;
-
-	public eTinyPlatformType GetPlatformType()
+	public new eTinyPlatformType GetPlatformType()
 	{
 		return eTinyPlatformType.Editor;
 	}
 
-	public string GetPlatformId()
-	{
-		return string.Empty;
-	}
-
-	public void Initialize()
+	public new void Initialize()
 	{
 	}
 
-	public bool Authenticated()
-	{
-		return false;
-	}
-
-	public void SocialAuthDone()
-	{
-	}
-
-	/// <summary>
-	/// Without a platform id there is no account to find.
-	/// </summary>
-	public void CheckForAccount(Action<PlayerClientData, string> callback)
-	{
-		callback.SafeInvoke(null, string.Empty);
-	}
-
-	public void CreatePlayer(CreatePlayerData data, Action<PlayerClientData, string, string> callback)
+	public new void CreatePlayer(CreatePlayerData data, Action<PlayerClientData, string, string> callback)
 	{
 		EditorCreateAccountRequest request = new EditorCreateAccountRequest();
 		request.guid = TinyPlatform.GetGuid();
@@ -247,100 +224,14 @@ public class TinyEditorPlatform : ITinyPlatform
 		});
 	}
 
-	public void Login(Action<PlayerClientData> callback)
+	public new void Login(Action<PlayerClientData> callback)
 	{
-		_loginCallback = callback;
 		EditorLoadPlayerRequest request = new EditorLoadPlayerRequest();
 		request.guid = TinyPlatform.GetGuid();
 		TinyApiServer.SendRequest("editor/login", request, (string json) =>
 		{
 			EditorLoadPlayerResponse response = JsonUtility.FromJson<EditorLoadPlayerResponse>(json);
-			_loginCallback.SafeInvoke(response.notFound ? null : response.playerData);
+			callback.SafeInvoke(response.notFound ? null : response.playerData);
 		});
 	}
-
-	public void VerifyPurchasePayload(string identifier, string purchasePayloadJson, Action<PurchaseResult> callback)
-	{
-		AndroidPurchasePayload payload = JsonUtility.FromJson<AndroidPurchasePayload>(purchasePayloadJson);
-		AndroidVerifyPurchasePayloadRequest request = new AndroidVerifyPurchasePayloadRequest();
-		request.pId = PlayerManager.playerData.id;
-		request.json = payload.json;
-		request.signature = payload.signature;
-		TinyApiServer.SendRequest("android/verifyPurchase", request, (string json) =>
-		{
-			AndroidVerifyPurchasePayloadResponse response = JsonUtility.FromJson<AndroidVerifyPurchasePayloadResponse>(json);
-			callback.SafeInvoke(response.success ? response.purchaseResult : null);
-		}, (string error) => callback.SafeInvoke(null));
-	}
-
-	public void ShowMoreGames()
-	{
-		Application.OpenURL(TinyAndroidPlatform.ANDROID_MORE_GAMES_PAGE);
-	}
-
-	public void Rate()
-	{
-		Application.OpenURL(TinyAndroidPlatform.ANDROID_APP_PAGE);
-	}
-
-	public void OpenGameURL()
-	{
-		Application.OpenURL(TinyAndroidPlatform.ANDROID_APP_PAGE);
-	}
-
-	public void ShowLeaderboard()
-	{
-	}
-
-	/// <summary>
-	/// There is no achievement service here.
-	/// </summary>
-	public void SubmitAchProgress(AchievementDef def, float normalizedProgress)
-	{
-	}
-
-	/// <summary>
-	/// Linking needs a signed-in platform account, which this platform never has.
-	/// </summary>
-	public void LinkSocialAccount(Action<bool, bool> onFinished)
-	{
-		onFinished.SafeInvoke(false, false);
-	}
-
-	public void UnlinkSocialAccount(Action<bool> onFinished)
-	{
-		onFinished.SafeInvoke(false);
-	}
-
-	public void ForceLogout()
-	{
-	}
-
-	public bool Ads_Supported() { return true; }
-
-	public void Ads_Init()
-	{
-		ADS = new MobileAds();
-		ADS.Init(eTinyPlatform.Google);
-	}
-
-	public void Ads_SetNetworks(List<eAdNetwork> NetworkList, List<eAdNetwork> InterstitalList) { ADS.SetNetworks(NetworkList, InterstitalList); }
-
-	public void Ads_ShowVideo(Action<bool> callback, eAdNetwork Network) { ADS.ShowVideo(callback, Network); }
-
-	public void Ads_ShowInterstitial(eAdNetwork Network, Action callback) { ADS.ShowInterstitial(Network, callback); }
-
-	public bool Ads_IsVideoReady() { return ADS.IsVideoReady(); }
-
-	public bool Ads_IsInterstialReady() { return ADS.IsInterstitialReady(); }
-
-	public bool Ads_IsInterstialReady(eAdNetwork Network) { return ADS.IsInterstitialReady(Network); }
-
-	public bool Ads_IsShowingInterstitial() { return MobileAds.showingInterstitial; }
-
-	public void Ads_ShowBanner(BannerPosition position) { ADS.ShowBanner(position); }
-
-	public void Ads_HideBanner() { ADS.HideBanner(); }
-
-	public bool Ads_IsShowingBanner() { return ADS.IsShowingBanner(); }
 }

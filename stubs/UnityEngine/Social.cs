@@ -1,4 +1,4 @@
-// Part of the stand-in for Unity's engine: Social; the stand-in phone is signed out.
+// Part of the stand-in for Unity's engine: Social, the front of the active social platform (signed out until a platform such as Play Games is made active).
 using System;
 
 namespace UnityEngine.SocialPlatforms
@@ -7,6 +7,13 @@ namespace UnityEngine.SocialPlatforms
 	{
 		bool authenticated { get; }
 		string id { get; }
+		void Authenticate(Action<bool> callback);
+	}
+
+	public interface ISocialPlatform
+	{
+		ILocalUser localUser { get; }
+		void ReportProgress(string achievementID, double progress, Action<bool> callback);
 	}
 }
 
@@ -16,15 +23,20 @@ namespace UnityEngine
 
 	public static class Social
 	{
-		sealed class SignedOutUser : ILocalUser
+		/// <summary>With no platform made active, nobody can sign in and nothing is reported.</summary>
+		sealed class SignedOut : ISocialPlatform, ILocalUser
 		{
+			public ILocalUser localUser => this;
 			public bool authenticated => false;
 			public string id => "";
+			public void Authenticate(Action<bool> callback) => callback?.Invoke(false);
+			public void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback?.Invoke(false);
 		}
 
-		public static ILocalUser localUser { get; } = new SignedOutUser();
+		public static ISocialPlatform Active { get; set; } = new SignedOut();
 
-		// Nobody is signed in: nothing is reported.
-		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback?.Invoke(false);
+		public static ILocalUser localUser => Active.localUser;
+
+		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => Active.ReportProgress(achievementID, progress, callback);
 	}
 }

@@ -1,5 +1,7 @@
-// Stand-in for Google Play Games sign-in (GooglePlayGames, GooglePlayGames.BasicApi): there is no Google account on this machine, so the player stays signed out.
+// Stand-in for Google Play Games sign-in (GooglePlayGames, GooglePlayGames.BasicApi): the phone is signed out unless UNITY_GOOGLE_ACCOUNT names its Google account; achievement progress is printed.
 using System;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
 
 namespace GooglePlayGames.BasicApi
 {
@@ -20,36 +22,59 @@ namespace GooglePlayGames
 {
 	using GooglePlayGames.BasicApi;
 
-	public class PlayGamesPlatform
+	public class PlayGamesPlatform : ISocialPlatform
 	{
+		/// <summary>The phone's Google account; its name is the player id Play Games gives.</summary>
+		sealed class LocalUser : ILocalUser
+		{
+			public bool authenticated { get; set; }
+			public string id { get; set; } = "";
+
+			/// <summary>Signs in the account UNITY_GOOGLE_ACCOUNT names; with none set the sign-in fails.</summary>
+			public void Authenticate(Action<bool> callback)
+			{
+				string account = Environment.GetEnvironmentVariable("UNITY_GOOGLE_ACCOUNT");
+				authenticated = !string.IsNullOrEmpty(account);
+				id = authenticated ? account : "";
+				callback?.Invoke(authenticated);
+			}
+		}
+
 		static PlayGamesPlatform sInstance;
+
+		readonly LocalUser _user = new LocalUser();
 
 		/// <summary>The platform; made with the default configuration if InitializeInstance was not called first.</summary>
 		public static PlayGamesPlatform Instance => sInstance ??= new PlayGamesPlatform();
-
-		/// <summary>Whether Activate has made Play Games the sign-in platform.</summary>
-		public static bool Activated { get; private set; }
 
 		public static void InitializeInstance(PlayGamesClientConfiguration configuration)
 		{
 			sInstance = new PlayGamesPlatform();
 		}
 
+		/// <summary>Makes Play Games the platform behind UnityEngine.Social.</summary>
 		public static PlayGamesPlatform Activate()
 		{
-			Activated = true;
+			Social.Active = Instance;
 			return Instance;
 		}
 
-		/// <summary>Signing in fails here: the callback hears false.</summary>
-		public void Authenticate(Action<bool> callback)
+		public ILocalUser localUser => _user;
+
+		/// <summary>Progress reaches the signed-in account only; it is printed as it is sent.</summary>
+		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
-			callback?.Invoke(false);
+			if (_user.authenticated)
+			{
+				Debug.Log("[Play Games] " + _user.id + " achievement " + achievementID + " progress " + progress);
+			}
+			callback?.Invoke(_user.authenticated);
 		}
 
-		/// <summary>Nobody is ever signed in, so there is no session to end.</summary>
 		public void SignOut()
 		{
+			_user.authenticated = false;
+			_user.id = "";
 		}
 	}
 }
