@@ -50,6 +50,8 @@ namespace ArenaStars.Tests.Jobs {
     public sealed class GameRun {
         readonly StandInServerFixture _server;
         public readonly string persistentPath = Path.Combine(Path.GetTempPath(), "ArenaStarsJobs", Guid.NewGuid().ToString("N"));
+        /// <summary>The phone's Google account (UNITY_GOOGLE_ACCOUNT); none: signed out.</summary>
+        public string googleAccount;
 
         public GameRun(StandInServerFixture server) {
             _server = server;
@@ -85,6 +87,7 @@ namespace ArenaStars.Tests.Jobs {
             };
             start.Environment["UNITY_WWW_REDIRECT"] = "https://as.arena-game.example=http://127.0.0.1:" + _server.webPort;
             start.Environment["UNITY_PERSISTENT_DATA_PATH"] = persistentPath;
+            start.Environment["UNITY_GOOGLE_ACCOUNT"] = googleAccount ?? "";
             using Process game = Process.Start(start);
             Task<string> output = game.StandardOutput.ReadToEndAsync();
             Task<string> errors = game.StandardError.ReadToEndAsync();

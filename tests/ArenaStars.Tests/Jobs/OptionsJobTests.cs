@@ -20,5 +20,17 @@ namespace ArenaStars.Tests.Jobs {
             Assert.Contains("MusicButtonInnerDim []", output);
             Assert.DoesNotContain("SoundButtonInnerDim", output);
         }
+
+        [Fact]
+        public void GooglePlayRowLinksTheSignedInAccountToThePlayerOnTheServer() {
+            var run = new GameRun(_server) { googleAccount = "job-" + System.Guid.NewGuid().ToString("N") };
+            var player = run.ExistingPlayer();
+            string output = run.Play("wait 5", "tap OptionsButton", "wait 2", "tap GooglePlayButton", "wait 3", "screen");
+            Assert.Contains("GooglePlayButtonLabel \"Connected\"", output);
+            lock (_server.Players.sync) {
+                Assert.Equal(run.googleAccount, player.googlePlayId);
+                Assert.True(player.data.connectedWithPlatform);
+            }
+        }
     }
 }
