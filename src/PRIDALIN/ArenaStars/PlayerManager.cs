@@ -718,9 +718,8 @@ namespace PRIDALIN.ArenaStars
                     if (achieves[i].enabled && currentStats.TryGetValue(achieves[i].goalType, out stat))
                     {
                         // Progress is clamped to the range 0 to 1. For example, a stat of 30
-                        // against a goal of 40 submits 0.75. The division happens before the cast,
-                        // so if both values are integral the result is truncated.
-                        float perc = Mathf.Clamp01((float)(stat.value / achieves[i].goalAmount));
+                        // against a goal of 40 submits 0.75.
+                        float perc = Mathf.Clamp01((float)stat.value / achieves[i].goalAmount);
                         TinyPlatform.SubmitAchProgress(achieves[i], perc);
                     }
                 }
