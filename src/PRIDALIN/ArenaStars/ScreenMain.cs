@@ -712,7 +712,7 @@ namespace PRIDALIN.ArenaStars
 				}
 				else if(selected == eMainSelectionType.Team)
 				{
-					if(InnerScreenTeam.centeredState == TeamEditCenteredState.None)
+					if(InnerScreenTeam.centeredState == TeamEditCenteredState.None || InnerScreenTeam.centeredState == TeamEditCenteredState.Entire)
 					{
 						CenterTo(eMainSelectionType.Home);
 					}
