@@ -184,10 +184,12 @@ namespace PRIDALIN.ArenaStars
 					{
 						UpdateScriptedBattleStep("Scripted battle finished");
 						Finish();
+						ScreenMain.instance.OnNavigationSelection(eMainSelectionType.Home);
+						ScreenMain.ShowMainHudElements();
 					}
 					break;
 				case eStep.WaitForUnlock:
-					if (_firstChest.CurrentState != ChestState.CanStart || !StillOwnsFirstChest())
+					if (!StillOwnsFirstChest() || _firstChest.CurrentState == ChestState.Unlocked)
 					{
 						_step = eStep.WaitForOpen;
 						MonoBehaviorUtility.StartCR(WaitForDialogCR(new List<DialogData> { new DialogData("tutorial_first_chest_open") }, false));

@@ -1,6 +1,7 @@
 extern alias server;
 using Xunit;
 using ChestInst = server::StandInServer.ChestInst;
+using Players = server::StandInServer.Players;
 
 namespace ArenaStars.Tests.Jobs {
     [Collection("jobs")]
@@ -32,6 +33,23 @@ namespace ArenaStars.Tests.Jobs {
                 Assert.Contains($"softCurVal \"{player.data.softCurrency:N0}\"", output);
             }
             Assert.Contains("hardCurVal \"82\"", output);
+        }
+
+        // The first-chest tutorial waits for the training chest itself: starting another chest
+        // (which locks the training one) does not tell the player it is ready.
+        [Fact]
+        public void TheFirstChestTutorialWaitsForTheTrainingChestNotAnotherOne() {
+            var run = new GameRun(_server);
+            run.ExistingPlayer(p => {
+                p.data.trainingBattlesWon = 1;
+                p.data.chests.Clear();
+                p.data.chests.Add(new ChestInst { id = _server.Players.NewChestId(), chestDefId = 1 });
+                p.data.chests.Add(new ChestInst { id = _server.Players.NewChestId(), chestDefId = Players.FIRST_CHEST_DEF_ID });
+            });
+            string output = run.Play("wait 5", "screen", "tap okButton", "wait 1", "tap CmpChestSlot(Clone)", "wait 2", "tap BuyButton", "wait 3", "screen");
+            Assert.Contains("messageLabel \"You won a chest! Tap it to start unlocking it.\"", output);
+            Assert.Contains("StateLabel \"Chest unlocking\"", output);
+            Assert.DoesNotContain("Your chest is ready", output);
         }
     }
 }
