@@ -243,6 +243,7 @@ namespace PRIDALIN.ArenaStars {
             });
 
             yield return LoadDefsCR();
+            ScreenOverlay.instance.RefreshPlayerDataUI();
 
             TutorialManager.UpdateScriptedBattleStep("Loaded data.tar.gz");
             
