@@ -1205,10 +1205,15 @@ namespace PRIDALIN.ArenaStars
 				ScreenOverlay.instance.trophyCurVal_UILabel.text = currentArena.trophyUpperLimit.ToString();
 
 				// Tier 0 below the current arena means the player has just left the training
-				// arena, so the tutorial tap on the arena tier is started.
+				// arena, so the tutorial tap on the arena tier is started; past it, the unlock
+				// sequence runs.
 				if(oldArena != null && oldArena.tierNumber == 0)
 				{
 					MonoBehaviorUtility.StartCR(CompletedTrainingArenaCR());
+				}
+				else
+				{
+					TryShowUnlockArena();
 				}
 			}
 			//-----------------------------
