@@ -18,6 +18,20 @@ namespace ArenaStars.Tests.Jobs {
             Assert.Contains("activeScreenLabel \"Home\"", output);
         }
 
+        // A promotion to arena 2 not yet shown (the phone's flag): the main screen plays the
+        // unlock sequence, which ends in the arena ladder; closing it leaves the new arena up.
+        [Fact]
+        public void APromotionPastTheFirstArenaEndsInTheArenaLadder() {
+            var run = new GameRun(_server);
+            run.ExistingPlayer(p => { p.data.tier = p.data.highestTier = 2; p.data.trophies = 450; });
+            TinyUtils.SaveDataFile(Path.Combine(run.persistentPath, "newFlags.dat"), new PRIDALIN.ArenaStars.DevicePersistentData { showUnlockedTier = true });
+            string output = run.Play("wait 8", "screen", "tap closeButton", "wait 2", "screen");
+            Assert.Contains("titleLabel \"Arenas\"", output);
+            string home = output.Substring(output.LastIndexOf("trophyCurIcon"));
+            Assert.Contains("ArenaLabel \"Castle\"", home);
+            Assert.False(TinyUtils.LoadDataFile<PRIDALIN.ArenaStars.DevicePersistentData>(Path.Combine(run.persistentPath, "newFlags.dat")).showUnlockedTier);
+        }
+
         // A phone with no save file: the tutorial greets the player, makes their account under the
         // phone's new guid and plays the scripted battle from home as a regular match of their own
         // team, whose result the server counts and the results popup shows.
