@@ -35,6 +35,19 @@ namespace ArenaStarsStart {
                 Nest(root, "CostLabel", "CostContainer");
                 foreach (string part in new[] { "ChestIcon", "TimeLabel", "CostContainer" }) Nest(root, part, "ChestContainer");
             };
+            // The skin popup's Equip and Buy buttons show and hide with their containers.
+            Resources.prefabParts["PopupSkinInfo"] = root => {
+                foreach (string part in new[] { "EquipButton", "EquipButtonLabelContainer", "EquipButtonLabel", "EquipButtonOuter", "EquipButtonInner" }) Nest(root, part, "EquipButtonContainer");
+                foreach (string part in new[] { "BuyButton", "BuyButtonCostContainer", "CurrencyIcon", "CostLabel", "OpenLabel", "BuyButtonOuter", "BuyButtonInner" }) Nest(root, part, "BuyButtonContainer");
+            };
+            // A roster slot's or portrait's upgrade button shows with its upgrade container.
+            Resources.prefabParts["CmpUnitRosterSlot"] = Resources.prefabParts["CmpUnitRosterPortrait"] = root => {
+                foreach (string part in new[] { "Arrow", "ArrowInner", "upgradeButton", "upgradeLabel", "UpgradeBlack", "upgradeBacking" }) {
+                    if (root.transform.Find(part) != null) Nest(root, part, "upgradeContainer");
+                }
+            };
+            // A dialogue's button label hides with its button.
+            Resources.prefabParts["PopupDialogue"] = root => Nest(root, "okButtonLabel", "okButton");
             Resources.prefabParts["ManagementArena"] = root => {
                 Child(root, "ArenaContainer");
                 Child(root, "CycleGrid").AddComponent<TinyCmpCycleGrid>();

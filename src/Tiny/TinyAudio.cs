@@ -59,7 +59,23 @@ public static class TinyAudio
 	public static readonly Lookup LookupSound = new Lookup("Sounds");
 	public static readonly Lookup LookupVoice = new Lookup("Voices");
 
-	public static bool musicEnabled = true;
+	static bool _musicEnabled = true;
+	static int _heardMusic;
+
+	/// <summary>
+	/// While music is off nothing plays; the track the game asks for is kept, and plays again when
+	/// music is turned back on.
+	/// </summary>
+	public static bool musicEnabled
+	{
+		get { return _musicEnabled; }
+		set
+		{
+			_musicEnabled = value;
+			MusicChanged();
+		}
+	}
+
 	public static bool soundEnabled = true;
 	public static GameObject host;
 	public static int currentMusic;
@@ -76,6 +92,7 @@ public static class TinyAudio
 		_sounds.Clear();
 		currentMusic = (int)eMusicType.None;
 		queuedMusic = (int)eMusicType.None;
+		_heardMusic = (int)eMusicType.None;
 		lowPass = false;
 	}
 
@@ -127,6 +144,7 @@ public static class TinyAudio
 			musicLooping = true;
 			queuedMusic = (int)eMusicType.None;
 		}
+		MusicChanged();
 		return 0f;
 	}
 
@@ -134,6 +152,27 @@ public static class TinyAudio
 	{
 		currentMusic = (int)eMusicType.None;
 		queuedMusic = (int)eMusicType.None;
+		MusicChanged();
+	}
+
+	/// <summary>
+	/// The music heard: the current track while music is on, none while it is off. With no audio
+	/// output, what starts and stops is printed.
+	/// </summary>
+	public static int playingMusic
+	{
+		get { return _musicEnabled ? currentMusic : (int)eMusicType.None; }
+	}
+
+	static void MusicChanged()
+	{
+		if (playingMusic == _heardMusic)
+		{
+			return;
+		}
+		_heardMusic = playingMusic;
+		string name = Enum.IsDefined(typeof(eSoundSong), _heardMusic) ? ((eSoundSong)_heardMusic).ToString() : ((eMusicType)_heardMusic).ToString();
+		Debug.Log(_heardMusic == (int)eMusicType.None ? "[TinyAudio] music stops" : "[TinyAudio] music plays: " + name);
 	}
 
 	public static void TransitionToLowPass()

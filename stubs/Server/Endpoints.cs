@@ -20,6 +20,12 @@ namespace StandInServer
 		/// </summary>
 		public static Func<string, string, bool> billingApproves = (json, signature) => false;
 
+		/// <summary>The client version the server requires: ARENA_REQUIRED_VERSION where that is set.</summary>
+		static string RequiredVersion
+		{
+			get { return Environment.GetEnvironmentVariable("ARENA_REQUIRED_VERSION") ?? SERVER_VERSION; }
+		}
+
 		static readonly JsonSerializerOptions Json = new JsonSerializerOptions { IncludeFields = true };
 
 		readonly Players _players;
@@ -82,7 +88,7 @@ namespace StandInServer
 			{
 				if (path == "/version.php")
 				{
-					res = VersionMismatch(Str(req, "version")) ?? Ok(new { currentServerVersion = SERVER_VERSION });
+					res = VersionMismatch(Str(req, "version")) ?? Ok(new { currentServerVersion = RequiredVersion });
 				}
 				else if (path.StartsWith("/v") && path.IndexOf('/', 1) > 0)
 				{
@@ -107,7 +113,8 @@ namespace StandInServer
 
 		JsonObject VersionMismatch(string version)
 		{
-			return version == SERVER_VERSION ? null : Base(new JsonObject { ["versionMismatch"] = true, ["currentServerVersion"] = SERVER_VERSION }, false);
+			string required = RequiredVersion;
+			return version == required ? null : Base(new JsonObject { ["versionMismatch"] = true, ["currentServerVersion"] = required }, false);
 		}
 
 		JsonObject Dispatch(string endpoint, JsonObject req)
