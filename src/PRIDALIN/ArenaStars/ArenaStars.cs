@@ -245,6 +245,7 @@ namespace PRIDALIN.ArenaStars {
             });
 
             yield return LoadDefsCR();
+            ScreenOverlay.instance.RefreshPlayerDataUI();
 
             TutorialManager.UpdateScriptedBattleStep("Loaded data.tar.gz");
             
