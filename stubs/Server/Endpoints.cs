@@ -31,6 +31,7 @@ namespace StandInServer
 		{
 			_players = players;
 			_matchPort = matchPort;
+			players.applyMatchResult = ApplyMatchResult;
 			_staticUrl = "http://127.0.0.1:" + webPort + "/static";
 			_routes = new Dictionary<string, Func<JsonObject, Player, JsonObject>>
 			{
@@ -402,16 +403,20 @@ namespace StandInServer
 			return Ok(new { chests = p.data.chests, rewardData = rewards, hardCurrencyBalance = cost > 0 ? p.data.hardCurrency : -1 });
 		}
 
+		/// <summary>
+		/// Opens every chest in the slots, as the game then empties them: a ready one for no gems,
+		/// the others for their open-now cost.
+		/// </summary>
 		JsonObject OpenAllChests(JsonObject req, Player p)
 		{
 			int now = _players.Now;
-			var closed = p.data.chests.Take(Players.MAX_CHEST_SLOTS).Where(c => c.openedAfterUnixTime == 0 || c.openedAfterUnixTime > now).ToList();
-			int cost = closed.Sum(c => _players.OpenNowGemCost(c));
-			if (closed.Count == 0 || p.data.hardCurrency < cost)
+			var slots = p.data.chests.Take(Players.MAX_CHEST_SLOTS).ToList();
+			int cost = slots.Where(c => c.openedAfterUnixTime == 0 || c.openedAfterUnixTime > now).Sum(c => _players.OpenNowGemCost(c));
+			if (slots.Count == 0 || p.data.hardCurrency < cost)
 				return Fail("nothing to open or not enough gems");
 			p.data.hardCurrency -= cost;
 			var data = new List<OpenChestData>();
-			foreach (ChestInst chest in closed)
+			foreach (ChestInst chest in slots)
 			{
 				p.data.chests.Remove(chest);
 				data.Add(new OpenChestData { chestDefId = chest.chestDefId, rewardData = _players.OpenChestRewards(p.data, chest.chestDefId, chest.tier) });
@@ -430,15 +435,23 @@ namespace StandInServer
 
 		#region matches, quests, crowns
 		/// <summary>
-		/// Applies the oldest finished match the match side reported: trophies, gold, a chest in a
-		/// free slot for a win, win/loss counts, crowns and quest progress. notReady when none.
+		/// The results of the match the player just played, once; notReady until one has ended
+		/// since the last check.
 		/// </summary>
 		JsonObject CheckMatchResults(JsonObject req, Player p)
 		{
+			JsonObject res = p.lastResult;
+			p.lastResult = null;
+			return res ?? Base(new JsonObject { ["notReady"] = true }, false);
+		}
+
+		/// <summary>
+		/// Applies a match the match side reports as it ends: trophies, gold, a chest in a free slot
+		/// for a win, win/loss counts, crowns and quest progress. Answers what checkMatchResults tells.
+		/// </summary>
+		JsonObject ApplyMatchResult(Player p, MatchResult result)
+		{
 			PlayerClientData d = p.data;
-			if (p.pendingResults.Count == 0)
-				return Base(new JsonObject { ["notReady"] = true }, false);
-			MatchResult result = p.pendingResults.Dequeue();
 			var arenas = _players.defs.List("arenas", "arenas").OrderBy(a => Defs.Int(a, "tierNumber", 0)).ToList();
 			JsonObject arena = arenas.FirstOrDefault(a => Defs.Int(a, "tierNumber", 0) == d.tier);
 			long newChestId = -1, gold = 0;
@@ -457,7 +470,7 @@ namespace StandInServer
 				d.softCurrency += gold;
 				d.trophies += TROPHIES_PER_WIN;
 				// A win earns the next chest of the cycle (the chests not sold in the store) when a slot is free.
-				var cycle = _players.ChestDefs.Where(c => Defs.Int(c, "cost", 0) == 0 && Defs.Int(c, "id", 0) != Players.FIRST_CHEST_DEF_ID).ToList();
+				var cycle = _players.ChestDefs.Where(c => Defs.Int(c, "cost", 0) == 0 && Defs.Int(c, "id", 0) != Players.FIRST_CHEST_DEF_ID && Defs.Int(c, "id", 0) != _players.CrownsChestDefId).ToList();
 				if (d.chests.Count < Players.MAX_CHEST_SLOTS && (cycle.Count > 0 || tutorialChest))
 				{
 					int chestDefId = tutorialChest ? Players.FIRST_CHEST_DEF_ID : (int)Defs.Int(cycle[(d.wins - 1) % cycle.Count], "id", 0);
@@ -529,13 +542,12 @@ namespace StandInServer
 			PlayerDailyCrownData crowns = p.data.dailyCrownsData;
 			if (crowns.collected || crowns.currentCrowns < crowns.requiredCrowns)
 				return Fail("crown tower not complete");
-			// The tower's chest: the first epic chest of the defs, else the last chest.
-			var chests = _players.ChestDefs;
-			JsonObject chest = chests.FirstOrDefault(c => Defs.Int(c, "rarity", 0) == E.RarityEpic) ?? chests.LastOrDefault();
-			if (chest == null)
+			// The tower's chest: the one globalGameDefs' dailyCrownsDef names.
+			int chestDefId = _players.CrownsChestDefId;
+			if (_players.ChestDef(chestDefId) == null)
 				return Fail("no chest");
 			var r = new RewardData();
-			_players.Grant(p.data, new RewardInst { rewardType = E.RewardChest, defId = (int)Defs.Int(chest, "id", 0), tier = p.data.tier }, r);
+			_players.Grant(p.data, new RewardInst { rewardType = E.RewardChest, defId = chestDefId, tier = p.data.tier }, r);
 			crowns.collected = true;
 			return Ok(new { dailyCrownsData = crowns, rewardData = r });
 		}

@@ -105,7 +105,7 @@ namespace StandInServer
 		public bool resetLocalData;
 	}
 
-	/// <summary>A finished match the match side reports, waiting for player/checkMatchResults.</summary>
+	/// <summary>A finished match the match side reports.</summary>
 	public class MatchResult
 	{
 		/// <summary>1 won, 0 draw, -1 lost.</summary>
@@ -119,7 +119,8 @@ namespace StandInServer
 		public string guid;
 		public string googlePlayId;
 		public PlayerClientData data;
-		public readonly Queue<MatchResult> pendingResults = new Queue<MatchResult>();
+		/// <summary>What player/checkMatchResults answers for the match last played, until it is asked.</summary>
+		public JsonObject lastResult;
 	}
 
 	/// <summary>
@@ -144,6 +145,8 @@ namespace StandInServer
 		public readonly Defs defs;
 		public readonly Random random;
 		public Func<int> clock = () => (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		/// <summary>The web side's rules for a finished match (WebApi's ApplyMatchResult).</summary>
+		public Func<Player, MatchResult, JsonObject> applyMatchResult;
 		readonly Dictionary<uint, Player> _byId = new Dictionary<uint, Player>();
 		uint _nextId = 1;
 		long _nextChestId = 1;
@@ -169,8 +172,8 @@ namespace StandInServer
 		public long NewTutorialId() { return _nextTutorialId++; }
 
 		/// <summary>
-		/// Called by the match side when a match ends; the result is applied on the player's next
-		/// player/checkMatchResults.
+		/// Called by the match side when a match ends: the result is applied to the player at once
+		/// and kept for their next player/checkMatchResults.
 		/// </summary>
 		public static void ReportMatchResult(uint playerId, int outcome, int crowns)
 		{
@@ -179,7 +182,7 @@ namespace StandInServer
 			lock (players.sync)
 			{
 				Player p = players.ById(playerId);
-				if (p != null) p.pendingResults.Enqueue(new MatchResult { outcome = outcome, crowns = crowns });
+				if (p != null) p.lastResult = players.applyMatchResult(p, new MatchResult { outcome = outcome, crowns = crowns });
 			}
 		}
 
@@ -189,6 +192,8 @@ namespace StandInServer
 		public JsonObject CardDef(int id) { return CardDefs.FirstOrDefault(d => Defs.Int(d, "id", 0) == id); }
 		public List<JsonObject> ChestDefs { get { return defs.List("chests", "chests"); } }
 		public JsonObject ChestDef(int id) { return defs.Find("chests", "chests", id); }
+		/// <summary>The chest the daily crowns earn (globalGameDefs' dailyCrownsDef).</summary>
+		public int CrownsChestDefId { get { return (int)Defs.Int(Defs.Get(defs.File("globalGameDefs"), "dailyCrownsDef"), "chestDefId", 0); } }
 		public JsonObject SkinDef(int id) { return defs.Find("skins", "skins", id); }
 
 		/// <summary>

@@ -66,6 +66,7 @@ namespace PRIDALIN.ArenaStars
 		float _fullManaTime;
 		int _maintenanceStartUnix;
 		int _newVersionStartUnix;
+		bool _collectingCrowns;
 
 
 		public void Awake()
@@ -115,6 +116,7 @@ namespace PRIDALIN.ArenaStars
 			trophyCurIcon_TinyButton.clickCallback = ShowArenaLadder;
 			backBG_TinyButton.clickCallback = OnBackButtonClick;
 			TestDeckButton_TinyButton.clickCallback = ShowDeckChoice;
+			BountiesContainer_TinyButton.clickCallback = ShowBountyChest;
 
 			PurchasingClickShield_Transform.SetActive(false);
 			TutorialClickShield_Transform.SetActive(false);
@@ -290,6 +292,56 @@ namespace PRIDALIN.ArenaStars
 			{
 				BountiesLabel_UILabel.text = crowns.currentCrowns + "/" + crowns.requiredCrowns;
 			}
+		}
+
+		/// <summary>
+		/// The daily crowns chest's info: the crowns and time left, and once the crowns are met
+		/// and not yet collected a button that collects it.
+		/// </summary>
+		void ShowBountyChest()
+		{
+			PlayerDailyCrownData crowns = PlayerManager.playerData.dailyCrownsData;
+			ChestDef chestDef = TinyDefinition.LookupDefinition<ChestDef>(DefManager.globalGameDefs.dailyCrownsDef.chestDefId);
+			if(inScreenTransition || TinyUI.TransitionInProgress() || crowns == null || chestDef == null)
+				return;
+
+			TinyUI.Queue<PopupChestInfo>(true, new ChestInfoContent
+			{
+				def = chestDef,
+				isBountyChest = true,
+				showPurchaseButton = !crowns.collected && crowns.currentCrowns >= crowns.requiredCrowns,
+				onPurchaseClick = CollectDailyCrowns
+			});
+		}
+
+		/// <summary>
+		/// Collects the daily crowns chest and shows its rewards as an opened chest's; the popup
+		/// stays open if the server refuses.
+		/// </summary>
+		void CollectDailyCrowns()
+		{
+			if(_collectingCrowns)
+				return;
+
+			_collectingCrowns = true;
+			PlayerDataMediator.CollectDailyCrownsReward((CollectDailyCrownsRewardResponse response) =>
+			{
+				_collectingCrowns = false;
+				if(!response.success)
+					return;
+
+				PlayerManager.playerData.dailyCrownsData = response.dailyCrownsData;
+				UpdateBountiesLabel();
+				if(TinyUI.IsShowingUI<PopupChestInfo>())
+				{
+					PopupChestInfo.instance.openingChest = true;
+					PopupChestInfo.instance.Close();
+				}
+
+				RewardData rewardData = response.rewardData;
+				ShowRewards(Array.ConvertAll(rewardData.chestRewards, (ChestRewardData chest) => new OpenChestData(chest.rewardData, chest.defId)), eMainSelectionType.Home);
+				PlayerManager.UpdateQuests(rewardData.quests);
+			});
 		}
 
 		#endregion

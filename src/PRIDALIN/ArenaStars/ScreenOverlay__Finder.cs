@@ -22,6 +22,7 @@ namespace PRIDALIN.ArenaStars
 		[NonSerialized] public TinyButton trophyCurIcon_TinyButton;
 		[NonSerialized] public TinyButton backBG_TinyButton;
 		[NonSerialized] public TinyButton TestDeckButton_TinyButton;
+		[NonSerialized] public TinyButton BountiesContainer_TinyButton;
 		[NonSerialized] public TinyButton LeftPrincessSprite_TinyButton;
 		[NonSerialized] public TinyButton RightPrincessSprite_TinyButton;
 		[NonSerialized] public TinyLabel TimerLabel_TinyLabel;
@@ -163,6 +164,7 @@ namespace PRIDALIN.ArenaStars
 			InstaFinderUtils.Set(ref trophyCurIcon_TinyButton, "trophyCurIcon_TinyButton", dic);
 			InstaFinderUtils.Set(ref backBG_TinyButton, "backBG_TinyButton", dic);
 			InstaFinderUtils.Set(ref TestDeckButton_TinyButton, "TestDeckButton_TinyButton", dic);
+			InstaFinderUtils.Set(ref BountiesContainer_TinyButton, "BountiesContainer_TinyButton", dic);
 			InstaFinderUtils.Set(ref LeftPrincessSprite_TinyButton, "LeftPrincessSprite_TinyButton", dic);
 			InstaFinderUtils.Set(ref RightPrincessSprite_TinyButton, "RightPrincessSprite_TinyButton", dic);
 			InstaFinderUtils.Set(ref TimerLabel_TinyLabel, "TimerLabel_TinyLabel", dic);

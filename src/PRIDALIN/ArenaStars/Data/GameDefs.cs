@@ -427,6 +427,10 @@ namespace PRIDALIN.ArenaStars
     public class DailyCrownsDef
     {
         public int requiredArea1Wins;
+        /// <summary>
+        /// The chest the daily crowns earn
+        /// </summary>
+        public int chestDefId;
     }
 
     [Serializable]
