@@ -35,6 +35,10 @@ namespace ArenaStarsStart {
                 Nest(root, "CostLabel", "CostContainer");
                 foreach (string part in new[] { "ChestIcon", "TimeLabel", "CostContainer" }) Nest(root, part, "ChestContainer");
             };
+            // The chest info's buy button and its parts hide with the button's container.
+            Resources.prefabParts["PopupChestInfo"] = root => {
+                foreach (string part in new[] { "BuyButton", "BuyButtonCostContainer", "CurrencyIcon", "CostLabel", "OpenLabel", "BuyButtonOuter", "BuyButtonInner", "OpenNow" }) Nest(root, part, "BuyButtonContainer");
+            };
             Resources.prefabParts["ManagementArena"] = root => {
                 Child(root, "ArenaContainer");
                 Child(root, "CycleGrid").AddComponent<TinyCmpCycleGrid>();
