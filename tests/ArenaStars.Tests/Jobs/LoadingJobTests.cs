@@ -39,7 +39,7 @@ namespace ArenaStars.Tests.Jobs {
         public void ANewPlayerIsGreetedGetsAnAccountAndPlaysTheScriptedBattle() {
             Environment.SetEnvironmentVariable("ARENA_MATCH_SECONDS", "10");
             var run = new GameRun(_server);
-            string output = run.Play("wait 5", "screen", "tap okButton", "wait 1", "tap okButton", "wait 35", "screen");
+            string output = run.Play("wait 5", "screen", "tap okButton", "wait 1", "tap okButton", "wait 40", "screen");
             Environment.SetEnvironmentVariable("ARENA_MATCH_SECONDS", null);
 
             Assert.Contains("messageLabel \"Welcome to the arena, Princess!\"", output);

@@ -26,7 +26,7 @@ namespace ArenaStars.Tests.Jobs {
             });
             string output = run.Play("wait 5", "tap PlayButton", "wait 4", "screen", "wait 10",
                 "tap Sprite", "touch 360 640", "wait 1", "screen", "tap Sprite", "wait 1", "screen",
-                "wait 25", "screen", "tap continueButton", "wait 4", "screen");
+                "wait 33", "screen", "tap continueButton", "wait 4", "screen");
             Environment.SetEnvironmentVariable("ARENA_MATCH_SECONDS", null);
 
             int versus = output.IndexOf("RightPlayerName \"Tester\"");

@@ -13,6 +13,7 @@ using Xunit;
 using Defs = server::StandInServer.Defs;
 using Players = server::StandInServer.Players;
 using Room = server::StandInServer.Match.Room;
+using WebApi = server::StandInServer.WebApi;
 using ServerFb = server::PRIDALIN.ArenaStars.fb;
 
 namespace ArenaStars.Tests.Server {
@@ -37,6 +38,8 @@ namespace ArenaStars.Tests.Server {
 
             var players = new Players(new Defs(root));
             Directory.Delete(root, true);
+            // The web side takes the results the room reports.
+            _ = new WebApi(players, 0, 0);
             uint playerId = players.Create(Guid.NewGuid().ToString(), null, "Tester", null).data.id;
             var deck = new Room.Deck { hero = new Room.Card { cardDefId = 1 }, engine = new Room.Card { cardDefId = 3 }, equipped = equipped.Select(id => new Room.Card { cardDefId = id }).ToList() };
             var room = new Room(1, 2, 3, ServerFb.eGameMode.Regular, playerId, deck);
