@@ -646,6 +646,7 @@ namespace PRIDALIN.ArenaStars
                     // Update quests we've completed
                     PlayerManager.UpdateQuests(responseData.quests);
                     PlayerManager.playerData.dailyCrownsData = responseData.dailyCrownsData;
+                    PlayerManager.SyncStats(responseData.stats);
 
                     PlayerManager.playerData.wins = responseData.newWins;
                     PlayerManager.playerData.losses = responseData.newLosses;
