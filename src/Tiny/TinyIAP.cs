@@ -5,7 +5,7 @@ using UnityEngine.Purchasing;
 using PRIDALIN.ArenaStars;
 
 /// <summary>
-/// In-app purchases through the store: the star shard packs of the shop defs are the products. A
+/// In-app purchases through the store: the star shard packs and the packages of the shop defs are the products. A
 /// purchase the store takes is verified by the game's server through the platform before the
 /// player is rewarded, and only then confirmed to the store.
 /// </summary>
@@ -90,6 +90,16 @@ public static class TinyIAP
 				if (!string.IsNullOrEmpty(item.identifier))
 				{
 					builder.AddProduct(item.identifier, ProductType.Consumable);
+				}
+			}
+		}
+		if (DefManager.shopDefsFile != null && DefManager.shopDefsFile.packages != null)
+		{
+			foreach (IAPPackageDef package in DefManager.shopDefsFile.packages)
+			{
+				if (!string.IsNullOrEmpty(package.identifier))
+				{
+					builder.AddProduct(package.identifier, ProductType.Consumable);
 				}
 			}
 		}

@@ -213,7 +213,12 @@ public class TinyCenterOnChild : MonoBehaviour
 			return;
 		}
 		centeredObject = target.gameObject;
-		UIScrollView sv = GetComponentInParent<UIScrollView>();
+		// The scroll view it is in, showing or not: one further up (the screen's) is not its to move.
+		UIScrollView sv = null;
+		for (Transform t = transform; t != null && sv == null; t = t.parent)
+		{
+			sv = t.GetComponent<UIScrollView>();
+		}
 		UIPanel panel = sv != null ? sv.panel : null;
 		if (panel != null)
 		{

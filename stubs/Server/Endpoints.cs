@@ -224,7 +224,7 @@ namespace StandInServer
 			if (p == null)
 				return Ok(new { notFound = true });
 			_players.RefreshTimers(p);
-			return Ok(new { notFound = false, playerData = p.data });
+			return Delivered(p.data, Ok(new { notFound = false, playerData = p.data }));
 		}
 
 		JsonObject LinkAccount(JsonObject req, Player p)
@@ -493,14 +493,21 @@ namespace StandInServer
 			}
 			d.highestTier = Math.Max(d.highestTier, d.tier);
 			_players.Count(d, E.StatTrophies, (int)(d.trophies - (d.stats.FirstOrDefault(s => s.stat == E.StatTrophies)?.value ?? 0)));
-			return Ok(new
+			return Delivered(d, Ok(new
 			{
 				notReady = false, newChestId, softCurrency = gold, newSoftCurrencyBalance = d.softCurrency,
 				newTier = d.tier, newTrophyAmount = d.trophies, newHighestTrophies = d.highestTrophies,
 				newWins = d.wins, newLosses = d.losses, newDraws = d.draws, maxGoldReached = false, trainingBattlesWon = d.trainingBattlesWon,
 				chests = d.chests, offerData = d.offerData, packageData = d.packageData, dailyCrownsData = d.dailyCrownsData,
 				stats = d.stats, quests = quests.Distinct()
-			});
+			}));
+		}
+
+		/// <summary>An answer that carries the player's offers: their new-tier bundles are now shown.</summary>
+		static JsonObject Delivered(PlayerClientData d, JsonObject answer)
+		{
+			d.offerData.ForEach(o => o.newTierBundle = false);
+			return answer;
 		}
 
 		/// <summary>A reward entry of the defs (a RewardInst, or one nested as "reward") as the server's RewardInst.</summary>

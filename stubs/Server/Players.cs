@@ -39,8 +39,8 @@ namespace StandInServer
 	public class PlayerDailyStoreData { public int expiresAtUnixTimestamp; public PlayerDailyStoreItem[] items = new PlayerDailyStoreItem[0]; public PlayerSkinsForSale[] skins = new PlayerSkinsForSale[0]; }
 	public class AdData { public int rewardIndex; public int rewardsLeft; public int nextDatetimeUNIX; public int nextDayDatetimeUNIX; public int RACIndex; public int RACAdWatches; public int RACAdGoal; }
 	public class PlayerDailyCrownData { public bool collected; public int currentCrowns; public int requiredCrowns; public int endUnixTimestamp; }
-	public class PlayerOfferData { public int offerId; }
-	public class PlayerPackageData { public int packageId; }
+	public class PlayerOfferData { public int offerId; public int packageTier; public int purchasesLeft; public int visibleUntilUnixTimestamp; public int representUntilUnixTimestamp; public bool represent; public bool newTierBundle; }
+	public class PlayerPackageData { public int packageId; public int purchasesLeft; }
 	public class PlayerPurchaseData { public string identifier; }
 	public class NextScheduledQuest { public int startTimeUnix; public string nameToken = string.Empty; }
 
@@ -132,8 +132,6 @@ namespace StandInServer
 		public const int TEAM_COUNT = 4;
 		public const int START_SOFT_CURRENCY = 1000;
 		public const int START_HARD_CURRENCY = 100;
-		/// <summary>Ads to watch for the rewarded-ad chest (the defs name only the chests).</summary>
-		public const int AD_CHEST_GOAL = 5;
 		/// <summary>Crowns that fill the daily crown tower (the defs name only the wins it needs to show).</summary>
 		public const int DAILY_CROWNS = 10;
 		/// <summary>The tutorial chest the first training win gives (TutorialManager's FIRST_CHEST_DEF_ID).</summary>
@@ -347,9 +345,10 @@ namespace StandInServer
 			return defs.List("shop", "chestSequenceAds");
 		}
 
+		/// <summary>Ads to watch for the rewarded-ad chest: a day's ads (the defs name only the chests).</summary>
 		public int AdChestGoal()
 		{
-			return AdChests().Count == 0 ? 0 : AD_CHEST_GOAL;
+			return AdChests().Count == 0 ? 0 : AdRewards().Count;
 		}
 		#endregion
 
@@ -360,6 +359,31 @@ namespace StandInServer
 			var tiers = defs.List("arenas", "arenas").Select(a => (int)Defs.Int(a, "tierNumber", 0)).Where(t => t > 0).OrderBy(t => t).ToList();
 			d.tier = tiers.Count > 0 ? tiers[0] : 0;
 			d.highestTier = Math.Max(d.highestTier, d.tier);
+			GiveOffers(d);
+		}
+
+		/// <summary>
+		/// Gives the player each offer of the defs they do not hold yet, with its packages, as a
+		/// bundle new to their tier (newTierBundle, until an answer has carried it to the game).
+		/// </summary>
+		public void GiveOffers(PlayerClientData d)
+		{
+			foreach (JsonObject offer in defs.List("shop", "offers"))
+			{
+				int id = (int)Defs.Int(offer, "id", 0);
+				if (d.offerData.Any(o => o.offerId == id)) continue;
+				int minutes = (int)Defs.Int(offer, "availableForMinutes", 0);
+				d.offerData.Add(new PlayerOfferData { offerId = id, purchasesLeft = (int)Defs.Int(offer, "purchaseLimit", 0), visibleUntilUnixTimestamp = minutes > 0 ? Now + minutes * 60 : 0, newTierBundle = true });
+				foreach (JsonNode tier in Defs.Get(offer, "packageSpendTiers") as JsonArray ?? new JsonArray())
+				{
+					foreach (JsonNode package in Defs.Get(tier, "packageIds") as JsonArray ?? new JsonArray())
+					{
+						int packageId = (int)Defs.AsLong(package, -1);
+						if (!d.packageData.Any(k => k.packageId == packageId))
+							d.packageData.Add(new PlayerPackageData { packageId = packageId, purchasesLeft = (int)Defs.Int(defs.Find("shop", "packages", packageId), "purchaseLimit", 0) });
+					}
+				}
+			}
 		}
 
 		#region stats and quests

@@ -6,8 +6,8 @@ namespace PRIDALIN.ArenaStars
 {
 	/// <summary>
 	/// A buy button showing a caption and a price in coins or gems. A price the player cannot
-	/// afford is written in red. Without a click action the button is greyed out and only gives
-	/// the negative click sound.
+	/// afford is written in red, and a tap on it asks for that currency instead. Without a click
+	/// action the button is greyed out and only gives the negative click sound.
 	/// </summary>
 	public class CmpCurrencyButton : TinyCmp
 	{
@@ -30,6 +30,8 @@ namespace PRIDALIN.ArenaStars
 		[NonSerialized] public UIWidget CmpCurrencyButton_UIWidget;
 
 		private Action _onClick;
+		private eCurrencyType _currency;
+		private long _cost;
 
 		void Instafind()
 		{
@@ -64,20 +66,33 @@ namespace PRIDALIN.ArenaStars
 		public void SetContent(eCurrencyType currency, long cost, Action onClick, string title)
 		{
 			_onClick = onClick;
+			_currency = currency;
+			_cost = cost;
 			TitleLabel_UILabel.text = title;
 			CostLabel_UILabel.text = cost.ToCommaString();
 			CurrencyIcon_UISprite.spriteName = currency.IconName();
 
-			bool canAfford = currency == eCurrencyType.HardCurrency
-				? PlayerManager.HardCurrency >= cost
-				: currency != eCurrencyType.SoftCurrency || PlayerManager.SoftCurrency >= cost;
-			CostLabel_UILabel.color = canAfford ? Color.white : CANNOT_AFFORD;
+			CostLabel_UILabel.color = CanAfford() ? Color.white : CANNOT_AFFORD;
 			Button_UISprite.color = onClick != null ? Color.white : Colors.DISABLED_COLOR;
+		}
+
+		bool CanAfford()
+		{
+			return _currency == eCurrencyType.HardCurrency
+				? PlayerManager.HardCurrency >= _cost
+				: _currency != eCurrencyType.SoftCurrency || PlayerManager.SoftCurrency >= _cost;
 		}
 
 		private void Clicked()
 		{
-			if (_onClick != null)
+			if (_onClick != null && !CanAfford())
+			{
+				if (_currency == eCurrencyType.HardCurrency)
+					GAME.ShowNotEnoughHardCurrency(true);
+				else
+					GAME.ShowNotEnoughSoftCurrency(true);
+			}
+			else if (_onClick != null)
 			{
 				_onClick();
 			}

@@ -216,16 +216,25 @@ namespace PRIDALIN.ArenaStars
 			ShowNotEnough("ui_not_enough_soft_currency_title", "ui_not_enough_soft_currency_message", offerStore);
 		}
 
+		/// <summary>
+		/// Shown at once, over the popup whose buy button asked: a queued one would wait for it to close.
+		/// </summary>
 		static void ShowNotEnough(string titleToken, string messageToken, bool offerStore)
 		{
 			Game.PlaySound(eSoundFXType.UI_Click_Negative);
 			if (offerStore)
 			{
-				ShowYesNo(GoToStore, null, TinyLoc.GetText(titleToken), TinyLoc.GetText("ui_go_to_store"), null, TinyLoc.GetText(messageToken));
+				TinyUI.Show<PopupConfirmChoice>(false, true, new YesNoContent
+				{
+					yesCallback = GoToStore,
+					title = TinyLoc.GetText(titleToken),
+					yes = TinyLoc.GetText("ui_go_to_store"),
+					message = TinyLoc.GetText(messageToken)
+				});
 			}
 			else
 			{
-				ArenaStars.QueuePopupDialogue(new PopupDialogueContent
+				TinyUI.Show<PopupDialogue>(false, true, new PopupDialogueContent
 				{
 					title = TinyLoc.GetText(titleToken),
 					message = TinyLoc.GetText(messageToken),

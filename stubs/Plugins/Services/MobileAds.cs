@@ -1,4 +1,4 @@
-// Stand-in for the ad network (MobileAds with its platform and network enums, global namespace): no ad is ever ready unless a test sets one ready with MobileAds.SetReady.
+// Stand-in for the ad network (MobileAds with its platform and network enums, global namespace): a blank rewarded video is always ready and plays to its end, unless the environment variable ADS_NO_VIDEO is set (then none is ready); no interstitial or banner is ready unless a test sets one with MobileAds.SetReady.
 using System;
 using System.Collections.Generic;
 
@@ -22,7 +22,7 @@ public enum BannerPosition
 
 public class MobileAds
 {
-	static bool sVideoReady, sInterstitialReady, sBannerReady;
+	static bool sVideoReady = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ADS_NO_VIDEO")), sInterstitialReady, sBannerReady;
 
 	/// <summary>True while an interstitial is on screen (never long here: nothing is drawn).</summary>
 	public static bool showingInterstitial;
@@ -32,7 +32,7 @@ public class MobileAds
 	List<eAdNetwork> mInterstitialNetworks = new List<eAdNetwork> { eAdNetwork.Auto };
 	BannerPosition? mBanner;
 
-	/// <summary>Stand-in only, for tests: which kinds of ad the network has loaded. A shown video or interstitial is used up.</summary>
+	/// <summary>Stand-in only, for tests: which kinds of ad the network has loaded. A shown interstitial is used up; a shown video is followed by the next.</summary>
 	public static void SetReady(bool video, bool interstitial, bool banner)
 	{
 		sVideoReady = video;
@@ -63,8 +63,6 @@ public class MobileAds
 	public void ShowVideo(Action<bool> callback, eAdNetwork network)
 	{
 		bool shown = IsVideoReady() && (network == eAdNetwork.Auto || mVideoNetworks.Contains(network));
-		if (shown)
-			sVideoReady = false;
 		callback?.Invoke(shown);
 	}
 

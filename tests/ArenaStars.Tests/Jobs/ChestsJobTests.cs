@@ -33,5 +33,25 @@ namespace ArenaStars.Tests.Jobs {
             }
             Assert.Contains("hardCurVal \"82\"", output);
         }
+
+        // Opening a locked chest now with too few gems: the not-enough popup comes up at once, over the chest's popup.
+        [Fact]
+        public void TooFewGemsToRushAChestAreToldOverItsPopup() {
+            var run = new GameRun(_server);
+            var player = run.ExistingPlayer(p => {
+                p.data.tier = 1;
+                p.data.hardCurrency = 0;
+                p.data.chests.Clear();
+                p.data.chests.Add(new ChestInst { id = _server.Players.NewChestId(), chestDefId = 2, tier = 1 });
+                p.data.chests.Add(new ChestInst { id = _server.Players.NewChestId(), chestDefId = 1, tier = 1, openedAfterUnixTime = _server.Players.Now + 3600 });
+            });
+            string output = run.Play("wait 5", "tap CmpChestSlot(Clone)", "wait 2", "tap BuyButton", "wait 1", "screen");
+            string shown = output.Substring(output.LastIndexOf("activeScreenLabel"));
+            Assert.Contains("titleLabel \"Not enough gems\"", shown);
+            Assert.Contains("BuyButton", shown);
+            lock (_server.Players.sync) {
+                Assert.Equal(0, player.data.chests[0].openedAfterUnixTime);
+            }
+        }
     }
 }

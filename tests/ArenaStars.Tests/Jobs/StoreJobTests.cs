@@ -1,5 +1,7 @@
+extern alias server;
 using System.Linq;
 using Xunit;
+using E = server::StandInServer.E;
 
 namespace ArenaStars.Tests.Jobs {
     [Collection("jobs")]
@@ -30,6 +32,65 @@ namespace ArenaStars.Tests.Jobs {
                 Assert.Equal(gems, player.data.hardCurrency);
                 Assert.Equal(0, item.stockRemaining);
                 Assert.Equal(item.reward.amount, player.data.cards.First(c => c.cardDefId == item.reward.defId).progress);
+            }
+        }
+    
+
+        // Past training the player holds the defs' starter offer: it greets them at login, sits in
+        // the store's featured section, and its package is declined by billing with nothing granted.
+        [Fact]
+        public void TheStarterOfferIsShownAndItsPurchaseIsDeclined() {
+            var run = new GameRun(_server);
+            var player = run.ExistingPlayer(p => {
+                p.data.tier = p.data.highestTier = 1;
+                _server.Players.GiveOffers(p.data);
+            });
+            string output = run.Play("wait 5", "screen", "tap closeButton", "wait 2", "tap storeButton", "wait 2", "screen",
+                "tap BgImage", "wait 2", "tap package_1", "wait 3", "screen");
+            Assert.Contains("titleLabel \"Starter Offer\"", output.Substring(0, output.IndexOf("activeScreenLabel \"Store\"")));
+            Assert.Contains("package_1 \"$0.99 Save 50%\"", output);
+            Assert.Contains("QuantityLeftValue \"1\"", output);
+            Assert.Contains("PaymentDeclined", output);
+            Assert.DoesNotContain("Exception", output);
+            lock (_server.Players.sync) {
+                Assert.Equal(1000, player.data.softCurrency);
+                Assert.Equal(100, player.data.hardCurrency);
+                Assert.Equal(1, Assert.Single(player.data.offerData).purchasesLeft);
+                Assert.Equal(1, Assert.Single(player.data.packageData).purchasesLeft);
+            }
+        }
+
+        // The chest opening screen hands back to the store, whose sections stay up while it slides in.
+        [Fact]
+        public void AChestBoughtWithGemsOpensAndTheStoreComesBack() {
+            var run = new GameRun(_server);
+            var player = run.ExistingPlayer(p => { p.data.tier = 1; p.data.hardCurrency = 1000; });
+            string output = run.Play("wait 5", "tap storeButton", "wait 2", "tap cmpIAPChest(Clone)/BG", "wait 2", "tap BuyButton", "wait 8",
+                "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 1",
+                "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 3", "screen");
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("activeScreenLabel \"Store\"", output);
+            Assert.Contains("hardCurVal \"840\"", output);
+            lock (_server.Players.sync) {
+                Assert.Equal(840, player.data.hardCurrency);
+                Assert.Equal(1, player.data.stats.First(s => s.stat == E.StatChestsOpened).value);
+            }
+        }
+
+        // Two rewarded videos watched to their end: the day's first two rewards, and the ad chest they fill.
+        [Fact]
+        public void RewardAdsWatchedGrantTheirRewardsAndFillTheAdChest() {
+            var run = new GameRun(_server);
+            var player = run.ExistingPlayer(p => { p.data.tier = 1; p.data.currentAdData.RACAdWatches = p.data.currentAdData.RACAdGoal - 2; });
+            string output = run.Play("wait 5", "tap storeButton", "wait 2", "tap WatchButton", "wait 3", "tap WatchButton", "wait 4", "screen",
+                "tap CollectChestButton", "wait 3");
+            Assert.Contains("softCurVal \"1,030\"", output);
+            Assert.Contains("hardCurVal \"102\"", output);
+            Assert.Contains("ProgressLabel \"3/3\"", output);
+            lock (_server.Players.sync) {
+                Assert.Equal(2, player.data.currentAdData.rewardIndex);
+                Assert.Equal(1, player.data.currentAdData.RACIndex);
+                Assert.Equal(1, player.data.stats.First(s => s.stat == E.StatChestsOpened).value);
             }
         }
     }

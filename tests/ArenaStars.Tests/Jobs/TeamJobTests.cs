@@ -29,5 +29,24 @@ namespace ArenaStars.Tests.Jobs {
                 Assert.Equal(2, player.data.cards.Find(c => c.cardDefId == 11).level);
             }
         }
+
+        // An upgrade the player can't pay for asks for gold instead, and the details popup keeps its exit.
+        [Fact]
+        public void AnUnaffordableUpgradeAsksForGoldAndTheDetailsStillClose() {
+            var run = new GameRun(_server);
+            var player = run.ExistingPlayer(p => {
+                p.data.softCurrency = 0;
+                p.data.cards.Find(c => c.cardDefId == 11).progress = 5;
+            });
+            string output = run.Play("wait 5", "tap teamButton", "wait 2", "tap upgradeButton", "wait 2", "tap Button", "wait 1", "screen",
+                "tap noButton", "wait 1", "tap exitButton", "wait 2", "screen");
+            string asked = output.Substring(0, output.LastIndexOf("activeScreenLabel"));
+            Assert.Contains("titleLabel \"Not enough gold\"", asked);
+            Assert.Contains("exitButton", asked);
+            Assert.DoesNotContain("exitButton", output.Substring(output.LastIndexOf("activeScreenLabel")));
+            lock (_server.Players.sync) {
+                Assert.Equal(1, player.data.cards.Find(c => c.cardDefId == 11).level);
+            }
+        }
     }
 }
