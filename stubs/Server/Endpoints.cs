@@ -439,6 +439,7 @@ namespace StandInServer
 			if (p.pendingResults.Count == 0)
 				return Base(new JsonObject { ["notReady"] = true }, false);
 			MatchResult result = p.pendingResults.Dequeue();
+			int highestTier = d.highestTier;
 			var arenas = _players.defs.List("arenas", "arenas").OrderBy(a => Defs.Int(a, "tierNumber", 0)).ToList();
 			JsonObject arena = arenas.FirstOrDefault(a => Defs.Int(a, "tierNumber", 0) == d.tier);
 			long newChestId = -1, gold = 0;
@@ -493,14 +494,16 @@ namespace StandInServer
 			}
 			d.highestTier = Math.Max(d.highestTier, d.tier);
 			_players.Count(d, E.StatTrophies, (int)(d.trophies - (d.stats.FirstOrDefault(s => s.stat == E.StatTrophies)?.value ?? 0)));
-			return Delivered(d, Ok(new
+			// A new arena is shown first, and the new-tier bundles only after it (the next answer).
+			JsonObject answer = Ok(new
 			{
 				notReady = false, newChestId, softCurrency = gold, newSoftCurrencyBalance = d.softCurrency,
 				newTier = d.tier, newTrophyAmount = d.trophies, newHighestTrophies = d.highestTrophies,
 				newWins = d.wins, newLosses = d.losses, newDraws = d.draws, maxGoldReached = false, trainingBattlesWon = d.trainingBattlesWon,
 				chests = d.chests, offerData = d.offerData, packageData = d.packageData, dailyCrownsData = d.dailyCrownsData,
 				stats = d.stats, quests = quests.Distinct()
-			}));
+			});
+			return d.highestTier > highestTier ? answer : Delivered(d, answer);
 		}
 
 		/// <summary>An answer that carries the player's offers: their new-tier bundles are now shown.</summary>
