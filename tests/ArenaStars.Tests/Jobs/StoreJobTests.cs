@@ -67,7 +67,7 @@ namespace ArenaStars.Tests.Jobs {
             var player = run.ExistingPlayer(p => { p.data.tier = 1; p.data.hardCurrency = 1000; });
             string output = run.Play("wait 5", "tap storeButton", "wait 2", "tap cmpIAPChest(Clone)/BG", "wait 2", "tap BuyButton", "wait 8",
                 "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 1",
-                "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 3", "screen");
+                "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 5", "screen");
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("activeScreenLabel \"Store\"", output);
             Assert.Contains("hardCurVal \"840\"", output);
@@ -77,13 +77,17 @@ namespace ArenaStars.Tests.Jobs {
             }
         }
 
-        // Two rewarded videos watched to their end: the day's first two rewards, and the ad chest they fill.
+        // Two rewarded videos watched to their end: the day's first two rewards, and the ad chest they fill, opened.
         [Fact]
         public void RewardAdsWatchedGrantTheirRewardsAndFillTheAdChest() {
             var run = new GameRun(_server);
             var player = run.ExistingPlayer(p => { p.data.tier = 1; p.data.currentAdData.RACAdWatches = p.data.currentAdData.RACAdGoal - 2; });
             string output = run.Play("wait 5", "tap storeButton", "wait 2", "tap WatchButton", "wait 3", "tap WatchButton", "wait 4", "screen",
-                "tap CollectChestButton", "wait 3");
+                "tap CollectChestButton", "wait 8", "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 1",
+                "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 5", "screen");
+            // Back from the ad chest's opening, the store is up again.
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("activeScreenLabel \"Store\"", output.Substring(output.LastIndexOf("activeScreenLabel")));
             Assert.Contains("softCurVal \"1,030\"", output);
             Assert.Contains("hardCurVal \"102\"", output);
             Assert.Contains("ProgressLabel \"3/3\"", output);

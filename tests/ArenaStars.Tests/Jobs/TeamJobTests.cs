@@ -42,8 +42,8 @@ namespace ArenaStars.Tests.Jobs {
                 "tap noButton", "wait 1", "tap exitButton", "wait 2", "screen");
             string asked = output.Substring(0, output.LastIndexOf("activeScreenLabel"));
             Assert.Contains("titleLabel \"Not enough gold\"", asked);
-            Assert.Contains("exitButton", asked);
-            Assert.DoesNotContain("exitButton", output.Substring(output.LastIndexOf("activeScreenLabel")));
+            Assert.Contains("unitNameLabel \"Knight\"", asked);
+            Assert.DoesNotContain("unitNameLabel", output.Substring(output.LastIndexOf("activeScreenLabel")));
             lock (_server.Players.sync) {
                 Assert.Equal(1, player.data.cards.Find(c => c.cardDefId == 11).level);
             }
