@@ -66,13 +66,13 @@ namespace ArenaStars.Tests.Jobs {
             var run = new GameRun(_server);
             var player = run.ExistingPlayer(p => { p.data.tier = 1; p.data.hardCurrency = 1000; });
             string output = run.Play("wait 5", "tap storeButton", "wait 2", "tap cmpIAPChest(Clone)/BG", "wait 2", "tap BuyButton", "wait 8",
-                "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 1",
-                "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 5", "screen");
+                "tap OffscreenAutomatedTestButton", "wait 5", "screen");
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("activeScreenLabel \"Store\"", output);
-            Assert.Contains("hardCurVal \"840\"", output);
             lock (_server.Players.sync) {
-                Assert.Equal(840, player.data.hardCurrency);
+                // 160 gems paid; a golden chest may hold a few.
+                Assert.InRange(player.data.hardCurrency, 840, 845);
+                Assert.Contains($"hardCurVal \"{player.data.hardCurrency}\"", output);
                 Assert.Equal(1, player.data.stats.First(s => s.stat == E.StatChestsOpened).value);
             }
         }
@@ -83,8 +83,7 @@ namespace ArenaStars.Tests.Jobs {
             var run = new GameRun(_server);
             var player = run.ExistingPlayer(p => { p.data.tier = 1; p.data.currentAdData.RACAdWatches = p.data.currentAdData.RACAdGoal - 2; });
             string output = run.Play("wait 5", "tap storeButton", "wait 2", "tap WatchButton", "wait 3", "tap WatchButton", "wait 4", "screen",
-                "tap CollectChestButton", "wait 8", "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 1",
-                "touch 360 640", "wait 1", "touch 360 640", "wait 1", "touch 360 640", "wait 5", "screen");
+                "tap CollectChestButton", "wait 8", "tap OffscreenAutomatedTestButton", "wait 5", "screen");
             // Back from the ad chest's opening, the store is up again.
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("activeScreenLabel \"Store\"", output.Substring(output.LastIndexOf("activeScreenLabel")));
