@@ -232,7 +232,7 @@ namespace StandInServer
 			if (p == null)
 				return Ok(new { notFound = true });
 			_players.RefreshTimers(p);
-			return Ok(new { notFound = false, playerData = p.data });
+			return Delivered(p.data, Ok(new { notFound = false, playerData = p.data }));
 		}
 
 		JsonObject LinkAccount(JsonObject req, Player p)
@@ -459,6 +459,7 @@ namespace StandInServer
 		JsonObject ApplyMatchResult(Player p, MatchResult result)
 		{
 			PlayerClientData d = p.data;
+			int highestTier = d.highestTier;
 			var arenas = _players.defs.List("arenas", "arenas").OrderBy(a => Defs.Int(a, "tierNumber", 0)).ToList();
 			JsonObject arena = arenas.FirstOrDefault(a => Defs.Int(a, "tierNumber", 0) == d.tier);
 			long newChestId = -1, gold = 0;
@@ -513,7 +514,8 @@ namespace StandInServer
 			}
 			d.highestTier = Math.Max(d.highestTier, d.tier);
 			_players.Count(d, E.StatTrophies, (int)(d.trophies - (d.stats.FirstOrDefault(s => s.stat == E.StatTrophies)?.value ?? 0)));
-			return Ok(new
+			// A new arena is shown first, and the new-tier bundles only after it (the next answer).
+			JsonObject answer = Ok(new
 			{
 				notReady = false, newChestId, softCurrency = gold, newSoftCurrencyBalance = d.softCurrency,
 				newTier = d.tier, newTrophyAmount = d.trophies, newHighestTrophies = d.highestTrophies,
@@ -521,6 +523,14 @@ namespace StandInServer
 				chests = d.chests, offerData = d.offerData, packageData = d.packageData, dailyCrownsData = d.dailyCrownsData,
 				stats = d.stats, quests = quests.Distinct()
 			});
+			return d.highestTier > highestTier ? answer : Delivered(d, answer);
+		}
+
+		/// <summary>An answer that carries the player's offers: their new-tier bundles are now shown.</summary>
+		static JsonObject Delivered(PlayerClientData d, JsonObject answer)
+		{
+			d.offerData.ForEach(o => o.newTierBundle = false);
+			return answer;
 		}
 
 		/// <summary>A reward entry of the defs (a RewardInst, or one nested as "reward") as the server's RewardInst.</summary>
