@@ -76,8 +76,9 @@ namespace StandInServer
 					{
 						foreach (string path in Directory.GetFiles(root, "*", SearchOption.AllDirectories).OrderBy(p => p, StringComparer.Ordinal))
 						{
-							if (Rel(path) == "battle.json" && Battle() != null)
-								tar.WriteEntry(new UstarTarEntry(TarEntryType.RegularFile, "battle.json") { DataStream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(Battle().ToJsonString())) });
+							JsonNode battle = Rel(path) == "battle.json" ? Battle() : null;
+							if (battle != null)
+								tar.WriteEntry(new UstarTarEntry(TarEntryType.RegularFile, "battle.json") { DataStream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(battle.ToJsonString())) });
 							else
 								tar.WriteEntry(path, Rel(path));
 						}

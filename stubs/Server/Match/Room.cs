@@ -814,9 +814,9 @@ namespace StandInServer.Match
 				}
 			}
 
-			foreach (Projectile p in _projectiles.ToList())
+			if (Playing)
 			{
-				if (Playing)
+				foreach (Projectile p in _projectiles.ToList())
 				{
 					Fly(p, dt);
 				}
