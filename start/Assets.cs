@@ -28,7 +28,7 @@ namespace ArenaStarsStart {
                 Nest(root, "PlayButton", "PlayContainer");
                 Nest(root, "PlayButtonLabel", "PlayContainer");
                 foreach (string part in new[] { "SpeedButton", "SpeedCostLabel" }) Nest(root, part, "SpeedUpButton");
-                foreach (string part in new[] { "SpeedUpButton", "SpeedDescriptionLabel" }) Nest(root, part, "SpeedUpContainer");
+                foreach (string part in new[] { "SpeedUpButton", "SpeedDescriptionLabel", "SpeedButtonOn", "SpeedButtonOnInner" }) Nest(root, part, "SpeedUpContainer");
             };
             // A chest slot's chest parts hide with their containers.
             Resources.prefabParts["CmpChestSlot"] = root => {
@@ -38,6 +38,16 @@ namespace ArenaStarsStart {
             // The chest info's buy button and its parts hide with the button's container.
             Resources.prefabParts["PopupChestInfo"] = root => {
                 foreach (string part in new[] { "BuyButton", "BuyButtonCostContainer", "CurrencyIcon", "CostLabel", "OpenLabel", "BuyButtonOuter", "BuyButtonInner", "OpenNow" }) Nest(root, part, "BuyButtonContainer");
+            };
+            // A skin tile shows its check mark when owned, its price when not.
+            Resources.prefabParts["CmpIAPSkin"] = root => {
+                Nest(root, "OwnedCheckmark", "OwnedContainer");
+                foreach (string part in new[] { "BGPrice", "CurrencyIcon", "Cost" }) Nest(root, part, "CurrencyContainer");
+            };
+            // The options popup's Google Play switch shows its On or Off side.
+            Resources.prefabParts["PopupOptions"] = root => {
+                Nest(root, "GooglePlayButtonOnInner", "GooglePlayButtonOn");
+                Nest(root, "GooglePlayButtonOffInner", "GooglePlayButtonOff");
             };
             // The skin popup's Equip and Buy buttons show and hide with their containers.
             Resources.prefabParts["PopupSkinInfo"] = root => {
