@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// One of the screens side by side inside a swiping screen (the main screen's home, team and
-/// store). The owner ticks the centered one, and each frame SetVisibility turns off the ones out
+/// store). The owner ticks the centered one, and each frame SetVisibility turns off the others out
 /// of view.
 /// </summary>
 public class UIInnerScreen : MonoBehaviour
@@ -32,14 +32,15 @@ public class UIInnerScreen : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the screen only while some of it is within the screen's width of the middle.
+	/// Shows the screen while some of it is within the screen's width of the middle, and the
+	/// centered one (which the owner ticks) also while it is still sliding into view.
 	/// </summary>
 	public virtual void SetVisibility()
 	{
 		Transform container = transform.parent != null ? transform.parent : transform;
 		float width = TinyUI.ScreenSize.x;
 		Vector3 local = TinyUI.root != null ? TinyUI.root.InverseTransformPoint(container.position) : container.localPosition;
-		bool visible = Mathf.Abs(local.x) < width;
+		bool visible = Mathf.Abs(local.x) < width || this == PRIDALIN.ArenaStars.ScreenMain.selectedInnerScreen;
 		if (visible != isVisible || gameObject.activeSelf != visible)
 		{
 			isVisible = visible;
