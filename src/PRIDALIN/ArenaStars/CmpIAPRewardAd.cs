@@ -271,10 +271,11 @@ namespace PRIDALIN.ArenaStars
         {
             GAME.ShowOverlayBits(OverlayElementType.None);
             // The reward request is sent only on a successful ad view. A failed or skipped ad
-            // changes nothing.
+            // only brings the store's top bar and back button back.
             TinyPlatform.platform.Ads_ShowVideo(success =>
             {
                 if (success) WatchedAd();
+                else InnerScreenStore.instance.ShowStoreElementBits();
             }, eAdNetwork.Auto);
         }
 
