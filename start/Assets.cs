@@ -12,6 +12,11 @@ namespace ArenaStarsStart {
             Resources.prefabClasses["Store"] = typeof(InnerScreenStore);
             // The inner screens' grid scrolls inside the main screen's scroll view.
             Resources.prefabParts["ScreenMain"] = root => Nest(root, "InnerScreenGrid", "InnerScreens");
+            // The store's sections scroll up and down in its content scroll view.
+            Resources.prefabParts["Store"] = root => {
+                Nest(root, "ContentGrid", "ContentScroll");
+                root.transform.Find("ContentScroll").GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+            };
             // A daily deal shows one reward container, and its price only while it is for sale.
             Resources.prefabParts["CmpIAPDailyItem"] = root => {
                 foreach (string part in new[] { "Cost", "BGPrice", "CurrencyIcon" }) Nest(root, part, "CostContainer");

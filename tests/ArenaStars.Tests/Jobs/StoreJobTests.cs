@@ -21,10 +21,11 @@ namespace ArenaStars.Tests.Jobs {
             var item = player.data.dailyStoreData.items[0];
             long gems = player.data.hardCurrency;
             string output = run.Play("wait 5", "tap storeButton", "wait 2", "tap BGWhite", "wait 3", "screen",
-                "tap cmpIAPCurrency(Clone)/BG", "wait 3", "tap backBG", "wait 3", "tap storeButton", "wait 3", "screen");
-            // Entered a second time, the store comes up with no exception.
+                "tap cmpIAPCurrency(Clone)/BG", "wait 3", "tap backBG", "wait 3", "tap storeButton", "wait 3", "tap Tab3", "wait 3", "screen");
+            // Entered a second time, the store comes up with no exception, and a tab tapped stays selected.
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("activeScreenLabel \"Store\"", output.Substring(output.LastIndexOf("activeScreenLabel")));
+            Assert.Contains("Tab3Selected", output.Substring(output.LastIndexOf("activeScreenLabel")));
             Assert.Contains("softCurVal \"" + (5000 - item.cost).ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + "\"", output);
             Assert.Contains("PurchasedCheck", output);
             // Gems for real money: the billing stand-in answers unpaid, and nothing is granted.
