@@ -120,7 +120,7 @@ namespace PRIDALIN.ArenaStars
 		/// </summary>
 		void RequestResults()
 		{
-			long trophiesBefore = PlayerManager.Trophies;
+			long trophiesBefore = (long)Game.instance.myPlayerData.trophies;
 			PlayerDataMediator.CheckMatchResults( ( MatchResultsResponse response ) =>
 			{
 				if( _leaving )

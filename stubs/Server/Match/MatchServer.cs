@@ -322,6 +322,11 @@ namespace StandInServer.Match
 		void ReserveRoom(Conn conn, Room.Deck deck, eGameMode mode)
 		{
 			conn.searching = false;
+			// One match at a time: the one the player left for this one ends now, before this room takes their trophies.
+			foreach (Room left in _rooms.Where(r => r.playerId == conn.playerId))
+			{
+				left.Forfeit();
+			}
 			var room = new Room(_nextId++, _nextId++, (ulong)_random.Next(1, int.MaxValue), mode, conn.playerId, deck);
 			_rooms.Add(room);
 			Send(conn, NetMessageType.NetMatchJoinReservedRoomRequest, b =>

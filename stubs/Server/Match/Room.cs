@@ -267,6 +267,15 @@ namespace StandInServer.Match
 			}
 		}
 
+		/// <summary>The player took a new room: a match still under way here ends now, lost to the server's opponent.</summary>
+		public void Forfeit()
+		{
+			if (_state == eGameState.PreMatch || Playing)
+			{
+				EndMatch(1, false);
+			}
+		}
+
 		public void Ready(ENetPeer peer)
 		{
 			Seat seat = SeatOf(peer);
