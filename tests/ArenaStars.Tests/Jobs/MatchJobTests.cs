@@ -51,6 +51,24 @@ namespace ArenaStars.Tests.Jobs {
             }
         }
 
+        // A match left mid-way and a quick restart: the left match is lost as the next one is
+        // reserved (100 - 20 trophies), and the next one's popup shows its own change from there.
+        [Fact]
+        public void AQuickRestartAfterALeftMatchShowsTheNextMatchsOwnTrophies() {
+            Environment.SetEnvironmentVariable("ARENA_MATCH_SECONDS", "20");
+            var run = new GameRun(_server);
+            var player = run.ExistingPlayer(p => { p.data.tier = p.data.highestTier = 1; p.data.trophies = 100; });
+            run.Play("wait 5", "tap PlayButton", "wait 12");
+            string output = run.Play("wait 5", "tap PlayButton", "wait 50", "screen");
+            Environment.SetEnvironmentVariable("ARENA_MATCH_SECONDS", null);
+
+            lock (_server.Players.sync) {
+                long change = player.data.trophies - 80;
+                Assert.Equal(2, player.data.wins + player.data.losses + player.data.draws);
+                Assert.Contains("trophiesLabel \"" + (change > 0 ? "+" : "") + change + "\"", output);
+            }
+        }
+
         // The match side goes down mid-match (a server of the test's own): the game's one rejoin
         // fails, and the player is back home with the connection-lost popup.
         [Fact]
