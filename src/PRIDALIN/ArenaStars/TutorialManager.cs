@@ -60,6 +60,7 @@ namespace PRIDALIN.ArenaStars
 		private readonly eTutorial _tutorial;
 		private eStep _step;
 		private ChestInst _firstChest;
+		private bool _firstChestNext;
 
 		private TutorialManager(eTutorial tutorial, eStep firstStep)
 		{
@@ -105,6 +106,11 @@ namespace PRIDALIN.ArenaStars
 
 		public static void StartFirstChestOpening()
 		{
+			if (InScriptedBattle && Instance._step == eStep.InBattle)
+			{
+				// The scripted battle is over but ends only once the main screen is up; its end starts this.
+				Instance._firstChestNext = true;
+			}
 			if (Instance != null || InnerScreenHome.instance == null)
 			{
 				return;
@@ -186,6 +192,10 @@ namespace PRIDALIN.ArenaStars
 						Finish();
 						ScreenMain.instance.OnNavigationSelection(eMainSelectionType.Home);
 						ScreenMain.ShowMainHudElements();
+						if (_firstChestNext)
+						{
+							StartFirstChestOpening();
+						}
 					}
 					break;
 				case eStep.WaitForUnlock:
