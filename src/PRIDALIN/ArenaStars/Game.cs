@@ -191,6 +191,7 @@ namespace PRIDALIN.ArenaStars
 			}
 			else if (_attemptingReconnect && (e == eServerConnectionEvent.ConnectTimeout || e == eServerConnectionEvent.FailedToConnect || e == eServerConnectionEvent.Disconnect))
 			{
+				ScreenOverlay.instance.ReconnectContainer_Transform.SetActive(false);
 				OnGamePlayLostConnection();
 			}
 		}

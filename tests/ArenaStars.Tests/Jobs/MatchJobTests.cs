@@ -52,7 +52,7 @@ namespace ArenaStars.Tests.Jobs {
         }
 
         // The match side goes down mid-match (a server of the test's own): the game's one rejoin
-        // fails, and the player is back home with the connection-lost popup.
+        // fails, and the player is back home with the connection-lost popup and no reconnect notice.
         [Fact]
         public void AMatchWhoseServerGoesDownEndsAtHomeWithTheConnectionLostPopup() {
             using var server = new StandInServerFixture();
@@ -69,6 +69,7 @@ namespace ArenaStars.Tests.Jobs {
             Assert.Contains("activeScreenLabel \"Home\"", home);
             Assert.Contains("titleLabel \"Connection lost\"", home);
             Assert.Contains("messageLabel \"The connection to the match was lost.\"", home);
+            Assert.DoesNotContain("ReconnectContainer", output.Substring(output.LastIndexOf("trophyCurIcon")));
             Assert.DoesNotContain("Exception", output);
         }
     }
