@@ -69,7 +69,8 @@ namespace ArenaStars.Tests.Jobs {
             var run = new GameRun(_server);
             var player = run.ExistingPlayer(p => { p.data.tier = 1; p.data.hardCurrency = 1000; });
             string output = run.Play("wait 5", "tap storeButton", "wait 2", "tap cmpIAPChest(Clone)/BG", "wait 2", "tap BuyButton", "wait 8",
-                "tap OffscreenAutomatedTestButton", "wait 5", "screen");
+                // A golden chest's reveal may still run: a tap ends it, and the next one closes the screen.
+                "tap OffscreenAutomatedTestButton", "wait 3", "tap OffscreenAutomatedTestButton", "wait 5", "screen");
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("activeScreenLabel \"Store\"", output);
             lock (_server.Players.sync) {
