@@ -24,8 +24,9 @@ namespace ArenaStars.Tests.Jobs {
                 "tap cmpIAPCurrency(Clone)/BG", "wait 3", "tap backBG", "wait 3", "tap storeButton", "wait 3", "tap Tab3", "wait 3", "screen");
             // Entered a second time, the store comes up with no exception, and a tab tapped stays selected.
             Assert.DoesNotContain("Exception", output);
-            Assert.Contains("activeScreenLabel \"Store\"", output.Substring(output.LastIndexOf("activeScreenLabel")));
-            Assert.Contains("Tab3Selected", output.Substring(output.LastIndexOf("activeScreenLabel")));
+            string shown = output.Substring(output.LastIndexOf("activeScreenLabel"));
+            Assert.Contains("activeScreenLabel \"Store\"", shown);
+            Assert.Contains("Tab3Selected", shown);
             Assert.Contains("softCurVal \"" + (5000 - item.cost).ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + "\"", output);
             Assert.Contains("PurchasedCheck", output);
             // Gems for real money: the billing stand-in answers unpaid, and nothing is granted.
