@@ -70,8 +70,9 @@ namespace ArenaStars.Tests.Jobs {
             var run = new GameRun(_server);
             var player = run.ExistingPlayer(p => { p.data.tier = 1; p.data.hardCurrency = 1000; });
             string output = run.Play("wait 5", "tap storeButton", "wait 2", "tap cmpIAPChest(Clone)/BG", "wait 2", "tap BuyButton", "wait 8",
-                // A golden chest's reveal may still run: a tap ends it, and the next one closes the screen.
-                "tap OffscreenAutomatedTestButton", "wait 3", "tap OffscreenAutomatedTestButton", "wait 5", "screen");
+                // A tap speeds up one reward of the golden chest's reveal (up to six), and once all are shown it closes the screen.
+                "tap OffscreenAutomatedTestButton", "wait 2", "tap OffscreenAutomatedTestButton", "wait 2", "tap OffscreenAutomatedTestButton", "wait 2",
+                "tap OffscreenAutomatedTestButton", "wait 2", "tap OffscreenAutomatedTestButton", "wait 2", "tap OffscreenAutomatedTestButton", "wait 3", "screen");
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("activeScreenLabel \"Store\"", output);
             lock (_server.Players.sync) {
