@@ -232,6 +232,7 @@ namespace StandInServer
 			if (p == null)
 				return Ok(new { notFound = true });
 			_players.RefreshTimers(p);
+			p.toldHighestTier = p.data.highestTier;
 			return Delivered(p.data, Ok(new { notFound = false, playerData = p.data }));
 		}
 
@@ -459,7 +460,7 @@ namespace StandInServer
 		JsonObject ApplyMatchResult(Player p, MatchResult result)
 		{
 			PlayerClientData d = p.data;
-			int highestTier = d.highestTier;
+			int highestTier = p.toldHighestTier;
 			var arenas = _players.defs.List("arenas", "arenas").OrderBy(a => Defs.Int(a, "tierNumber", 0)).ToList();
 			JsonObject arena = arenas.FirstOrDefault(a => Defs.Int(a, "tierNumber", 0) == d.tier);
 			long newChestId = -1, gold = 0;
@@ -514,7 +515,9 @@ namespace StandInServer
 			}
 			d.highestTier = Math.Max(d.highestTier, d.tier);
 			_players.Count(d, E.StatTrophies, (int)(d.trophies - (d.stats.FirstOrDefault(s => s.stat == E.StatTrophies)?.value ?? 0)));
-			// A new arena is shown first, and the new-tier bundles only after it (the next answer).
+			// A new arena is shown first, and the new-tier bundles only after it (the next answer),
+			// whichever request moved the tier (this match, or the tutorial chest before it).
+			p.toldHighestTier = d.highestTier;
 			JsonObject answer = Ok(new
 			{
 				notReady = false, newChestId, softCurrency = gold, newSoftCurrencyBalance = d.softCurrency,

@@ -121,6 +121,8 @@ namespace StandInServer
 		public PlayerClientData data;
 		/// <summary>What player/checkMatchResults answers for the match last played, until it is asked.</summary>
 		public JsonObject lastResult;
+		/// <summary>The highest tier the game has been told of (by the last login or match answer).</summary>
+		public int toldHighestTier;
 	}
 
 	/// <summary>
