@@ -86,7 +86,8 @@ namespace ArenaStars.Tests.Server {
 
         // An archer (its def names projectile 1) shoots: the projectile is made once, flies to its
         // target and is gone where it hits, and only then is the target hurt. The props of
-        // props.json stand on the field from the start.
+        // props.json stand on the field from the start while the match is on (three KOs may end it
+        // within the ticks played, and the props are gone with it).
         [Fact]
         public void ARangedFightersProjectileFliesToItsTargetAndIsGoneOnTheHit() {
             Room room = NewRoom(b => { }, 12);
@@ -105,7 +106,9 @@ namespace ArenaStars.Tests.Server {
                     played = true;
                     Assert.Equal(0, room.Input(_peer, ServerFb.GameInput.GetRootAsGameInput(b.DataBuffer)));
                 }
-                Assert.Equal(new[] { 1 }, frame.props.Select(p => p.defId));
+                if (frame.gameState < eGameState.PostMatch) {
+                    Assert.Equal(new[] { 1 }, frame.props.Select(p => p.defId));
+                }
                 archer = frame.units.FirstOrDefault(u => u.teamId == 0 && u.unitDefID == 2)?.unitId ?? archer;
                 shot ??= frame.projectiles.FirstOrDefault(p => p.teamId == 0);
                 if (shot != null && (flight.Count == 0 || !flight[^1].projectileDeathPositions.ContainsKey(shot.id))) {
