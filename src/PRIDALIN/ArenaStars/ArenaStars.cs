@@ -269,8 +269,8 @@ namespace PRIDALIN.ArenaStars {
 
             try {
                 // Both the success and failure callbacks set iapInitialized, so loading continues
-                // either way. If Initialize throws before either callback runs, the wait below
-                // never ends.
+                // either way. If Initialize throws before either callback runs, the catch below
+                // sets it too.
                 TinyIAP.Initialize(() => {
                     iapInitialized = true;
                 }, (error) => {
@@ -280,6 +280,7 @@ namespace PRIDALIN.ArenaStars {
             } catch (Exception ex) {
                 errorMessage = "[TinyIAP] Exception: " + ex;
                 Debug.Log(errorMessage);
+                iapInitialized = true;
             }
 
             yield return new WaitWhile(() => !iapInitialized);
