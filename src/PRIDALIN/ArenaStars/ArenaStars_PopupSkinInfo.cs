@@ -421,8 +421,8 @@ namespace PRIDALIN.ArenaStars
 			TinyApiServer.SendRequest("store/purchaseDailySkin", request, delegate(string jsonResponse) {
 				var response = JsonUtility.FromJson<PurchaseDailySkinResponse>(jsonResponse);
 				
-				// Only success is handled; on failure the spinner stays, the buy button stays
-				// hidden and _inServerRequest stays true, so the popup cannot be closed.
+				// On failure the spinner is hidden, the buy button returns and the popup can be
+				// closed again.
 				if (response.success)
 				{
 					// Rewards are applied locally from the response so owned skins and currency
@@ -445,6 +445,12 @@ namespace PRIDALIN.ArenaStars
 					bool cardInstExists = PlayerManager.cards.GetInst(_skinDef.heroCardId) != null;
 					
 					EquipButtonContainer_Transform.SetActive(cardInstExists);
+				}
+				else
+				{
+					SpinnerContainer_Transform.SetActive(false);
+					BuyButtonContainer_Transform.SetActive(true);
+					_inServerRequest = false;
 				}
 			});
 		}
