@@ -97,7 +97,7 @@ namespace PRIDALIN.ArenaStars
 		{
 			this.curDef = abilityDef;
 			this.onClick = onClick;
-			CmpAbilityPreview_UISprite.spriteName = curDef.uiAbilityIcon;
+			Icon_UISprite.spriteName = curDef.uiAbilityIcon;
 			this.isUltimate = isUltimate;
 			AbilityTitle_UILabel.text = curDef.Name;
 			AbilityDescription_UILabel.text = curDef.Desc;
