@@ -33,6 +33,7 @@ namespace PRIDALIN.ArenaStars {
 		public float speedMult = 1;
 		public float scaleMult = 1;
 		public CmpParticleEffect tailEffect;
+		private bool useUIWorldPos;
 
 		private void Instafind() {
 			Dictionary<string, Component> dic;
@@ -77,6 +78,7 @@ namespace PRIDALIN.ArenaStars {
 			// A null args gives a pip that is registered but not set up and not animated; the
 			// caller is then in charge of destroying it.
 			if (args == null) {
+				cmp.onDeath = onDeath;
 				return cmp;
 			}
 
@@ -93,6 +95,7 @@ namespace PRIDALIN.ArenaStars {
 			// position.
 			cmp.KOTracer_TrailRenderer.Clear();
 			cmp.worldParent = worldParent;
+			cmp.useUIWorldPos = useUIWorldPos;
 
 			var startPos = useUIWorldPos ? (Vector2)worldParent.position.AddOffset(args.spawnOffset) : (Vector2)TinyUI.WorldToUI(worldParent.position.AddOffset(args.spawnOffset));
 
@@ -174,10 +177,9 @@ namespace PRIDALIN.ArenaStars {
 				// above 1, so the curve never runs past the end point.
 				var percent = Mathf.Clamp01(i / pathTime);
 				// The start point is read again every frame, so the path bends to follow a moving
-				// source. This always uses WorldToUI, even when Spawn was called with
-				// useUIWorldPos.
+				// source. It is converted the same way as in Spawn, following useUIWorldPos.
 				if (!args.ignoreFollowParent) {
-					var newStart = TinyUI.WorldToUI(worldParent.position.AddOffset(args.spawnOffset));
+					var newStart = useUIWorldPos ? (Vector2)worldParent.position.AddOffset(args.spawnOffset) : (Vector2)TinyUI.WorldToUI(worldParent.position.AddOffset(args.spawnOffset));
 					start = newStart;
 					bz.A = start;
 				}
