@@ -138,6 +138,7 @@ namespace PRIDALIN.ArenaStars
         private NewsDef _newsDef;
         private TimeSpan _availableFor;
         private CmpSpinner _spinner;
+        private Texture2D _wwwTexture;
         public TinyLinks tinyLinks;
 
         public void NotifyMe()
@@ -256,7 +257,8 @@ namespace PRIDALIN.ArenaStars
 
         /// <summary>
         /// Shows the spinner while downloading, then copies the result into a new point-filtered
-        /// texture of the same size for the banner.
+        /// texture of the same size for the banner. The downloaded texture and the banner's
+        /// previous one are destroyed.
         /// </summary>
         private IEnumerator LoadWWWImage(string url)
         {
@@ -276,16 +278,29 @@ namespace PRIDALIN.ArenaStars
                 }
 
                 // The download result is read here without checking for an error.
-                Texture2D tex = new Texture2D(www.texture.width, www.texture.height);
+                Texture2D downloaded = www.texture;
+                Texture2D tex = new Texture2D(downloaded.width, downloaded.height);
+                UnityEngine.Object.Destroy(downloaded);
                 tex.filterMode = FilterMode.Point;
                 www.LoadImageIntoTexture(tex);
                 WWWNewsBanner_UITexture.mainTexture = tex;
+                if (_wwwTexture != null)
+                {
+                    UnityEngine.Object.Destroy(_wwwTexture);
+                }
+                _wwwTexture = tex;
             }
         }
 
         public override void Destroy()
         {
             base.Destroy();
+            if (_wwwTexture != null)
+            {
+                WWWNewsBanner_UITexture.mainTexture = null;
+                UnityEngine.Object.Destroy(_wwwTexture);
+                _wwwTexture = null;
+            }
             TinyObjectPooling.Despawn(this, CMP_NAME);
         }
     }
