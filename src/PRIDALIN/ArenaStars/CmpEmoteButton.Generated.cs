@@ -70,12 +70,12 @@ namespace PRIDALIN.ArenaStars {
 		public static float lastEmote = 0;
 
 		public void EmoteClick(){
-			// Cooldown in seconds since the level loaded: with a display length of 3 and a last
+			// Cooldown in seconds of game time: with a display length of 3 and a last
 			// send at 10, clicks before 13 are ignored and the menu stays open.
-			if(Time.timeSinceLevelLoad - lastEmote >= DefManager.emoteDataFile.emoteDisplayLength){
+			if(Time.time - lastEmote >= DefManager.emoteDataFile.emoteDisplayLength){
 				// Stamped before sending, so a second click in the same window is refused even if
 				// the send is still in progress.
-				lastEmote = Time.timeSinceLevelLoad;
+				lastEmote = Time.time;
 				Game.instance.SendEmoteData(this._emoteId);
 				ScreenOverlay.instance.CloseEmoteMenu();
 			}
