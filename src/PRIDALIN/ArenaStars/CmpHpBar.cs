@@ -91,6 +91,8 @@ namespace PRIDALIN.ArenaStars
 
             cmp.effect.highlightAmount = 0f;
             cmp.effect.Apply();
+            cmp.lastHp = 0f;
+            cmp.lastHPPercent = 0f;
 			
 			return cmp;
 		}
