@@ -119,7 +119,8 @@ namespace PRIDALIN.ArenaStars
 				_skinComponents.Add(itemCMP);
 			}
 
-			// Only the skin grid is repositioned here; the item grid is not.
+			// Both the item grid and the skin grid are repositioned here.
+			this.Grid_UIGrid.Reposition();
 			this.SkinGrid_UIGrid.Reposition();
 		}
 
