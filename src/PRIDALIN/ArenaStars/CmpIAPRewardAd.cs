@@ -458,9 +458,9 @@ namespace PRIDALIN.ArenaStars
                 Spinner(false);
                 if (response.success)
                 {
-                    // currentAdData is set to the response object here. The player data instance
-                    // is updated separately once the reward popup closes.
-                    currentAdData = response.ourEntry;
+                    // currentAdData is updated in place here, so it keeps sharing the player data
+                    // instance. The display refreshes once the reward popup closes.
+                    currentAdData.OverwriteInst(response.ourEntry);
                     incomingChestReward = response.chestRewardData;
                     OpenChestData chestData = new OpenChestData(incomingChestReward, goalChest.id);
                     OpenChestData[] dataToShow = new OpenChestData[] { chestData };
