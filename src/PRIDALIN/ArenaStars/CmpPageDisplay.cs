@@ -64,6 +64,7 @@ namespace PRIDALIN.ArenaStars
         /// </summary>
         public void SetContent(int pages, Action<int> pageChanged, int defaultSelection)
         {
+            TinyCmp.CleanupTinyCmpList(_pageNumbers);
             _pageNumbers.Clear();
             _onPageChange = pageChanged;
 
