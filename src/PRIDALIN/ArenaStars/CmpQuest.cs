@@ -573,6 +573,12 @@ namespace PRIDALIN.ArenaStars
 						ScreenMain.instance.FullFlash(this.CmpQuest_Transform, ArenaStars.GameDefinition.fullFlashHighlight);
 					}
 				}
+				else
+				{
+					this._waitingForServerCall = false;
+					this.QuestPrizeCollectSpinnerContainer_Transform.SetActive(false);
+					this.QuestPrizeLabel_Transform.SetActive(true);
+				}
 			});
 		}
 	}
