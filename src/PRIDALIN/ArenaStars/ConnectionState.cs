@@ -214,10 +214,10 @@ namespace PRIDALIN.ArenaStars
             pingResult.pingTimeoutTimer += dt;
             _pingServerResults[_currentPingServerIndex] = pingResult;
 
-            // Move on after 10 s without finishing or after 10 replies. At most 3 pings are sent
-            // per server, one per tick until that limit.
+            // Move on after 10 s without finishing or once every sent ping has been answered. At
+            // most 3 pings are sent per server, one per tick until that limit.
             if (pingResult.pingTimeoutTimer > PING_ATTEMPT_TIMEOUT_SECONDS ||
-                _pingServerResults[_currentPingServerIndex].pingCount >= 10)
+                _pingServerResults[_currentPingServerIndex].pingCount >= MAX_PING_ATTEMPTS)
             {
                 SwitchToNextPingServer();
             }

@@ -41,6 +41,23 @@ namespace ArenaStars.Tests.Net {
             Assert.IsType<NullServerState>(conn.state);
         }
 
+        // A server that answers each of its three pings is left at once, without waiting out the 10 s.
+        [Fact]
+        public void AServerThatAnswersEveryPingIsLeftAtOnce() {
+            var conn = new TTServerConnection();
+            conn.FindBestServerFromPing(Servers("127.0.0.1", "127.0.0.1"));
+
+            for (int server = 0; server < 2; server++) {
+                for (int ping = 0; ping < 3; ping++) {
+                    conn.Tick(0.1f);
+                    conn.HandleNetMesage(PingReply(conn, conn.GetTimeStampInMS() - 30));
+                }
+                conn.Tick(0.1f);
+            }
+
+            Assert.False(conn.pingInProgress);
+        }
+
         // The ping PingServersState builds (sent once the peer connects), as a server opens and reads it.
         [Fact]
         public void PingRequestReachesTheServerWithVersionAndTimestamp() {
