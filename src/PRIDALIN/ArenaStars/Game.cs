@@ -689,6 +689,7 @@ namespace PRIDALIN.ArenaStars
 					{
 						ClickCheck();
 						_localMatchTimer += dt;
+						_deltaTimer += dt;
 						lastClickTime += dt;
 
 						// Check if we're on the last round or not
