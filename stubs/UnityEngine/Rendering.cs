@@ -37,7 +37,7 @@ namespace UnityEngine
 			offsetId = Shader.PropertyToID("_MainTex_ST_Offset");
 		[NonSerialized] internal ShaderProperties props = new ShaderProperties();
 		[NonSerialized] readonly HashSet<string> keywords = new HashSet<string>();
-		Shader shader;
+		public Shader shader { get; set; }
 
 		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
 		public Material(Material source)

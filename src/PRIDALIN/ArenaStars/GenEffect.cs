@@ -143,6 +143,8 @@ namespace PRIDALIN.ArenaStars
             CleanupPreviousSpineTrack();
 
             _scrollTextureTotalTime = 0f;
+            _inTransition = false;
+            _inScaleTransition = false;
             _fadeOutTime = 0f;
             // -1 means no limit. Tick only counts when the lifetime is above zero, so a lifetime
             // of 0 also means no limit.
@@ -211,13 +213,14 @@ namespace PRIDALIN.ArenaStars
             {
                 MeshContainer_MeshRenderer.sharedMaterials = new Material[0];
                 // One material instance per effect. It is made once and later overwritten with the
-                // new asset's properties, so reuse does not allocate again.
+                // new asset's shader and properties, so reuse does not allocate again.
                 if (dynamicMeshMaterial == null)
                 {
                     dynamicMeshMaterial = new Material(def.meshMaterialAsset);
                 }
                 else
                 {
+                    dynamicMeshMaterial.shader = def.meshMaterialAsset.shader;
                     dynamicMeshMaterial.CopyPropertiesFromMaterial(def.meshMaterialAsset);
                 }
                 MeshContainer_MeshRenderer.sharedMaterial = dynamicMeshMaterial;
@@ -278,6 +281,7 @@ namespace PRIDALIN.ArenaStars
             }
             else
             {
+                _followOffset = offset;
                 _directionSet = false;
                 SetFacingDirection(_facingDirection);
             }
@@ -479,9 +483,11 @@ namespace PRIDALIN.ArenaStars
             if (def.type == eGenEffectVisualType.AnimatedMesh)
             {
                 _scrollTextureTotalTime += dt;
-                // Renderer.material gives a per-renderer instance, so the scroll leaves the shared
-                // asset alone. Example: speed (0.5, 0) after 2 s gives offset (1, 0).
-                MeshContainer_MeshRenderer.material.mainTextureOffset = def.meshAnimateSpeed * _scrollTextureTotalTime;
+                // The effect's own material is scrolled where the renderer uses it, else
+                // Renderer.material gives a per-renderer instance; either way the shared asset is
+                // left alone. Example: speed (0.5, 0) after 2 s gives offset (1, 0).
+                var scrollMaterial = (dynamicMeshMaterial != null && MeshContainer_MeshRenderer.sharedMaterial == dynamicMeshMaterial) ? dynamicMeshMaterial : MeshContainer_MeshRenderer.material;
+                scrollMaterial.mainTextureOffset = def.meshAnimateSpeed * _scrollTextureTotalTime;
             }
             else if (def.type == eGenEffectVisualType.Spine)
             {
