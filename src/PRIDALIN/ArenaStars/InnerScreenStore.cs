@@ -799,7 +799,8 @@ namespace PRIDALIN.ArenaStars
 
             // This follows the same rule as the daily deals, using the next-day time of the ad
             // data.
-            var adUnseen = PlayerManager.persistentDeviceData.lastSeenAdEndUnixStamp != PlayerManager.playerData.currentAdData.nextDayDatetimeUNIX;
+            var adData = PlayerManager.playerData.currentAdData;
+            var adUnseen = adData != null && PlayerManager.persistentDeviceData.lastSeenAdEndUnixStamp != adData.nextDayDatetimeUNIX;
             tabNewFlags[SelectedStoreTab.FreeRewards].SetActive(adUnseen);
         }
 
