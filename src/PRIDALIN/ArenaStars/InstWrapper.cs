@@ -109,13 +109,13 @@ namespace PRIDALIN.ArenaStars
         public void RemoveInst(T inst)
         {
             K key = _getKeyFunc(inst);
-            if (_map.ContainsKey(key))
+            T stored;
+            if (_map.TryGetValue(key, out stored))
             {
                 _map.Remove(key);
-                // Removes the list entry by reference equality with the given object. If inst is a
-                // different object with the same key, the map entry goes but the list keeps the
-                // original, and the two fall out of step.
-                _list.Remove(inst);
+                // Removes the instance stored for this key from the list, so the list and map stay
+                // in step even if inst is a different object with the same key.
+                _list.Remove(stored);
             }
         }
 
@@ -129,8 +129,8 @@ namespace PRIDALIN.ArenaStars
             if (_map.TryGetValue(key, out inst))
             {
                 _map.Remove(key);
-                // Here the stored instance is removed from the list, so the list and map stay in
-                // step even when callers only hold the key.
+                // The stored instance is removed from the list, so the list and map stay in step
+                // even when callers only hold the key.
                 _list.Remove(inst);
 
                 return true;
