@@ -701,6 +701,14 @@ namespace PRIDALIN.ArenaStars
 							upgradeCardResponse = response;
 						});
 					}
+					else
+					{
+						closeWithEscape = true;
+						inServerRequest = false;
+						exitButton_Transform.SetActive(true);
+						currencyButton.transform.SetActive(true);
+						ScreenOverlay.canUpdateLevelFill = true;
+					}
 				}
 			}
 		}
