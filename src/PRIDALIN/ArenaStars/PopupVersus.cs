@@ -926,7 +926,6 @@ namespace PRIDALIN.ArenaStars
                 _shownOurSlideIn = true;
                 ArenaStarPlayerSettings settings = ArenaStars.localSettings;
                 int heroCardDefId = PlayerManager.CurrentPrincessCardDef.id;
-                int heroTypeDefId = PlayerManager.CurrentPrincessCardDef.typeDefId;
                 string name = PlayerManager.playerData.name;
                 // The trophy count is cast to ulong to match the opponent data type;
                 // SetLeftSideData and SetRightSideData cast it back to int when they display it.
@@ -936,7 +935,7 @@ namespace PRIDALIN.ArenaStars
                 string heroSkinName = PlayerManager.GetEquippedSkinNameForHeroCardDefId(heroCardDefId);
                 if (PlayerManager.PreferLeftSide())
                 {
-                    SetLeftSideData(heroTypeDefId, heroSkinName, name, promoPoints, profileIconId, playerLevel, ourBgColor, ourDarkBgColor, ourNameColor);
+                    SetLeftSideData(heroCardDefId, heroSkinName, name, promoPoints, profileIconId, playerLevel, ourBgColor, ourDarkBgColor, ourNameColor);
                     MonoBehaviorUtility.StartCR(SlideLeftSideInCR());
                     
                     // Clearing the data asset and reinitialising empties the opponent's skeleton,
@@ -946,7 +945,7 @@ namespace PRIDALIN.ArenaStars
                 }
                 else
                 {
-                    SetRightSideData(heroTypeDefId, heroSkinName, name, promoPoints, profileIconId, playerLevel, ourBgColor, ourDarkBgColor, ourNameColor);
+                    SetRightSideData(heroCardDefId, heroSkinName, name, promoPoints, profileIconId, playerLevel, ourBgColor, ourDarkBgColor, ourNameColor);
                     MonoBehaviorUtility.StartCR(SlideRightSideInCR());
                     
                     LeftPlayerSpineSkeleton_SkeletonAnimation.skeletonDataAsset = null;
