@@ -174,13 +174,13 @@ namespace PRIDALIN.ArenaStars
 			if( SpineRenderer_SkeletonAnimation != null && SpineRenderer_SkeletonAnimation.Skeleton != null)
 				alpha = SpineRenderer_SkeletonAnimation.Skeleton.A;
 
-			// The same card id keeps its current alpha, while a different troop is forced to 1. A
-			// new hero keeps the old alpha, which is 0 when there was no skeleton.
+			// The same card id keeps its current alpha, while a different troop or hero is forced
+			// to 1.
 			bool differentCardType = cardDefId != cardDef.id;
 			cardDefId = cardDef.id;
 
 			//Make sure that the new card is not hidden, but we want it at current alpha if it was not a new card.
-			if (differentCardType && cardDef.cardType==eCardType.Troop)
+			if (differentCardType && (cardDef.cardType==eCardType.Troop || cardDef.cardType==eCardType.Hero))
 				alpha = 1;
 
 			// Stays empty for troops, so they initialize with no named skin.
