@@ -357,6 +357,11 @@ namespace PRIDALIN.ArenaStars
 			if(instance != null)
 			{
 				instance.CreateManagementArena();
+
+				for(int i = 0; i < currentDisplayUnits.Count; i++)
+				{
+					currentDisplayUnits[i].SpineRenderer_SpineBillboard.focus = managementCamera.cam;
+				}
 			}
 		}
 
@@ -1113,9 +1118,11 @@ namespace PRIDALIN.ArenaStars
 			if(inNavButtonTransition && navButtonCR != null)
 			{
 				StopCoroutine(navButtonCR);
-				// A transition was stopped partway, so the flag is flipped back to its earlier
-				// value. This lets the checks below start the opposite animation.
-				showingNavButtons = !showingNavButtons; // Flip the current state so we can reverse appropriately...
+				inNavButtonTransition = false;
+				navButtonCR = null;
+				// A transition was stopped partway, so the flag is set opposite to the request.
+				// This lets the checks below start the requested animation.
+				showingNavButtons = !show; // Set the state opposite to the request so the requested animation runs...
 			}
 
 			if(show && !showingNavButtons)
