@@ -449,7 +449,7 @@ namespace PRIDALIN.ArenaStars
 				cmp.SetUpgradeButton(() => Show());
 				// Highlights the row of the heroine being shown and marks the active one. Unlike
 				// Init, the highlight does not depend on ownership.
-				cmp.SetSelected(currentPrincessDef.id == cDef.id, PlayerManager.CurrentPrincessCardInst.cardDefId == cDef.id);
+				cmp.SetSelected(currentCardDef.id == cDef.id, PlayerManager.CurrentPrincessCardInst.cardDefId == cDef.id);
 			}
 			int numTotal = allCardDefs.Count;
 			var totalStr = TinyLoc.GetText("generic_collected");
