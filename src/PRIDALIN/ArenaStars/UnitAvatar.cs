@@ -1892,7 +1892,7 @@ InstaFinderUtils.Set(ref UnitPrefab_UnitAvatar, "UnitPrefab_UnitAvatar", dic);
             public ParticleSystemHolder(UnitAvatar on, SpineEffectControlDef effectData)
             {
                 refBackId = effectData.identifier;
-                if (string.IsNullOrEmpty(effectData.bone) && effectData.bone != "None")
+                if (!string.IsNullOrEmpty(effectData.bone) && effectData.bone != "None")
                 {
                     particleSystem = null;
                     var ps = Game.instance.CreateParticleSystem(effectData.particleSystemType, on.transform.position,
