@@ -147,8 +147,8 @@ public static class TinyApiServer
         {
             // Server time is extrapolated from the last response using the local clock since that
             // response. For example, a serverTime of 1000 received 7.9 s ago gives 1007, because
-            // the cast truncates. This resets on level load, which makes the result jump.
-            float deltaTime = Time.timeSinceLevelLoad - _lastTimeSinceLevelLoad;
+            // the cast truncates. The local clock counts from startup, so it does not reset on level load.
+            float deltaTime = Time.realtimeSinceStartup - _lastTimeSinceLevelLoad;
             return _lastServerTime + (int)deltaTime;
         }
     }
@@ -319,8 +319,8 @@ public static class TinyApiServer
         }
         
         string jsonToSend = JsonUtility.ToJson(request);
-        // ASCII encoding turns any non-ASCII character in the JSON into '?'.
-        byte[] rawBytes = Encoding.ASCII.GetBytes(jsonToSend.ToCharArray());
+        // The JSON is sent as UTF-8.
+        byte[] rawBytes = Encoding.UTF8.GetBytes(jsonToSend.ToCharArray());
         Dictionary<string, string> headers = new Dictionary<string, string>();
         headers.Add("Content-Type", "application/json");
         WWW requestWWW = new WWW(url, rawBytes, headers);
@@ -357,15 +357,15 @@ public static class TinyApiServer
                 
                 BaseServerResponse response = JsonUtility.FromJson<BaseServerResponse>(responseText);
                 _lastServerTime = response.serverTime;
-                _lastTimeSinceLevelLoad = Time.timeSinceLevelLoad;
+                _lastTimeSinceLevelLoad = Time.realtimeSinceStartup;
                 
                 // -1 means nothing is scheduled.
-                if (response.maintenanceStartUnixTime != -1)
+                if (response.maintenanceStartUnixTime != -1 && _callback != null)
                 {
                     _callback.SetMaintenanceModeTime(response.maintenanceStartUnixTime);
                 }
             
-                if (response.newVersionStartUnixTime != -1)
+                if (response.newVersionStartUnixTime != -1 && _callback != null)
                 {
                     _callback.SetNewVersionTime(response.newVersionStartUnixTime);
                 }
@@ -408,8 +408,9 @@ public static class TinyApiServer
         }
         else if (response.error)
         {
-            // The error branch alone checks _callback for null, because tools mode may have no
-            // game callback. The other branches assume Initialize has run.
+            // Like a normal reply's scheduled times, the error branch checks _callback for null,
+            // because tools mode may have no game callback. The other branches assume Initialize
+            // has run.
             if (_callback != null)
             {
                 _callback.ServerErrorCallback(response);
