@@ -194,7 +194,7 @@ namespace PRIDALIN.ArenaStars
 			{
 				PrincessDef def = TinyDefinition.LookupDefinition<PrincessDef>(cardDef.typeDefId);
 				_animations = new TinySpineAnimationInst(null, def.animationDef, def, spineSkeleton, false);
-				skinName = PlayerManager.GetEquippedSkinNameForHeroCardDefId(def.id);
+				skinName = PlayerManager.GetEquippedSkinNameForHeroCardDefId(cardDef.id);
 			}
 			else if (cardDef.cardType == eCardType.Spell)
 			{
