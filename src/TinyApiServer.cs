@@ -139,7 +139,7 @@ public static class TinyApiServer
     #endregion
 
     private static int _lastServerTime;
-    private static float _lastTimeSinceLevelLoad;
+    private static float _realtimeAtLastResponse;
 
     public static int CurrentUnixTime 
     {
@@ -148,7 +148,7 @@ public static class TinyApiServer
             // Server time is extrapolated from the last response using the local clock since that
             // response. For example, a serverTime of 1000 received 7.9 s ago gives 1007, because
             // the cast truncates. The local clock counts from startup, so it does not reset on level load.
-            float deltaTime = Time.realtimeSinceStartup - _lastTimeSinceLevelLoad;
+            float deltaTime = Time.realtimeSinceStartup - _realtimeAtLastResponse;
             return _lastServerTime + (int)deltaTime;
         }
     }
@@ -357,7 +357,7 @@ public static class TinyApiServer
                 
                 BaseServerResponse response = JsonUtility.FromJson<BaseServerResponse>(responseText);
                 _lastServerTime = response.serverTime;
-                _lastTimeSinceLevelLoad = Time.realtimeSinceStartup;
+                _realtimeAtLastResponse = Time.realtimeSinceStartup;
                 
                 // -1 means nothing is scheduled.
                 if (response.maintenanceStartUnixTime != -1 && _callback != null)
