@@ -72,7 +72,7 @@ namespace PRIDALIN.ArenaStars
 		public const float OFFSET_ERROR_RELAX_RATE = 1;
 		public const float SQR_CLICK_DISTANCE = 0.1f;
 		public const float LAST_CLICK_TIMEOUT = 1f;
-		private float lastClickTime = float.MaxValue;
+		private float timeSinceLastClick = float.MaxValue;
 		private Vector3 lastClickPos = new Vector3(0f, 0f, 0f);
 		public int usingTargettedSpellButtonIndex = -1;
 
@@ -690,7 +690,7 @@ namespace PRIDALIN.ArenaStars
 						ClickCheck();
 						_localMatchTimer += dt;
 						_deltaTimer += dt;
-						lastClickTime += dt;
+						timeSinceLastClick += dt;
 
 						// Check if we're on the last round or not
 						for (int i = 0; i < DefManager.battleDefsFile.roundData.Count; ++i)
@@ -1628,12 +1628,12 @@ namespace PRIDALIN.ArenaStars
 						// A new move is only sent once the last click is over LAST_CLICK_TIMEOUT
 						// seconds old, or lies more than about 0.32 units away, since
 						// SQR_CLICK_DISTANCE is a squared distance. Repeated taps on the same spot
-						// are throttled this way. lastClickTime starts at float.MaxValue, so the
+						// are throttled this way. timeSinceLastClick starts at float.MaxValue, so the
 						// first click always passes.
-						if (lastClickTime > LAST_CLICK_TIMEOUT || (clickPos - lastClickPos).sqrMagnitude > SQR_CLICK_DISTANCE)
+						if (timeSinceLastClick > LAST_CLICK_TIMEOUT || (clickPos - lastClickPos).sqrMagnitude > SQR_CLICK_DISTANCE)
 						{
 							lastClickPos = clickPos;
-							lastClickTime = 0f;
+							timeSinceLastClick = 0f;
 
 							PrincessDef princessDef = TinyDefinition.LookupDefinition<PrincessDef>(PlayerManager.CurrentPrincessCardDef.typeDefId);
 
@@ -1682,7 +1682,7 @@ namespace PRIDALIN.ArenaStars
 						if ((clickPos - lastClickPos).sqrMagnitude <= SQR_CLICK_DISTANCE)
 						{
 							lastClickPos = clickPos;
-							lastClickTime = 0f;
+							timeSinceLastClick = 0f;
 							SendClickData(clickPos, true);
 						}
 					}
