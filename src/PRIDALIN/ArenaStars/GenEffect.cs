@@ -55,13 +55,13 @@ namespace PRIDALIN.ArenaStars
         private Vector3 _startOffset, _endOffset;
         private AnimationCurve _transitionOffsetCurve;
         private float _transitionLength = 0f;
-        private float _transitionDuration = 0f;
+        private float _transitionElapsed = 0f;
         private bool _inTransition = false;
 
         private Vector3 _startScale, _endScale;
         private AnimationCurve _transitionScaleCurve;
         private float _transitionScaleLength = 0f;
-        private float _transitionScaleDuration = 0f;
+        private float _transitionScaleElapsed = 0f;
         private bool _inScaleTransition = false;
 
         private bool _followDir = false;
@@ -70,7 +70,7 @@ namespace PRIDALIN.ArenaStars
         private bool _setToEnd = false;
         private TrackEntry _previousTrack = null;
         private float _scrollTextureTotalTime = 0f;
-        private float _fadeOutTime = 0f;
+        private float _fadeOutElapsed = 0f;
         private float _lifeTime = 0f;
         private float _lifeTimer = 0f;
         private int _spineAnimStage = 0;
@@ -145,7 +145,7 @@ namespace PRIDALIN.ArenaStars
             _scrollTextureTotalTime = 0f;
             _inTransition = false;
             _inScaleTransition = false;
-            _fadeOutTime = 0f;
+            _fadeOutElapsed = 0f;
             // -1 means no limit. Tick only counts when the lifetime is above zero, so a lifetime
             // of 0 also means no limit.
             _lifeTime = def.limitLifetime ? def.lifeTime : -1f;
@@ -274,7 +274,7 @@ namespace PRIDALIN.ArenaStars
                 // Eases from the current unmirrored offset. The int is read as an eCurveName.
                 _startOffset = _followOffset;
                 _endOffset = offset;
-                _transitionDuration = 0;
+                _transitionElapsed = 0;
                 _transitionLength = duration;
                 _transitionOffsetCurve = GameDefinition.GetNamedCurve((eCurveName)curveId);
                 _inTransition = true;
@@ -294,7 +294,7 @@ namespace PRIDALIN.ArenaStars
                 // Starts from the current scale, which includes the facing sign in x.
                 _startScale = transform.localScale;
                 _endScale = scale;
-                _transitionScaleDuration = 0;
+                _transitionScaleElapsed = 0;
                 _transitionScaleLength = duration;
                 _transitionScaleCurve = GameDefinition.GetNamedCurve((eCurveName)curveId);
                 _inScaleTransition = true;
@@ -510,16 +510,16 @@ namespace PRIDALIN.ArenaStars
             {
                 if (def.fadesOut)
                 {
-                    _fadeOutTime += dt;
+                    _fadeOutElapsed += dt;
                     // A fade time of 0 or less kills the effect on the Tick(0) inside SetContent.
-                    if (_fadeOutTime >= def.fadeOutTime)
+                    if (_fadeOutElapsed >= def.fadeOutTime)
                     {
                         this.Kill();
                     }
                     else
                     {
                         // Linear fade. Example: 0.25 s into a 1 s fade gives alpha 0.75.
-                        var a = 1f - (_fadeOutTime / def.fadeOutTime);
+                        var a = 1f - (_fadeOutElapsed / def.fadeOutTime);
                         SpriteContainer_SpriteRenderer.color = SpriteContainer_SpriteRenderer.color.SetAlpha(a);
                     }
                 }
@@ -540,10 +540,10 @@ namespace PRIDALIN.ArenaStars
         {
             if (_inTransition)
             {
-                _transitionDuration += dt;
+                _transitionElapsed += dt;
                 // _transitionLength is above zero here because SetOffset only starts a transition
                 // for a positive duration.
-                var p = Mathf.Clamp01(_transitionDuration / _transitionLength);
+                var p = Mathf.Clamp01(_transitionElapsed / _transitionLength);
                 if (p < 1f)
                 {
                     // A missing or empty curve means linear easing.
@@ -566,8 +566,8 @@ namespace PRIDALIN.ArenaStars
         {
             if (_inScaleTransition)
             {
-                _transitionScaleDuration += dt;
-                var p = Mathf.Clamp01(_transitionScaleDuration / _transitionScaleLength);
+                _transitionScaleElapsed += dt;
+                var p = Mathf.Clamp01(_transitionScaleElapsed / _transitionScaleLength);
                 if (p < 1f)
                 {
                     var p2 = (_transitionScaleCurve != null && _transitionScaleCurve.length > 0) ? _transitionScaleCurve.Evaluate(p) : p;
