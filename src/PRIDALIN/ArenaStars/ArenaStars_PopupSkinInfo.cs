@@ -389,7 +389,7 @@ namespace PRIDALIN.ArenaStars
 				// Choosing No does nothing, leaving the buy button visible and no request sent.
 				TinyUI.Show<PopupConfirmChoice>(false, true, new YesNoContent()
 				{
-					yesCallback = PurchaseHeroCard,
+					yesCallback = PurchaseSkin,
 					noCallback = null,
 					title = TinyLoc.GetText("ui_skin_popup_dont_own_hero_title"),
 					message = TinyLoc.GetText("ui_skin_popup_dont_own_hero_desc").Replace("{HERONAME}", heroDef.Name),
@@ -399,14 +399,14 @@ namespace PRIDALIN.ArenaStars
 			}
 			else
 			{
-				PurchaseHeroCard();
+				PurchaseSkin();
 			}
 		}
 		
 		/// <summary>
-		/// Sends the purchase for this slot; despite the name it buys the skin, not a hero card.
+		/// Sends the purchase of this slot's skin.
 		/// </summary>
-		private void PurchaseHeroCard()
+		private void PurchaseSkin()
 		{
 			//Send off our request to unlock this skin
 			SpinnerContainer_Transform.SetActive(true);
