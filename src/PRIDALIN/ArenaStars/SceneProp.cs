@@ -176,11 +176,11 @@ namespace PRIDALIN.ArenaStars
 
 			// The same card id keeps its current alpha, while a different troop or hero is forced
 			// to 1.
-			bool differentCardType = cardDefId != cardDef.id;
+			bool differentCard = cardDefId != cardDef.id;
 			cardDefId = cardDef.id;
 
 			//Make sure that the new card is not hidden, but we want it at current alpha if it was not a new card.
-			if (differentCardType && (cardDef.cardType==eCardType.Troop || cardDef.cardType==eCardType.Hero))
+			if (differentCard && (cardDef.cardType==eCardType.Troop || cardDef.cardType==eCardType.Hero))
 				alpha = 1;
 
 			// Stays empty for troops, so they initialize with no named skin.
