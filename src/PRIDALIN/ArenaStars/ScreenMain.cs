@@ -310,7 +310,7 @@ namespace PRIDALIN.ArenaStars
 		{
 			currentDisplayArena = TinyObjectPooling.Spawn(arenaPrefab, "arena", Vector3.zero, default(Quaternion), null);
 
-			GameObject gameObject = currentDisplayArena.GetChild("ArenaContainer");
+			GameObject arenaContainer = currentDisplayArena.GetChild("ArenaContainer");
 
 			cycleGrid = currentDisplayArena.GetChild("CycleGrid").GetComponent<TinyCmpCycleGrid>();
 
@@ -327,7 +327,7 @@ namespace PRIDALIN.ArenaStars
 
 			// The arena is parented under ArenaContainer inside the pooled arena object, so
 			// destroying currentDisplayArena also removes it.
-			Arena arena = UnityEngine.Object.Instantiate(ArenaStars.instance.arenaPrefab, Vector3.zero, Quaternion.identity, gameObject.transform);
+			Arena arena = UnityEngine.Object.Instantiate(ArenaStars.instance.arenaPrefab, Vector3.zero, Quaternion.identity, arenaContainer.transform);
 
 			arena.SetContent(arenaDef);
 
