@@ -924,18 +924,17 @@ namespace PRIDALIN.ArenaStars
             if (_shownOurSlideIn == false)
             {
                 _shownOurSlideIn = true;
-                ArenaStarPlayerSettings settings = ArenaStars.localSettings;
                 int heroCardDefId = PlayerManager.CurrentPrincessCardDef.id;
                 string name = PlayerManager.playerData.name;
                 // The trophy count is cast to ulong to match the opponent data type;
                 // SetLeftSideData and SetRightSideData cast it back to int when they display it.
-                ulong promoPoints = (ulong)PlayerManager.Trophies;
+                ulong trophies = (ulong)PlayerManager.Trophies;
                 int profileIconId = PlayerManager.ProfileIconId;
                 uint playerLevel = PlayerManager.PlayerLevel;
                 string heroSkinName = PlayerManager.GetEquippedSkinNameForHeroCardDefId(heroCardDefId);
                 if (PlayerManager.PreferLeftSide())
                 {
-                    SetLeftSideData(heroCardDefId, heroSkinName, name, promoPoints, profileIconId, playerLevel, ourBgColor, ourDarkBgColor, ourNameColor);
+                    SetLeftSideData(heroCardDefId, heroSkinName, name, trophies, profileIconId, playerLevel, ourBgColor, ourDarkBgColor, ourNameColor);
                     MonoBehaviorUtility.StartCR(SlideLeftSideInCR());
                     
                     // Clearing the data asset and reinitialising empties the opponent's skeleton,
@@ -945,7 +944,7 @@ namespace PRIDALIN.ArenaStars
                 }
                 else
                 {
-                    SetRightSideData(heroCardDefId, heroSkinName, name, promoPoints, profileIconId, playerLevel, ourBgColor, ourDarkBgColor, ourNameColor);
+                    SetRightSideData(heroCardDefId, heroSkinName, name, trophies, profileIconId, playerLevel, ourBgColor, ourDarkBgColor, ourNameColor);
                     MonoBehaviorUtility.StartCR(SlideRightSideInCR());
                     
                     LeftPlayerSpineSkeleton_SkeletonAnimation.skeletonDataAsset = null;
