@@ -1007,8 +1007,8 @@ namespace PRIDALIN.ArenaStars
                     // grows toward full at zero. For example, with a 10 % start and 5 % health,
                     // perc is 0.5 and the overlay is 0.5.
                     float dmgStart = damageOverlayStartPercent / 100f;
-                    float hpGage = Game.currentPrincessAvatar.healthPercent;
-                    float perc = (hpGage < dmgStart) ? hpGage / dmgStart : 1f;
+                    float princessHealth = Game.currentPrincessAvatar.healthPercent;
+                    float perc = (princessHealth < dmgStart) ? princessHealth / dmgStart : 1f;
                     ScreenOverlay.SetDamageOverlayAmount(1f - perc);
                 }
                 else
@@ -1053,21 +1053,20 @@ namespace PRIDALIN.ArenaStars
             // PING
             if (ArenaStars.localSettings.enableShowPing && ArenaStars.instance.serverConnection != null && ArenaStars.instance.serverConnection.clientPeer != null)
             {
-                int p = ArenaStars.instance.serverConnection.clientPeer.roundTripTime;
+                int ping = ArenaStars.instance.serverConnection.clientPeer.roundTripTime;
                 // packetLoss is scaled by 65536, giving a fraction. For example, 655 gives about
                 // 0.01, shown as 1.0 %.
-                float l = (float)ArenaStars.instance.serverConnection.clientPeer.packetLoss / 65536f;
-                var minPing = gameDef.minPing;
+                float packetLoss = (float)ArenaStars.instance.serverConnection.clientPeer.packetLoss / 65536f;
                 var maxPing = gameDef.maxPing;
 
                 var gradient = gameDef.pingPacketLossGrad;
-                float pingLerpVal = (float)(Mathf.Max(0, p) / maxPing);
+                float pingLerpVal = (float)(Mathf.Max(0, ping) / maxPing);
 
                 var pingColor = gradient.Evaluate(pingLerpVal);
-                var packetColor = gradient.Evaluate(l);
+                var packetColor = gradient.Evaluate(packetLoss);
 
-                ScreenOverlay.instance.PingVal_UILabel.text = TinyLoc.GetText("ui_ping_val").Replace("{VALUE}", p + "");
-                ScreenOverlay.instance.LossVal_UILabel.text = TinyLoc.GetText("ui_loss_val").Replace("{VALUE}", (l * 100f).ToString("F1") + "");
+                ScreenOverlay.instance.PingVal_UILabel.text = TinyLoc.GetText("ui_ping_val").Replace("{VALUE}", ping + "");
+                ScreenOverlay.instance.LossVal_UILabel.text = TinyLoc.GetText("ui_loss_val").Replace("{VALUE}", (packetLoss * 100f).ToString("F1") + "");
 
                 ScreenOverlay.instance.PingVal_UILabel.color = pingColor;
                 ScreenOverlay.instance.LossVal_UILabel.color = packetColor;
@@ -1143,7 +1142,6 @@ namespace PRIDALIN.ArenaStars
 
             UISprite filler = isLeft ? ScreenOverlay.instance.LeftEngineHealthFill_UISprite : ScreenOverlay.instance.RightEngineHealthFill_UISprite;
             UISprite behindFiller = isLeft ? ScreenOverlay.instance.LeftEngineHealthBehindFill_UISprite : ScreenOverlay.instance.RightEngineHealthBehindFill_UISprite;
-            UILabel hputLabel = isLeft ? ScreenOverlay.instance.LeftEngineLabel_UILabel : ScreenOverlay.instance.RightEngineLabel_UILabel;
             TinySprite yellowEmanation = isLeft ? ScreenOverlay.leftEngineHpBar : ScreenOverlay.rightEngineHpBar;
             Transform hpBarContainerTransform = isLeft ? ScreenOverlay.instance.LeftEngineInfo_Transform : ScreenOverlay.instance.RightEngineInfo_Transform;
 
@@ -1264,14 +1262,14 @@ namespace PRIDALIN.ArenaStars
 
             UISprite filler = left ? ScreenOverlay.instance.LeftEngineHealthFill_UISprite : ScreenOverlay.instance.RightEngineHealthFill_UISprite;
             UISprite behindFiller = left ? ScreenOverlay.instance.LeftEngineHealthBehindFill_UISprite : ScreenOverlay.instance.RightEngineHealthBehindFill_UISprite;
-            UILabel hputLabel = left ? ScreenOverlay.instance.LeftEngineLabel_UILabel : ScreenOverlay.instance.RightEngineLabel_UILabel;
+            UILabel engineLabel = left ? ScreenOverlay.instance.LeftEngineLabel_UILabel : ScreenOverlay.instance.RightEngineLabel_UILabel;
             TinySprite yellowEmanation = left ? ScreenOverlay.leftEngineHpBar : ScreenOverlay.rightEngineHpBar;
             Transform hpBarContainerTransform = left ? ScreenOverlay.instance.LeftEngineInfo_Transform : ScreenOverlay.instance.RightEngineInfo_Transform;
 
             filler.fillAmount = engine.healthPercent;
             filler.SmoothFillMatch(behindFiller, ref smoothV, gameDef.hpBarDepleteSmoothing);
 
-            hputLabel.text = TinyLoc.GetText("ui_common_engine").Replace("{VALUE}", Mathf.RoundToInt(engine.lastHealth).ToCommaString());
+            engineLabel.text = TinyLoc.GetText("ui_common_engine").Replace("{VALUE}", Mathf.RoundToInt(engine.lastHealth).ToCommaString());
 
             // NOTE: This only applies to the overall color since that is what will be updated and force-shifts the colors.
             if (engine.healthPercent <= gameDef.hpLowGlowPercent)
