@@ -501,19 +501,19 @@ namespace PRIDALIN.ArenaStars {
                     using (TarInputStream tarStream = new TarInputStream(gzipStream)) {
                         TarEntry entry = tarStream.GetNextEntry();
                         while (entry != null) {
-                            using (MemoryStream ojmStream = new MemoryStream()) {
+                            using (MemoryStream entryStream = new MemoryStream()) {
                                 // Casting Size to int allows entries up to int.MaxValue bytes. The
                                 // buffer is filled by a single Read call, so the loop relies on
                                 // that call returning the whole entry in one pass.
                                 int count = (int)entry.Size;
                                 byte[] bytes = new byte[count];
                                 tarStream.Read(bytes, 0, count);
-                                ojmStream.Write(bytes, 0, count);
-                                StreamReader reader = new StreamReader(ojmStream);
+                                entryStream.Write(bytes, 0, count);
+                                StreamReader reader = new StreamReader(entryStream);
                                 // The position is rewound to 0 after the write, because ReadToEnd
                                 // on the reader starts at the stream's current position, which is
                                 // the end.
-                                ojmStream.Position = 0;
+                                entryStream.Position = 0;
                                 string jsonString = reader.ReadToEnd();
                                 // Every entry is read into memory before the name is checked, so
                                 // that the tar stream moves past its data. Only names containing
