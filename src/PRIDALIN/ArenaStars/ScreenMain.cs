@@ -850,19 +850,19 @@ namespace PRIDALIN.ArenaStars
 
 			//------------------------------------------------------------------------
 			// Show new arena badge...
-			int hsa = PlayerManager.persistentDeviceData.highestArenaSeen;
-			int hat = PlayerManager.HighestArenaTier;
+			int highestArenaSeen = PlayerManager.persistentDeviceData.highestArenaSeen;
+			int highestArenaTier = PlayerManager.HighestArenaTier;
 
 			bool showNewArenaBadge = false;
 
 			// -1 means the highest arena seen has never been recorded. It is set to the current
 			// highest tier without a badge, so a fresh device shows no "new arena".
-			if(hsa == -1)
+			if(highestArenaSeen == -1)
 			{
-				PlayerManager.persistentDeviceData.highestArenaSeen = hat;
+				PlayerManager.persistentDeviceData.highestArenaSeen = highestArenaTier;
 				PlayerManager.persistentDeviceData.Save();
 			}
-			else if(hat > hsa)
+			else if(highestArenaTier > highestArenaSeen)
 			{
 				showNewArenaBadge = true;
 			}
@@ -956,7 +956,7 @@ namespace PRIDALIN.ArenaStars
 
 			bool isDefault = false;
 			ArenaDefinition currentArena = DefManager.arenaDefs.GetArenaForTierNumber(PlayerManager.ArenaTier, out isDefault);
-			const float TRIPIN_TIME = 0.6f;
+			const float TROPHY_COUNT_TIME = 0.6f;
 
 			if(!isDefault)
 			{
@@ -975,7 +975,7 @@ namespace PRIDALIN.ArenaStars
 
 					ScreenOverlay.instance.ArenaBarFill_UISprite.fillAmount = lerped;
 					ScreenOverlay.instance.trophyCurVal_UILabel.text = ceiling.ToString();
-				}, currentArena.trophyUpperLimit, 0, TRIPIN_TIME, TinyUI.curves.reallyFastToSlow);
+				}, currentArena.trophyUpperLimit, 0, TROPHY_COUNT_TIME, TinyUI.curves.reallyFastToSlow);
 
 				// Flash the arena title and name...
 				ScreenOverlay.instance.ArenaTierLabel_UILabel.FlashAndPop(0.2f, 0.2f);
@@ -993,7 +993,7 @@ namespace PRIDALIN.ArenaStars
 				ArenaDefinition nextArena = DefManager.arenaDefs.GetArenaForTierNumber(PlayerManager.ArenaTier + 1, out nextIsDefault);
 
 				// Spend a moment filling the bar to zero minus the new arena floor...
-				ScreenOverlay.instance.trophyCurVal_UILabel.CountUp((int)currentArena.trophyUpperLimit, (int)PlayerManager.Trophies, TRIPIN_TIME, TinyUI.curves.reallyFastToSlow);
+				ScreenOverlay.instance.trophyCurVal_UILabel.CountUp((int)currentArena.trophyUpperLimit, (int)PlayerManager.Trophies, TROPHY_COUNT_TIME, TinyUI.curves.reallyFastToSlow);
 				// The bar fills by how far the trophies are above the current floor, across the
 				// span from that floor to the next arena's ceiling. For example, 450 trophies with
 				// a floor of 400 and a next ceiling of 900 gives 50/500 = 0.1.
@@ -1005,7 +1005,7 @@ namespace PRIDALIN.ArenaStars
 					float lerped = Mathf.Clamp01(offset / upCeil);
 
 					ScreenOverlay.instance.ArenaBarFill_UISprite.fillAmount = lerped;
-				}, 0, PlayerManager.Trophies, TRIPIN_TIME, TinyUI.curves.reallyFastToSlow);
+				}, 0, PlayerManager.Trophies, TROPHY_COUNT_TIME, TinyUI.curves.reallyFastToSlow);
 
 				// Flash bar and trophies once more before showing the popup...
 				ScreenOverlay.instance.ArenaBarFill_UISprite.FlashAndPop(0.2f, 0.2f);
