@@ -867,11 +867,11 @@ namespace PRIDALIN.ArenaStars
 		private void SetSkinContent(SkinDef def, bool playEffect = false)
 		{
 			var skinInst = PlayerManager.skins.GetInst(def.id);
-			var carInst = PlayerManager.cards.GetInst(currentCardDef.id);
+			var cardInst = PlayerManager.cards.GetInst(currentCardDef.id);
 
 			// The default skin (id -1) is never locked. Any other skin needs both the heroine card
 			// and the skin owned.
-			var locked = def.id >= 0 && (carInst == null || skinInst == null);
+			var locked = def.id >= 0 && (cardInst == null || skinInst == null);
 			var equipped = !locked ? def.SkinName == currentEquippedSkin : false;
 			var equippable = !locked && !equipped;
 			// The default skin cannot be equipped again while "Standard" is already equipped.
