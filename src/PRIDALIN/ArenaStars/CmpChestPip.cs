@@ -170,12 +170,12 @@ namespace PRIDALIN.ArenaStars {
 			var mid = start.MidPointRandOffset(end, offset, rot);
 			var bz = new TinyBezier2(start, mid, end);
 
-			float i = 0f;
-			while (i < pathTime) {
-				i += Time.deltaTime;
-				// Clamped because the last deltaTime can push i past pathTime; percent never goes
+			float elapsed = 0f;
+			while (elapsed < pathTime) {
+				elapsed += Time.deltaTime;
+				// Clamped because the last deltaTime can push elapsed past pathTime; percent never goes
 				// above 1, so the curve never runs past the end point.
-				var percent = Mathf.Clamp01(i / pathTime);
+				var percent = Mathf.Clamp01(elapsed / pathTime);
 				// The start point is read again every frame, so the path bends to follow a moving
 				// source. It is converted the same way as in Spawn, following useUIWorldPos.
 				if (!args.ignoreFollowParent) {
@@ -194,7 +194,7 @@ namespace PRIDALIN.ArenaStars {
 				CmpChestPip_Transform.position = bz.Evaluate(animVal);
 				// The last frame neither yields nor waits, so Finished runs in the same frame the
 				// icon reaches the end.
-				if (i < pathTime) {
+				if (elapsed < pathTime) {
 					yield return null;
 				}
 			}
