@@ -338,18 +338,18 @@ InstaFinderUtils.Set(ref UnitPrefab_UnitAvatar, "UnitPrefab_UnitAvatar", dic);
                     sizeDef = DefManager.engineData.sizeDef;
                     break;
                 case UnitType.Princess:
-                    CardDef cp = DefManager.cardDataFile.GetCardDefOfTypeAndTypeDefId(eCardType.Hero, unit.unitDefID);
-                    princessDef = TinyDefinition.LookupDefinition<PrincessDef>(cp.typeDefId);
+                    CardDef heroCardDef = DefManager.cardDataFile.GetCardDefOfTypeAndTypeDefId(eCardType.Hero, unit.unitDefID);
+                    princessDef = TinyDefinition.LookupDefinition<PrincessDef>(heroCardDef.typeDefId);
                     // Without a loaded card collection, a fresh CardInst is built from the card
                     // id.
-                    _cardInst = PlayerManager.cards != null ? PlayerManager.cards.GetInst(cp.id) : new CardInst(cp.id);
+                    _cardInst = PlayerManager.cards != null ? PlayerManager.cards.GetInst(heroCardDef.id) : new CardInst(heroCardDef.id);
                     _unitDef = princessDef;
                     sizeDef = DefManager.princessData.sizeDef;
                     break;
                 case UnitType.TeamFighter:
-                    CardDef cf = DefManager.cardDataFile.GetCardDefOfTypeAndTypeDefId(eCardType.Troop, unit.unitDefID);
+                    CardDef troopCardDef = DefManager.cardDataFile.GetCardDefOfTypeAndTypeDefId(eCardType.Troop, unit.unitDefID);
                     _unitDef = TinyDefinition.LookupDefinition<TeamFighterDef>(unit.unitDefID);
-                    _cardInst = PlayerManager.cards != null ? PlayerManager.cards.GetInst(cf.id) : new CardInst(cf.id);
+                    _cardInst = PlayerManager.cards != null ? PlayerManager.cards.GetInst(troopCardDef.id) : new CardInst(troopCardDef.id);
                     sizeDef = DefManager.teamFighterData.sizeDef;
                     break;
                 case UnitType.Minion:
