@@ -72,15 +72,15 @@ namespace PRIDALIN.ArenaStars
 
 		public static CmpAbilityPreview Spawn(UnityEngine.Transform parent)
 		{
-			CmpAbilityPreview cmpButton = TinyCmp.ObjFromPrefab<CmpAbilityPreview>(ref prefab, CMP_NAME, parent) as CmpAbilityPreview;
-			if (!cmpButton.instafound)
+			CmpAbilityPreview cmp = TinyCmp.ObjFromPrefab<CmpAbilityPreview>(ref prefab, CMP_NAME, parent) as CmpAbilityPreview;
+			if (!cmp.instafound)
 			{
-				cmpButton.Instafind();
+				cmp.Instafind();
 				// The highlight wrapper is made once and kept across pool reuse.
-				cmpButton.sprite = new TinySprite();
-				cmpButton.sprite.Init(cmpButton.CmpAbilityPreview_UISprite);
+				cmp.sprite = new TinySprite();
+				cmp.sprite.Init(cmp.CmpAbilityPreview_UISprite);
 			}
-			return cmpButton;
+			return cmp;
 		}
 
 		public override void Destroy()
