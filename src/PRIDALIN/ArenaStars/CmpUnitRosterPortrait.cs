@@ -1,463 +1,454 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
 namespace PRIDALIN.ArenaStars
 {
-    using System;
-    using System.Collections.Generic;
-    using UnityEngine;
-    
-    
     public partial class CmpUnitRosterPortrait : TinyCmp
     {
-       const string CMP_NAME = "CmpUnitRosterPortrait";
-       static GameObject prefab;
-    
-    		
-    		[NonSerialized]
-    		public bool instafound;
-    
-    		[NonSerialized]
-    		public BoxCollider2D TeamFighterSprite_BoxCollider2D;
-    		
-    		[NonSerialized]
-    		public BoxCollider2D upgradeButton_BoxCollider2D;
-    		
-    		[NonSerialized]
-    		public BoxCollider2D InfoButton_BoxCollider2D;
-    		
-    		[NonSerialized]
-    		public BoxCollider2D UseButton_BoxCollider2D;
-    		
-    		[NonSerialized]
-    		public BoxCollider2D CancelButton_BoxCollider2D;
-    		
-    		[NonSerialized]
-    		public TinyButton TeamFighterSprite_TinyButton;
-    		
-    		[NonSerialized]
-    		public TinyButton upgradeButton_TinyButton;
-    		
-    		[NonSerialized]
-    		public TinyButton InfoButton_TinyButton;
-    		
-    		[NonSerialized]
-    		public TinyButton UseButton_TinyButton;
-    		
-    		[NonSerialized]
-    		public TinyButton CancelButton_TinyButton;
-    		
-    		[NonSerialized]
-    		public TinyCenterOnClick TeamFighterSprite_TinyCenterOnClick;
-    		
-    		[NonSerialized]
-    		public TinyCenterOnClick upgradeButton_TinyCenterOnClick;
-    		
-    		[NonSerialized]
-    		public TinyLabel upgradeLabel_TinyLabel;
-    		
-    		[NonSerialized]
-    		public TinyLabel InUseLabel_TinyLabel;
-    		
-    		[NonSerialized]
-    		public TinyLabel InfoButtonlabel_TinyLabel;
-    		
-    		[NonSerialized]
-    		public TinyLabel UseButtonlabel_TinyLabel;
-    		
-    		[NonSerialized]
-    		public TinyLabel CancelButtonlabel_TinyLabel;
-    		
-    		[NonSerialized]
-    		public TinyLabel NewLabel_TinyLabel;
-    		
-    		[NonSerialized]
-    		public Transform CmpUnitRosterPortrait_Transform;
-    		
-    		[NonSerialized]
-    		public Transform TeamFighterBorderBacking_Transform;
-    		
-    		[NonSerialized]
-    		public Transform TeamFighterBorder_Transform;
-    		
-    		[NonSerialized]
-    		public Transform TeamFighterSprite_Transform;
-    		
-    		[NonSerialized]
-    		public Transform SelectedSprite_Transform;
-    		
-    		[NonSerialized]
-    		public Transform UnitProgressDock_Transform;
-    		
-    		[NonSerialized]
-    		public Transform upgradeContainer_Transform;
-    		
-    		[NonSerialized]
-    		public Transform Arrow_Transform;
-    		
-    		[NonSerialized]
-    		public Transform ArrowInner_Transform;
-    		
-    		[NonSerialized]
-    		public Transform upgradeButton_Transform;
-    		
-    		[NonSerialized]
-    		public Transform upgradeLabel_Transform;
-    		
-    		[NonSerialized]
-    		public Transform UpgradeBlack_Transform;
-    		
-    		[NonSerialized]
-    		public Transform upgradeBacking_Transform;
-    		
-    		[NonSerialized]
-    		public Transform ManaCostDock_Transform;
-    		
-    		[NonSerialized]
-    		public Transform selectedOutline_Transform;
-    		
-    		[NonSerialized]
-    		public Transform InUseLabel_Transform;
-    		
-    		[NonSerialized]
-    		public Transform InfoButton_Transform;
-    		
-    		[NonSerialized]
-    		public Transform InfoButtonInner_Transform;
-    		
-    		[NonSerialized]
-    		public Transform InfoBlack_Transform;
-    		
-    		[NonSerialized]
-    		public Transform InfoButtonlabel_Transform;
-    		
-    		[NonSerialized]
-    		public Transform UseButton_Transform;
-    		
-    		[NonSerialized]
-    		public Transform UseButtonInner_Transform;
-    		
-    		[NonSerialized]
-    		public Transform UseBlack_Transform;
-    		
-    		[NonSerialized]
-    		public Transform UseButtonlabel_Transform;
-    		
-    		[NonSerialized]
-    		public Transform CancelButton_Transform;
-    		
-    		[NonSerialized]
-    		public Transform CancelButtonInner_Transform;
-    		
-    		[NonSerialized]
-    		public Transform CancelBlack_Transform;
-    		
-    		[NonSerialized]
-    		public Transform CancelButtonlabel_Transform;
-    		
-    		[NonSerialized]
-    		public Transform NewContainer_Transform;
-    		
-    		[NonSerialized]
-    		public Transform NewLabel_Transform;
-    		
-    		[NonSerialized]
-    		public UIDragScrollView TeamFighterSprite_UIDragScrollView;
-    		
-    		[NonSerialized]
-    		public UILabel upgradeLabel_UILabel;
-    		
-    		[NonSerialized]
-    		public UILabel InUseLabel_UILabel;
-    		
-    		[NonSerialized]
-    		public UILabel InfoButtonlabel_UILabel;
-    		
-    		[NonSerialized]
-    		public UILabel UseButtonlabel_UILabel;
-    		
-    		[NonSerialized]
-    		public UILabel CancelButtonlabel_UILabel;
-    		
-    		[NonSerialized]
-    		public UILabel NewLabel_UILabel;
-    		
-    		[NonSerialized]
-    		public UILiveEffect Arrow_UILiveEffect;
-    		
-    		[NonSerialized]
-    		public UILiveEffect ArrowInner_UILiveEffect;
-    		
-    		[NonSerialized]
-    		public UILiveEffect upgradeButton_UILiveEffect;
-    		
-    		[NonSerialized]
-    		public UISprite TeamFighterBorderBacking_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite TeamFighterBorder_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite TeamFighterSprite_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite SelectedSprite_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite Arrow_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite ArrowInner_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite upgradeButton_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite UpgradeBlack_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite upgradeBacking_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite selectedOutline_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite InfoButton_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite InfoButtonInner_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite InfoBlack_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite UseButton_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite UseButtonInner_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite UseBlack_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite CancelButton_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite CancelButtonInner_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite CancelBlack_UISprite;
-    		
-    		[NonSerialized]
-    		public UISprite NewContainer_UISprite;
-    		
-    		[NonSerialized]
-    		public UIWidget CmpUnitRosterPortrait_UIWidget;
-    		
-    		/// <summary>
-    		/// Looks up every child component this portrait needs by name from the mapping built
-    		/// off the prefab hierarchy, once per instance. Spawn calls this only when instafound
-    		/// is still false, so pooled instances that are reused skip the lookup.
-    		/// </summary>
-    		void Instafind()
-    		{
-    			Dictionary<string, Component> mappings;
-    			InstaFinderUtils.Dic(gameObject, out mappings);
-    			// The flag is set before the fields are filled, so a failure partway through still
-    			// marks the instance as found and later spawns will not retry.
-    			this.instafound = true;
-    			
-    			// Each key is the child object's name plus the component type, matching the field
-    			// name. Renaming a child in the prefab without changing its key here leaves that
-    			// field unassigned.
-    			InstaFinderUtils.Set<BoxCollider2D>(ref TeamFighterSprite_BoxCollider2D, "TeamFighterSprite_BoxCollider2D", mappings);
-    			
-    									InstaFinderUtils.Set<BoxCollider2D>(ref upgradeButton_BoxCollider2D, "upgradeButton_BoxCollider2D", mappings);
-    			
-    									InstaFinderUtils.Set<BoxCollider2D>(ref InfoButton_BoxCollider2D, "InfoButton_BoxCollider2D", mappings);
-    			
-    									InstaFinderUtils.Set<BoxCollider2D>(ref UseButton_BoxCollider2D, "UseButton_BoxCollider2D", mappings);
-    			
-    									InstaFinderUtils.Set<BoxCollider2D>(ref CancelButton_BoxCollider2D, "CancelButton_BoxCollider2D", mappings);
-    			
-    									InstaFinderUtils.Set<TinyButton>(ref TeamFighterSprite_TinyButton, "TeamFighterSprite_TinyButton", mappings);
-    			
-    									InstaFinderUtils.Set<TinyButton>(ref upgradeButton_TinyButton, "upgradeButton_TinyButton", mappings);
-    			
-    									InstaFinderUtils.Set<TinyButton>(ref InfoButton_TinyButton, "InfoButton_TinyButton", mappings);
-    			
-    									InstaFinderUtils.Set<TinyButton>(ref UseButton_TinyButton, "UseButton_TinyButton", mappings);
-    			
-    									InstaFinderUtils.Set<TinyButton>(ref CancelButton_TinyButton, "CancelButton_TinyButton", mappings);
-    			
-    									InstaFinderUtils.Set<TinyCenterOnClick>(ref TeamFighterSprite_TinyCenterOnClick, "TeamFighterSprite_TinyCenterOnClick", mappings);
-    			
-    									InstaFinderUtils.Set<TinyCenterOnClick>(ref upgradeButton_TinyCenterOnClick, "upgradeButton_TinyCenterOnClick", mappings);
-    			
-    									InstaFinderUtils.Set<TinyLabel>(ref upgradeLabel_TinyLabel, "upgradeLabel_TinyLabel", mappings);
-    			
-    									InstaFinderUtils.Set<TinyLabel>(ref InUseLabel_TinyLabel, "InUseLabel_TinyLabel", mappings);
-    			
-    									InstaFinderUtils.Set<TinyLabel>(ref InfoButtonlabel_TinyLabel, "InfoButtonlabel_TinyLabel", mappings);
-    			
-    									InstaFinderUtils.Set<TinyLabel>(ref UseButtonlabel_TinyLabel, "UseButtonlabel_TinyLabel", mappings);
-    			
-    									InstaFinderUtils.Set<TinyLabel>(ref CancelButtonlabel_TinyLabel, "CancelButtonlabel_TinyLabel", mappings);
-    			
-    									InstaFinderUtils.Set<TinyLabel>(ref NewLabel_TinyLabel, "NewLabel_TinyLabel", mappings);
-    			
-    									// This root transform is used below to collect the widget
-    									// depths, so it must be resolved before that step runs.
-    									InstaFinderUtils.Set<Transform>(ref CmpUnitRosterPortrait_Transform, "CmpUnitRosterPortrait_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref TeamFighterBorderBacking_Transform, "TeamFighterBorderBacking_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref TeamFighterBorder_Transform, "TeamFighterBorder_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref TeamFighterSprite_Transform, "TeamFighterSprite_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref SelectedSprite_Transform, "SelectedSprite_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref UnitProgressDock_Transform, "UnitProgressDock_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref upgradeContainer_Transform, "upgradeContainer_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref Arrow_Transform, "Arrow_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref ArrowInner_Transform, "ArrowInner_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref upgradeButton_Transform, "upgradeButton_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref upgradeLabel_Transform, "upgradeLabel_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref UpgradeBlack_Transform, "UpgradeBlack_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref upgradeBacking_Transform, "upgradeBacking_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref ManaCostDock_Transform, "ManaCostDock_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref selectedOutline_Transform, "selectedOutline_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref InUseLabel_Transform, "InUseLabel_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref InfoButton_Transform, "InfoButton_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref InfoButtonInner_Transform, "InfoButtonInner_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref InfoBlack_Transform, "InfoBlack_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref InfoButtonlabel_Transform, "InfoButtonlabel_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref UseButton_Transform, "UseButton_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref UseButtonInner_Transform, "UseButtonInner_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref UseBlack_Transform, "UseBlack_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref UseButtonlabel_Transform, "UseButtonlabel_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref CancelButton_Transform, "CancelButton_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref CancelButtonInner_Transform, "CancelButtonInner_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref CancelBlack_Transform, "CancelBlack_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref CancelButtonlabel_Transform, "CancelButtonlabel_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref NewContainer_Transform, "NewContainer_Transform", mappings);
-    			
-    									InstaFinderUtils.Set<Transform>(ref NewLabel_Transform, "NewLabel_Transform", mappings);
-    			
-    									// The drag scroll view on the icon lets a drag that starts
-    									// on a portrait still scroll the roster list that contains
-    									// it.
-    									InstaFinderUtils.Set<UIDragScrollView>(ref TeamFighterSprite_UIDragScrollView, "TeamFighterSprite_UIDragScrollView", mappings);
-    			
-    									InstaFinderUtils.Set<UILabel>(ref upgradeLabel_UILabel, "upgradeLabel_UILabel", mappings);
-    			
-    									InstaFinderUtils.Set<UILabel>(ref InUseLabel_UILabel, "InUseLabel_UILabel", mappings);
-    			
-    									InstaFinderUtils.Set<UILabel>(ref InfoButtonlabel_UILabel, "InfoButtonlabel_UILabel", mappings);
-    			
-    									InstaFinderUtils.Set<UILabel>(ref UseButtonlabel_UILabel, "UseButtonlabel_UILabel", mappings);
-    			
-    									InstaFinderUtils.Set<UILabel>(ref CancelButtonlabel_UILabel, "CancelButtonlabel_UILabel", mappings);
-    			
-    									InstaFinderUtils.Set<UILabel>(ref NewLabel_UILabel, "NewLabel_UILabel", mappings);
-    			
-    									// The live effect components on the upgrade arrow and
-    									// button are looked up so the upgrade prompt can be
-    									// animated.
-    									InstaFinderUtils.Set<UILiveEffect>(ref Arrow_UILiveEffect, "Arrow_UILiveEffect", mappings);
-    			
-    									InstaFinderUtils.Set<UILiveEffect>(ref ArrowInner_UILiveEffect, "ArrowInner_UILiveEffect", mappings);
-    			
-    									InstaFinderUtils.Set<UILiveEffect>(ref upgradeButton_UILiveEffect, "upgradeButton_UILiveEffect", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref TeamFighterBorderBacking_UISprite, "TeamFighterBorderBacking_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref TeamFighterBorder_UISprite, "TeamFighterBorder_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref TeamFighterSprite_UISprite, "TeamFighterSprite_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref SelectedSprite_UISprite, "SelectedSprite_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref Arrow_UISprite, "Arrow_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref ArrowInner_UISprite, "ArrowInner_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref upgradeButton_UISprite, "upgradeButton_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref UpgradeBlack_UISprite, "UpgradeBlack_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref upgradeBacking_UISprite, "upgradeBacking_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref selectedOutline_UISprite, "selectedOutline_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref InfoButton_UISprite, "InfoButton_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref InfoButtonInner_UISprite, "InfoButtonInner_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref InfoBlack_UISprite, "InfoBlack_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref UseButton_UISprite, "UseButton_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref UseButtonInner_UISprite, "UseButtonInner_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref UseBlack_UISprite, "UseBlack_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref CancelButton_UISprite, "CancelButton_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref CancelButtonInner_UISprite, "CancelButtonInner_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref CancelBlack_UISprite, "CancelBlack_UISprite", mappings);
-    			
-    									InstaFinderUtils.Set<UISprite>(ref NewContainer_UISprite, "NewContainer_UISprite", mappings);
-    			
-    									// The root widget is the last lookup. Any order works,
-    									// because nothing between these calls reads an earlier
-    									// result.
-    									InstaFinderUtils.Set<UIWidget>(ref CmpUnitRosterPortrait_UIWidget, "CmpUnitRosterPortrait_UIWidget", mappings);
-    			
-    			// Records each child widget's starting depth, so that depths changed later can be
-    			// put back. GetComponentsInChildren also returns a widget on the root object
-    			// itself.
-    			var found_widgets = this.CmpUnitRosterPortrait_Transform.GetComponentsInChildren<UIWidget>();
-    			// Add throws on a duplicate key, so if this ran twice on one instance it would
-    			// fail. The instafound check in Spawn prevents that.
-    			found_widgets.Foreach(w => this._initialDepths.Add(w, w.depth));
-    		}
-    
-       /// <summary>
-    		/// Spawns a CmpUnitRosterPortrait in the scene.
-    		/// </summary>
-       public static CmpUnitRosterPortrait Spawn(Transform parent)
-       {
-          // The prefab is cached in a static field through the ref parameter, so it is loaded once
-          // and then shared by every portrait.
-          var root = TinyCmp.ObjFromPrefab<CmpUnitRosterPortrait>(ref prefab, CMP_NAME, parent) as CmpUnitRosterPortrait;
-          // Instances can come back from the pool with their fields already bound. Running the
-          // lookup again would hit duplicate depth entries.
-          if (!root.instafound)
-             root.Instafind();
-          return root;
-       }
+        /// <summary>
+        /// The mana cost and progress bar child components are spawned lazily by SetContent and
+        /// then kept for the life of this instance.
+        /// </summary>
+        private CmpManaCostDisplay _manaDisplay;
+        private CmpUnitProgressBar _unitProgress;
+        public CardInst cardInst;
+        public CardDef cardDef;
+        private bool _selected;
+        /// <summary>
+        /// Set true only when the card is owned, below max level, and has progress at or above the
+        /// next level's amount.
+        /// </summary>
+        private bool _upgradeReady;
+        public Action<int> useCallback;
+        private Action<int> _clickCallback;
+        public Action<UpgradeCardResponse> onUpgradedCallback;
+        /// <summary>
+        /// Given a card def id, returns false when that card cannot be used right now. A false
+        /// result shows the in-use label and greys out the icon.
+        /// </summary>
+        private Func<int, bool> _validationSelection;
+        public bool valid;
+        private int _cost;
+        private int _progressCost;
+        private bool _maxLevel;
+        private bool _noButtons;
+        public Color currentOwnedColor;
+        public bool selectNoneOnClick;
+
+        /// <summary>
+        /// Vertical offset, in local units, that a selected portrait slides up by. Tick eases
+        /// toward it over SELECTION_SMOOTHING_TIME seconds.
+        /// </summary>
+        public const float SELECTION_Y_NUDGE = 40f;
+        public const float SELECTION_SMOOTHING_TIME = 0.3f;
+
+        /// <summary>
+        /// Velocity state carried between calls to SmoothTo. It must persist across frames for the
+        /// easing to stay continuous.
+        /// </summary>
+        public float nudgeUpV;
+        public float targetY;
+
+        public bool selected;
+
+        private List<TinySprite> effects;
+        private TinySprite iconEffect;
+
+        public Action onClick;
+        public Action onLevelUpFinished;
+
+        public void RunEffect()
+        {
+            effects.RunFuncOnAll(x => x.Highlight(GameDefinition.buttonClickHighlight), null);
+            TinyCR.Pop(transform, 0.2f, 0.2f);
+        }
+
+        /// <summary>
+        /// Tints the icon from white toward currentOwnedColor over the given time, starting slowly
+        /// and speeding up.
+        /// </summary>
+        public Coroutine FadeToCurrentColor(float time = 1f)
+        {
+            return GAME.RunCR(TinyCR.FloatCounter(t =>
+            {
+                TeamFighterSprite_UISprite.color = Color.Lerp(Color.white, currentOwnedColor, t);
+            },
+                                                        0f, 1f, time, TinyUI.curves.slowToFast));
+        }
+
+        /// <summary>
+        /// Resets every piece of per-card state before binding a new card, because pooled portraits
+        /// carry over the previous card's callbacks, buttons and colours. A null cardInst means the
+        /// card is not owned: the icon is tinted with the disabled colour and progress is hidden.
+        /// </summary>
+        public void SetContent(CardDef cardDef, CardInst cardInst, Action<int> clickCallback, Action<int> useCallback, Func<int, bool> validationSelection, bool noButtons = false, Func<bool> effectVisible = null, bool showNew = true, bool selectNoneOnClick = false)
+        {
+            onClick = null;
+            onLevelUpFinished = null;
+            this.selectNoneOnClick = selectNoneOnClick;
+            _upgradeReady = false;
+            selected = false;
+            upgradeContainer_Transform.SetActive(false);
+            selectedOutline_Transform.SetActive(false);
+            TeamFighterSprite_TinyButton.clickCallback = Clicked;
+            InfoButton_TinyButton.clickCallback = InfoClick;
+            UseButton_TinyButton.clickCallback = UseClick;
+            _noButtons = noButtons;
+            UnitProgressDock_Transform.SetActive(true);
+            currentOwnedColor = Color.white;
+            TeamFighterSprite_UISprite.color = currentOwnedColor;
+            upgradeContainer_Transform.SetActive(false);
+            InfoButton_Transform.SetActive(false);
+            UseButton_Transform.SetActive(false);
+            InUseLabel_Transform.SetActive(false);
+            CancelButton_Transform.SetActive(false);
+            CancelButton_TinyButton.clickCallback = null;
+
+            // Progress bar spawns even for unowned cards so it exists whenever it is needed later.
+            if (_unitProgress == null)
+                _unitProgress = CmpUnitProgressBar.Spawn(UnitProgressDock_Transform); //must be spawned here as we want it to display on losses
+
+            // Effects are collected only on first setup, and only after the mana display has
+            // spawned, so its widgets are included in the list.
+            if (_manaDisplay == null)
+            {
+                _manaDisplay = CmpManaCostDisplay.Spawn(ManaCostDock_Transform);
+                effects = TinySprite.Init(transform.GetComponentsInChildren<UIWidget>()).ToList();
+                for (int i = 0; i < effects.Count; i++)
+                {
+                    var current = effects[i];
+                    // The icon effect is found by the child object's name. Renaming that child in
+                    // the prefab leaves iconEffect null, and SetSelected would then throw.
+                    if (current.transform.name == "TeamFighterSprite") iconEffect = current;
+                }
+            }
+
+            if (iconEffect != null) iconEffect.UseGreyScale(false);
+            upgradeLabel_UILabel.localizer = () => TinyLoc.GetText("ui_common_upgrade");
+            this.useCallback = useCallback;
+            _clickCallback = clickCallback;
+            _validationSelection = validationSelection;
+
+            // Without a click callback, the icon's button, its component and its collider are all
+            // turned off, so the icon receives no clicks.
+            TeamFighterSprite_TinyButton.EnableButton(_clickCallback != null);
+            TeamFighterSprite_TinyButton.enabled = (_clickCallback != null);
+            TeamFighterSprite_BoxCollider2D.enabled = (_clickCallback != null);
+
+            this.cardInst = cardInst;
+
+            var isPlayerOwned = cardInst != null;
+            var progress = isPlayerOwned ? cardInst.progress : 0;
+            var level = isPlayerOwned ? cardInst.level : 0;
+            _maxLevel = false;
+            // Only unowned cards play the click sound directly from code here.
+            TeamFighterSprite_TinyButton.playSoundDirectFromCode = !isPlayerOwned;
+            this.cardDef = cardDef;
+            UnitLevelRarityProgression nextLevelProgression = null;
+            var isCardNew = PlayerManager.persistentDeviceData.IsCardNew(cardDef.id);
+            TeamFighterSprite_UISprite.spriteName = cardDef.IconName;
+            ManaCostDock_Transform.SetActive(cardDef.cardType != eCardType.Hero);
+            _manaDisplay.SetContent(cardDef.manaCost);
+            // _maxLevel is an out parameter of the lookup. When it comes back true,
+            // nextLevelProgression is not read, so a null result in that case is tolerated.
+            nextLevelProgression = DefManager.unitProgressionFile.GetProgressionForLevelAndRarity(level, cardDef.rarity, out _maxLevel);
+            NewContainer_Transform.SetActive(isCardNew && showNew);
+
+            // At max level, _cost and _progressCost are left unchanged and keep the values from
+            // the previously bound card.
+            if (!_maxLevel)
+            {
+                _cost = nextLevelProgression.cost;
+                _progressCost = nextLevelProgression.amount;
+            }
+
+            if (cardInst != null)
+            {
+                if (_maxLevel)
+                {
+                    _upgradeReady = false;
+                    _unitProgress.SetContent(level, cardInst.progress, 0, true, cardDef.rarity, effectVisible, false);
+                }
+                else
+                {
+                    _unitProgress.SetContent(level, progress, nextLevelProgression.amount, false, cardDef.rarity, effectVisible, false);
+                    if (cardInst.progress >= nextLevelProgression.amount)
+                        _upgradeReady = true;
+                    else
+                        _upgradeReady = false;
+                }
+            }
+            else
+            {
+                currentOwnedColor = Colors.DISABLED_COLOR;
+                TeamFighterSprite_UISprite.color = currentOwnedColor;
+                UnitProgressDock_Transform.SetActive(false);
+            }
+
+            // Always bound in the unselected state. This also applies the validation check and the
+            // greyscale for the new card.
+            SetSelected(false);
+        }
+
+        public void SetUpgradeButton(Action onLevelupCallback, Action onClick = null)
+        {
+            // The upgrade is offered only when display units exist, since the details popup looks
+            // up a matching scene prop among them.
+            if (_upgradeReady && ScreenMain.currentDisplayUnits.Count > 0)
+            {
+                this.onClick = onClick;
+                onLevelUpFinished = onLevelupCallback;
+                upgradeContainer_Transform.SetActive(true);
+                upgradeButton_TinyButton.clickCallback = ClickedUpgradeButton;
+            }
+            else
+            {
+                upgradeContainer_Transform.SetActive(false);
+            }
+        }
+
+        public void ClickedUpgradeButton()
+        {
+            // Any visible cancel button is cleared first, so the portrait does not stay in its "in
+            // use" cancel state while the popup is open.
+            upgradeContainer_Transform.SetActive(true);
+            ClearNewFlag();
+            onClick.SafeInvoke();
+            if (CancelButton_Transform.gameObject.activeInHierarchy)
+            {
+                CancelButton_Transform.SetActive(false);
+                CancelButton_TinyButton.clickCallback = null;
+            }
+
+            if (ScreenTeamEdit.instance != null) ScreenTeamEdit.instance.SelectNone();
+            // Spell cards do nothing here. Only non-spell cards open the details popup.
+            if (cardInst.CardDef.cardType == eCardType.Spell)
+            {
+
+            }
+            else
+            {
+                SceneProp foundProp = null;
+                // The second delegate stops the iteration once a prop is found, so the first match
+                // wins. foundProp stays null if no match is found.
+                ScreenMain.currentDisplayUnits.RunFuncOnAll(prop =>
+                {
+                    if (prop.cardDefId == cardInst.cardDefId)
+                    {
+                        foundProp = prop;
+                    }
+                }, p => foundProp != null);
+
+                var request = new PopupUnitDetailsRequest();
+                request.card = cardInst;
+                request.sceneProp = foundProp;
+                request.onLevelUpCallback = onLevelUpFinished;
+                TinyUI.Show<PopupUnitDetails>(request: request);
+            }
+        }
+
+        /// <summary>
+        /// Order matters in this method. The in-use label has to be activated before its
+        /// activeInHierarchy is read, and the upgrade container check comes last so that it can
+        /// override the info button's visibility.
+        /// </summary>
+        public void SetSelected(bool selected)
+        {
+            this.selected = selected;
+
+            CancelButton_Transform.SetActive(false);
+            CancelButton_TinyButton.clickCallback = null;
+            InfoButton_Transform.SetActive(selected && !_noButtons);
+            UseButton_Transform.SetActive(selected && !_noButtons);
+            iconEffect.UseGreyScale(false);
+                
+            selectedOutline_Transform.SetActive(selected);
+
+            // Unowned cards and portraits without a validator are always treated as valid.
+            valid = true;
+            if (_validationSelection != null && cardInst != null)
+                valid = _validationSelection(cardInst.cardDefId);
+
+            InUseLabel_Transform.SetActive(!valid);
+
+            // The label's activeInHierarchy is read rather than valid itself, so an inactive
+            // parent also prevents the greying out.
+            if (InUseLabel_Transform.gameObject.activeInHierarchy)
+            {
+                UseButton_Transform.SetActive(false);
+                iconEffect.UseGreyScale(true);
+            }
+
+            if (selected)
+            {
+                UseButton_TinyButton.EnableButton(valid);
+                UseButtonInner_UISprite.color = valid ? Colors.activeBlue : Colors.notActiveBlue;
+                if (cardInst != null)
+                    InfoButtonlabel_UILabel.localizer = () => TinyLoc.GetText("ui_common_info");
+                targetY = SELECTION_Y_NUDGE;
+            }
+            else
+            {
+                targetY = 0;
+            }
+
+            if (upgradeContainer_Transform.gameObject.activeInHierarchy)
+                InfoButton_Transform.SetActive(false);
+
+            if (cardInst == null)
+                ManaCostDock_Transform.SetActive(false);
+            else
+                ManaCostDock_Transform.SetActive(true);
+        }
+
+        public void NotClickable()
+        {
+            _noButtons = true;
+            InfoButton_Transform.SetActive(false);
+            UseButton_Transform.SetActive(false);
+            TeamFighterSprite_TinyButton.EnableButton(false);
+        }
+
+        /// <summary>
+        /// The second tap on an already selected, owned card opens the upgrade flow or the info
+        /// popup. This does not happen while Cancel is showing or while the roster is being
+        /// dragged. The click callback still fires afterwards.
+        /// </summary>
+        public void Clicked()
+        {
+            if (cardInst != null)
+            {
+                if (selected && !CancelButton_Transform.gameObject.activeSelf &&
+                    ScreenTeamEdit.instance != null && !ScreenTeamEdit.instance.rosterScroll_UIScrollView.isDragging)
+                {
+                    if (_upgradeReady)
+                        ClickedUpgradeButton();
+                    else
+                        InfoClick();
+                }
+
+                _clickCallback.SafeInvoke(cardInst.cardDefId);
+                if (InUseLabel_Transform.gameObject.activeInHierarchy)
+                {
+                    // Tapping a card that is in use leaves none-selected mode instead of clearing
+                    // the current selection.
+                    if (ScreenTeamEdit.noneSelectedMode)
+                        ScreenTeamEdit.noneSelectedMode = false;
+                }
+                else
+                {
+                    if (selectNoneOnClick)
+                        ScreenTeamEdit.instance.SelectNone();
+                }
+            }
+            else
+            {
+                // An unowned card shows where it can be found. The final argument gives the
+                // scrolling text a very high display value.
+                ScreenOverlay.instance.ShowScrollingText(cardDef.GetFoundInString(), CmpUnitRosterPortrait_Transform.position, eLabelColorType.White, CmpUnitRosterPortrait_Transform, 99999);
+            }
+            // The "new" flag is cleared only on a real tap, not at the end of a drag. This
+            // requires the team edit screen to exist.
+            if (ScreenTeamEdit.instance != null && !ScreenTeamEdit.instance.rosterScroll_UIScrollView.isDragging) ClearNewFlag();
+        }
+
+        void ClearNewFlag()
+        {
+            if (cardInst != null)
+            {
+                PlayerManager.persistentDeviceData.ClearNewCard(cardInst.cardDefId);
+                NewContainer_Transform.SetActive(false);
+            }
+        }
+
+        public void UseClick()
+        {
+            // Invalid cards ignore Use. A valid tap replaces the Use button with Cancel until the
+            // card is cancelled.
+            if (valid)
+            {
+                ClearNewFlag();
+                useCallback.SafeInvoke(cardInst.cardDefId);
+                UseButton_Transform.SetActive(false);
+                CancelButton_Transform.SetActive(true);
+                CancelButton_TinyButton.clickCallback = CancelClicked;
+            }
+        }
+
+        public void CancelClicked()
+        {
+            // Clicked runs first and may fire the selection callbacks. After that, the cancel
+            // state is cleared and the selection is reset.
+            Clicked();
+            CancelButton_Transform.SetActive(false);
+            CancelButton_TinyButton.clickCallback = null;
+            Game.PlaySound(eSoundFXType.UI_Click_Negative);
+            ScreenTeamEdit.instance.SelectNone();
+        }
+
+        public void Tick(float dt)
+        {
+            var localPos = transform.localPosition;
+            // Eases y toward targetY with a critically damped style smoothing step, so repeated
+            // selection toggles stay smooth.
+            var y = localPos.y.SmoothTo(targetY, ref nudgeUpV, SELECTION_SMOOTHING_TIME);
+            transform.localPosition = transform.localPosition.SetY(y);
+        }
+
+        public void InfoClick()
+        {
+            ClearNewFlag();
+            if (cardInst.CardDef.cardType == eCardType.Spell)
+            {
+
+            }
+            else
+            {
+                SceneProp foundProp = null;
+                ScreenMain.currentDisplayUnits.RunFuncOnAll(prop =>
+                {
+                    if (prop.cardDefId == cardInst.cardDefId)
+                    {
+                        foundProp = prop;
+                    }
+                }, p => foundProp != null);
+
+                var request = new PopupUnitDetailsRequest();
+                request.card = cardInst;
+                request.sceneProp = foundProp;
+                // Levelling up from the info popup returns the player to the team edit screen.
+                request.onLevelUpCallback = () =>
+                    {
+                        ScreenTeamEdit.instance.Show();
+                    };
+                TinyUI.Show<PopupUnitDetails>(request: request);
+            }
+        }
+
+        public void UpgradeClick(Action<UpgradeCardResponse> onUpgradedCallback)
+        {
+            this.onUpgradedCallback = onUpgradedCallback;
+            PlayerDataMediator.UpgradeCard(cardInst, UpgradeCompleteCallback);
+        }
+
+        public void UpgradeCompleteCallback(UpgradeCardResponse response)
+        {
+            // The callback is cleared after one use, so a late or repeated response does not fire
+            // an earlier caller's handler.
+            onUpgradedCallback.SafeInvoke(response);
+            onUpgradedCallback = null;
+        }
+
+        /// <summary>
+        /// Returns the portrait to the pool under the same name used to spawn it. The fields found
+        /// earlier and the depth records stay on the pooled instance.
+        /// </summary>
+        public override void Destroy()
+        {
+            base.Destroy();
+            TinyObjectPooling.Despawn(this, CMP_NAME);
+        }
     }
 }
