@@ -519,7 +519,7 @@ namespace PRIDALIN.ArenaStars {
 		public void UpdateChests() {
 			// The home screen always shows four slots. They are spawned once and reused, and each
 			// call only pushes new content into them.
-			for (int i = 0; i < 4; i++) {
+			for (int i = 0; i < PlayerManager.MAX_CHEST_SLOTS; i++) {
 				if (i >= chestSlots.Count) {
 					chestSlots.Add(CmpChestSlot.Spawn(ChestGrid_Transform));
 				}
