@@ -56,9 +56,9 @@ namespace PRIDALIN.ArenaStars
     {
         private const float PING_ATTEMPT_TIMEOUT_SECONDS = 10.0f;
         /// <summary>
-        /// The send loop compares this against the int sentPings count.
+        /// Pings sent to each server; a server that has answered as many is left at once.
         /// </summary>
-        private const float MAX_PING_ATTEMPTS = 3;
+        private const int MAX_PING_ATTEMPTS = 3;
 
         struct PingServerResults
         {
