@@ -190,7 +190,7 @@ public static class TinyApiServer
 
     public static int GetSecondsUntil(int unixTimestamp)
     {
-        return (int)(unixTimestamp - CurrentUnixTime);
+        return unixTimestamp - CurrentUnixTime;
     }
 
     public static TimeSpan GetTimeSpanFrom(int unixTimestamp)

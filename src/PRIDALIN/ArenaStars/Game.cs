@@ -1361,8 +1361,8 @@ namespace PRIDALIN.ArenaStars
 			Arena arena = UnityEngine.Object.Instantiate<Arena>(arenaPrefab, Vector3.zero, Quaternion.identity);
 			arena.SetContent(arenaDef);
 
-			princessOneSpawn = (Vector3)arenaDef.spawnInfo[0].princessPosition;
-			princessTwoSpawn = (Vector3)arenaDef.spawnInfo[1].princessPosition;
+			princessOneSpawn = arenaDef.spawnInfo[0].princessPosition;
+			princessTwoSpawn = arenaDef.spawnInfo[1].princessPosition;
 
 			return arena;
 		}

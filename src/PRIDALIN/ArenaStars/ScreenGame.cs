@@ -1056,7 +1056,7 @@ namespace PRIDALIN.ArenaStars
                 int ping = ArenaStars.instance.serverConnection.clientPeer.roundTripTime;
                 // packetLoss is scaled by 65536, giving a fraction. For example, 655 gives about
                 // 0.01, shown as 1.0 %.
-                float packetLoss = (float)ArenaStars.instance.serverConnection.clientPeer.packetLoss / 65536f;
+                float packetLoss = ArenaStars.instance.serverConnection.clientPeer.packetLoss / 65536f;
                 var maxPing = gameDef.maxPing;
 
                 var gradient = gameDef.pingPacketLossGrad;
