@@ -179,8 +179,7 @@ public static class TinyApiServer
     {
         // Despite its name, this returns the absolute Unix timestamp of end and not the time
         // remaining.
-        int end_unixTimestamp = (int)(end - TinyStringExtensions.EpochTime).TotalSeconds;
-        return end_unixTimestamp;
+        return (int)(end - TinyStringExtensions.EpochTime).TotalSeconds;
     }
 
     public static TimeSpan GetTimeSpanUntil(int unixTimestamp)

@@ -97,9 +97,7 @@ namespace PRIDALIN.ArenaStars {
 			cmp.worldParent = worldParent;
 			cmp.useUIWorldPos = useUIWorldPos;
 
-			var startPos = useUIWorldPos ? (Vector2)worldParent.position.AddOffset(args.spawnOffset) : (Vector2)TinyUI.WorldToUI(worldParent.position.AddOffset(args.spawnOffset));
-
-			cmp.start = startPos;
+			cmp.start = useUIWorldPos ? (Vector2)worldParent.position.AddOffset(args.spawnOffset) : (Vector2)TinyUI.WorldToUI(worldParent.position.AddOffset(args.spawnOffset));
 			cmp.onDeath = onDeath;
 			cmp.args = args;
 			// Any pathTime above -1 overrides the args, so 0 is a valid override; only the default
@@ -179,8 +177,7 @@ namespace PRIDALIN.ArenaStars {
 				// The start point is read again every frame, so the path bends to follow a moving
 				// source. It is converted the same way as in Spawn, following useUIWorldPos.
 				if (!args.ignoreFollowParent) {
-					var newStart = useUIWorldPos ? (Vector2)worldParent.position.AddOffset(args.spawnOffset) : (Vector2)TinyUI.WorldToUI(worldParent.position.AddOffset(args.spawnOffset));
-					start = newStart;
+					start = useUIWorldPos ? (Vector2)worldParent.position.AddOffset(args.spawnOffset) : (Vector2)TinyUI.WorldToUI(worldParent.position.AddOffset(args.spawnOffset));
 					bz.A = start;
 				}
 				var animVal = args.pathCurve != null && args.pathCurve.length > 0

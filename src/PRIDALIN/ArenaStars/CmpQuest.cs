@@ -567,8 +567,7 @@ namespace PRIDALIN.ArenaStars
 					else
 					{
 						PlayerManager.ProcessRewardData(new RewardData[] { rewardData });
-						Transform spriteParent = transform;
-						ArenaStars.SpawnVisualRewards(rewardData, spriteParent);
+						ArenaStars.SpawnVisualRewards(rewardData, transform);
 
 						ScreenMain.instance.FullFlash(this.CmpQuest_Transform, ArenaStars.GameDefinition.fullFlashHighlight);
 					}

@@ -261,8 +261,7 @@ namespace PRIDALIN.ArenaStars
                     var z = (_flipZ ? _followOffset.z * -1f : _followOffset.z);
                     _followDirOffset = new Vector3(x, _followOffset.y, z);
 
-                    var newPosition = _followTransform.position.AddOffset(_followDirOffset);
-                    GenEffect_Transform.position = newPosition;
+                    GenEffect_Transform.position = _followTransform.position.AddOffset(_followDirOffset);
                 }
             }
         }
@@ -467,8 +466,7 @@ namespace PRIDALIN.ArenaStars
                 }
                 else
                 {
-                    Vector3 newPosition = _followTransform.position.AddOffset(_followDirOffset);
-                    GenEffect_Transform.position = newPosition;
+                    GenEffect_Transform.position = _followTransform.position.AddOffset(_followDirOffset);
 
                     if (directionOwner != null && _followDir && directionOwner.FacingDirection() != _facingDirection)
                     {

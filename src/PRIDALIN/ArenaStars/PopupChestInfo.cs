@@ -577,12 +577,12 @@ namespace PRIDALIN.ArenaStars
                 // The sparkle effect is kept in glow so TransOutCR can kill it. The one-shot burst
                 // is not tracked.
                 glow = CmpParticleEffect.Spawn(ArenaStars.GameDefinition.epicChestSparkles, ChestIcon_Transform.position, true);
-                var tp = CmpParticleEffect.Spawn(ArenaStars.GameDefinition.epicChestExplosion, ChestIcon_Transform.position);
+                CmpParticleEffect.Spawn(ArenaStars.GameDefinition.epicChestExplosion, ChestIcon_Transform.position);
             }
             else if (useLeg)
             {
                 glow = CmpParticleEffect.Spawn(ArenaStars.GameDefinition.legChestSparkles, ChestIcon_Transform.position, true);
-                var tp = CmpParticleEffect.Spawn(ArenaStars.GameDefinition.legChestExplosion, ChestIcon_Transform.position);
+                CmpParticleEffect.Spawn(ArenaStars.GameDefinition.legChestExplosion, ChestIcon_Transform.position);
             }
 
             ChestIcon_UISprite.FlashAndPop();
