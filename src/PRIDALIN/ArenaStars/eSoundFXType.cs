@@ -309,7 +309,7 @@ namespace PRIDALIN.ArenaStars
 		#endregion
 
 
-		#region Arena Master - all voice (VET-108)
+		#region Arena Master - all voice
 
 		/// <summary>
 		/// Each announcer group gets its own base one hundred apart, with variants 0 to 4, so a cue
