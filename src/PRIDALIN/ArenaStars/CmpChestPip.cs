@@ -97,7 +97,7 @@ namespace PRIDALIN.ArenaStars {
 			cmp.worldParent = worldParent;
 			cmp.useUIWorldPos = useUIWorldPos;
 
-			cmp.start = useUIWorldPos ? (Vector2)worldParent.position.AddOffset(args.spawnOffset) : (Vector2)TinyUI.WorldToUI(worldParent.position.AddOffset(args.spawnOffset));
+			cmp.start = StartPoint(worldParent, args, useUIWorldPos);
 			cmp.onDeath = onDeath;
 			cmp.args = args;
 			// Any pathTime above -1 overrides the args, so 0 is a valid override; only the default
@@ -152,6 +152,15 @@ namespace PRIDALIN.ArenaStars {
 			return cmp;
 		}
 
+		/// <summary>
+		/// The source's point plus the spawn offset, in UI space: taken as it is with useUIWorldPos,
+		/// else converted through WorldToUI.
+		/// </summary>
+		private static Vector2 StartPoint(Transform worldParent, ChestPipArgs args, bool useUIWorldPos) {
+			var point = worldParent.position.AddOffset(args.spawnOffset);
+			return useUIWorldPos ? (Vector2)point : (Vector2)TinyUI.WorldToUI(point);
+		}
+
 		private IEnumerator ExplodeThenFlyCR() {
 			yield return GAME.RunCR(args.visualExplodeStart.ProcessCR(transform,
 					start, startWidth, KOTracer_TrailRenderer, scaleMult));
@@ -175,9 +184,9 @@ namespace PRIDALIN.ArenaStars {
 				// above 1, so the curve never runs past the end point.
 				var percent = Mathf.Clamp01(elapsed / pathTime);
 				// The start point is read again every frame, so the path bends to follow a moving
-				// source. It is converted the same way as in Spawn, following useUIWorldPos.
+				// source. It is converted the same way as in Spawn (StartPoint).
 				if (!args.ignoreFollowParent) {
-					start = useUIWorldPos ? (Vector2)worldParent.position.AddOffset(args.spawnOffset) : (Vector2)TinyUI.WorldToUI(worldParent.position.AddOffset(args.spawnOffset));
+					start = StartPoint(worldParent, args, useUIWorldPos);
 					bz.A = start;
 				}
 				var animVal = args.pathCurve != null && args.pathCurve.length > 0
