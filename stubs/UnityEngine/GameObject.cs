@@ -101,10 +101,11 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T GetComponentInChildren<T>()
+		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			var l = new List<T>();
-			Collect(transformRef, false, l, true);
+			Collect(transformRef, includeInactive, l, true);
 			return l.Count > 0 ? l[0] : default;
 		}
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);

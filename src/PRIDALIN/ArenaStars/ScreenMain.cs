@@ -325,8 +325,8 @@ namespace PRIDALIN.ArenaStars
 
 			ArenaDefinition arenaDef = DefManager.arenaDefs.GetArenaForTierNumber(PlayerManager.ArenaTier, out isDefault);
 
-			// The arena is parented under ArenaContainer inside the pooled arena object, so
-			// destroying currentDisplayArena also removes it.
+			// The arena is parented under ArenaContainer inside the pooled arena object, which
+			// UpdateManagementArena returns to its pool after destroying this arena.
 			Arena arena = UnityEngine.Object.Instantiate(ArenaStars.instance.arenaPrefab, Vector3.zero, Quaternion.identity, arenaContainer.transform);
 
 			arena.SetContent(arenaDef);
@@ -348,9 +348,10 @@ namespace PRIDALIN.ArenaStars
 		{
 			if(currentDisplayArena != null)
 			{
-				// The whole arena object is destroyed here instead of being returned to the pool,
-				// and then it is rebuilt for the current ArenaTier.
-				Destroy(currentDisplayArena);
+				// The arena built for the old tier is destroyed and the pooled arena object is
+				// returned to its pool; CreateManagementArena respawns it for the current ArenaTier.
+				Destroy(currentDisplayArena.GetChild("ArenaContainer").GetComponentInChildren<Arena>(true).gameObject);
+				TinyObjectPooling.Despawn(currentDisplayArena, "arena");
 				currentDisplayArena = null;
 			}
 
